@@ -1,0 +1,9 @@
+/// <summary>
+/// Playable is 0, so a new or defaulted field reads as Playable.
+/// </summary>
+public enum CharacterAvailabilities
+{
+    Playable,
+    ScanOnly,
+    RecipeOnly,
+}

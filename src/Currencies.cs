@@ -1,0 +1,9 @@
+/// <summary>
+/// Lives is 0, the value of any unset Currencies field.
+/// </summary>
+public enum Currencies
+{
+    Lives,
+    Coins,
+    Gems,
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+/// <summary>
+/// Marker attribute with no data; it carries only its type.
+/// </summary>
+public class EnumFlagsAttribute : PropertyAttribute { }

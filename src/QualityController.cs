@@ -1,0 +1,17 @@
+using UnityEngine;
+
+public class QualityController : Singleton<QualityController> {
+    public enum Framerates {
+        Unconfigured = 0,
+        Menu = 60,
+        Play = 60,
+    }
+    protected void Awake() {
+        Register();
+        SetFramerate(Framerates.Unconfigured);
+    }
+    public void SetFramerate(Framerates fr) {
+        // -1 makes Unity use the platform's default frame rate.
+        Application.targetFrameRate = fr == Framerates.Menu || fr == 0 ? -1 : (int)fr;
+    }
+}

@@ -6,7 +6,7 @@ using System.Text;
 using System.Collections.Generic;
 using KHD;
 
-public static class Analytics {
+public static partial class Analytics {
   #region API Key Data: Do not edit programmatically
   private const string flurryIOSApiKey = "FLURRY_IOS_API_KEY";
   private const string flurryAndroidApiKey = "FLURRY_ANDROID_API_KEY";

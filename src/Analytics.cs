@@ -5,7 +5,7 @@ public delegate void OnActiveFlagsFetchedDelegate ();
 /// <summary>
 /// Every reporting method here returns at once, so calls into it never record, send or fail.
 /// </summary>
-public static class Analytics {
+public static partial class Analytics {
 	public static AnalyticsClient Client = new AnalyticsClient ();
 
 	/// <summary>
@@ -47,10 +47,6 @@ public static class Analytics {
 	}
 
 	public static void ReportUpgrade (Character character, CharacterRecord record) {
-		return;
-	}
-
-	public static void ReportAssistUsed (Character assistUsed) {
 		return;
 	}
 
@@ -157,14 +153,6 @@ public static class Analytics {
 	}
 
 	public static void ReportAbilityUsed (AbilityRecord ability) {
-		return;
-	}
-
-	/// <summary>
-	/// Analytics for when a player has been progressing down the target funnel
-	/// for at least X minutes (enough time to plausibly reach an end).
-	/// </summary>
-	public static void ReportFirstTimeUserFlow (FunnelProgress funnelProgress) {
 		return;
 	}
 }

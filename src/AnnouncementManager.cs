@@ -34,7 +34,7 @@ public class AnnouncementManager : Singleton<AnnouncementManager>
 	
     void Awake()
     {
-        Singleton<AnnouncementManager>.Register();
+        Register();
         ParseObject.RegisterSubclass<POAnnouncement>();
         ParseInstallation installation = ParseInstallation.CurrentInstallation;
         installation.Add("GCMSenderId", "YOUR_GCM_SENDER_ID"); // Need to register GCM with full access for Parse use

@@ -261,7 +261,7 @@ public abstract class Assist: MonoBehaviour
         var environment = play.Environment;
         var chosen = new List<Drop>();
 
-        if (area == PlayEnvironment.Areas.All)
+        if (area == PlayEnvironment.Areas.Entire)
         {
             for (int i = 0, __count = play.DropCount; i < __count; ++i)
             {

@@ -113,7 +113,7 @@ public class BoostToggle : MonoBehaviour, BasicButton.IClickHandler {
 	public bool OnClicked(BasicButton source) {
 		if (source == button) {
 			// Clicks are swallowed during tutorial navigation.
-			if (Tutorial.State.NavigationMode != NavigationMode.None) {
+			if (Tutorial.State.NavigationMode != Tutorial.NavigationModes.None) {
 				return true;
 			}
 			var wasOn = Singleton<Boosts>.Shared.GetState(boostName);

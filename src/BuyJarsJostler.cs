@@ -46,7 +46,7 @@ public class BuyJarsJostler : MonoBehaviour {
 					// the jostleEligible check.
 					for (int j = 0; j < charactersWithRarity.Length && !jostleEligible; ++ j) {
 						var character = charactersWithRarity[j];
-						if(character.Availability == Character.AvailabilityState.Store) {
+						if(character.Availability == CharacterAvailabilities.Playable) {
 							var rec = Singleton<Player>.Shared.GetRecord(character);
 							if(rec.IsOwned) {
 								continue;

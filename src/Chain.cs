@@ -198,7 +198,7 @@ public class Chain : MonoBehaviour
         for (int i = 0; i < links.Count; i++)
         {
             links[i].Drop.ChangeChainState(SubstantialReached ? Doll.ChainStates.Substantial :
-                MinimumLengthReached ? Doll.ChainStates.MinimumLength : Doll.ChainStates.Small);
+                MinimumLengthReached ? Doll.ChainStates.Minimum : Doll.ChainStates.Insuffient);
             if (links[i].Drop == Head)
                 links[i].Drop.Doll.IsChainHead(true);
             else

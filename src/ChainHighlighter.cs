@@ -248,7 +248,7 @@ public class ChainHighlighter : MonoBehaviour
 		highlightChain = null;
 	}
 
-	public void HighLightDropPaths(List<Drop> drops, bool animate)
+	public void HighLightDropPaths(List<Drop> drops, bool animate = false)
 	{
 		var chain = Play.Shared.chain;
 

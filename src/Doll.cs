@@ -288,7 +288,7 @@ public class Doll : MonoBehaviour
         }
     }
 
-    public void ChangeIsReadyToAssist( bool isReadyToAssist, bool isImmediate )
+    public void ChangeIsReadyToAssist( bool isReadyToAssist, bool isImmediate = false )
     {
         // Repeat calls with the same value are ignored, so the animator is neither re-set nor
         // replayed.

@@ -63,7 +63,7 @@ public class ExperienceBar : MonoBehaviour
         if (experienceNumber)
             experienceNumber.text = "MAX";
     }
-    public IEnumerator AnimateTo(ExperienceGainResult result, int endLevelIndex, int endExperience, GetExperienceRequiredDelegate getExperienceRequired, LevelUpDelegate levelUpCallback)
+    public IEnumerator AnimateTo(ExperienceGainResult result, int endLevelIndex, int endExperience, GetExperienceRequiredDelegate getExperienceRequired, LevelUpDelegate levelUpCallback = null)
     {
         // Wait a brief moment.
         yield return new WaitForSeconds(0.2f);

@@ -21,6 +21,9 @@ public class Game : Singleton<Game> {
         PostPostGame
     }
 
+    // The scenes Analytics.NewSceneLoaded takes.
+    public enum Scene { }
+
     public States State {
         get {
             return state;

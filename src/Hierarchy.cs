@@ -4,7 +4,7 @@ using UnityEngine;
 	
 public static class Hierarchy
 {
-	public static void ChangeParent(Component child, Component parent, bool worldPositionStays = false)
+	public static void ChangeParent(this Component child, Component parent, bool worldPositionStays = false)
 	{
 		Transform childTransform = child as Transform;
 		// Passing a Transform directly skips the GetComponent lookup.

@@ -88,17 +88,17 @@ public class MenuController : Singleton<MenuController>, BasicButton.IClickHandl
             if( source.gameObject == coinCounter.gameObject ) {
                 // During a tutorial the click is swallowed, returning true, so it is not logged as
                 // unhandled.
-                if( Tutorial.State.NavigationMode != Tutorial.State.NavigationModes.Normal )
+                if( Tutorial.State.NavigationMode != Tutorial.NavigationModes.Normal )
                     return true;
                 
                 BuyDialog.Shared.Show( BuyDialog.Pages.Coins );
             } else if( source.gameObject == gemCounter.gameObject ) {
-                if( Tutorial.State.NavigationMode != Tutorial.State.NavigationModes.Normal )
+                if( Tutorial.State.NavigationMode != Tutorial.NavigationModes.Normal )
                     return true;
                 
                 BuyDialog.Shared.Show( BuyDialog.Pages.Gems );
             } else if( source == lifeCounter.BuyButton ) {
-                if( Tutorial.State.NavigationMode != Tutorial.State.NavigationModes.Normal )
+                if( Tutorial.State.NavigationMode != Tutorial.NavigationModes.Normal )
                     return true;
 
                 NoLivesDialog.Shared.Show();

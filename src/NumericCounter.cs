@@ -71,7 +71,7 @@ public abstract class NumericCounter : MonoBehaviour
 		numberText.text = string.Format("{0:#,###0}", value);
 	}
 
-	public BeginAndEndPromise AnimateTo(int targetValue, float duration)
+	public BeginAndEndPromise AnimateTo(int targetValue, float duration = 0.5f)
 	{
 		var promise = new BeginAndEndPromise.Invokable();
 

@@ -38,7 +38,9 @@ public class Play : Singleton<Play>,
 	public enum States {
 		NotReady,
 		Running,
-		Finished
+		Finished,
+		// The name Game uses for the idle state.
+		Off = NotReady
 	}
 
 	States state;
@@ -744,13 +746,13 @@ public class Play : Singleton<Play>,
 			Singleton<PlayMenu>.Shared.BuffTimer.ClearRainbowEffect ();
 		}
 
-		Singleton<PlayMenu>.Shared.ClearVignette (resettingScene: false);
+		Singleton<PlayMenu>.Shared.ClearVignette (wasPaused: false);
 
 		Singleton<PlayMenu>.Shared.foregroundDimInstance =
 			Singleton<PlayMenu>.Shared.CreateForegroundDim (new Color (0f, 0f, 0f, 0.8f));
 
 		playRecord.Finish (
-			timeLimit: playTimeDuration,
+			playDuration: playTimeDuration,
 			score: score
 		);
 
@@ -785,8 +787,8 @@ public class Play : Singleton<Play>,
 			member.View.RemoveDollCanvasComponent ();
 
 			yields.Add (StartCoroutine (member.View.AnimatePostGame (
-				playResult: playResult,
-				teamPosition: memberIndex
+				result: playResult,
+				memberIndex: memberIndex
 			)));
 
 			anyTeamMember = true;
@@ -1492,7 +1494,7 @@ public class Play : Singleton<Play>,
 	public void IncreaseTimer (float amount) {
 		playTimeRemaining = Mathf.Min (playTimeRemaining + amount, playTimeDuration);
 
-		timerView.ShowTime(playTimeRemaining,currentSessionDuration, increasingTime: true);
+		timerView.ShowTime(playTimeRemaining,currentSessionDuration, showParticles: true);
 	}
 
 	public void BeginChain (Drop drop, int pointerId) {

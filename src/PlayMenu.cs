@@ -106,7 +106,7 @@ public class PlayMenu : Singleton<PlayMenu>, IMenuListener
                 ActiveTeamMember activeTeamMember = activeTeamMembers[i];
                 assistTeamMemberView.gameObject.SetActive(true);
                 assistTeamMemberView.ChangeCharacter(
-                    teamIndex: i,
+                    teamMemberIndex: i,
                     character: activeTeamMember.Character,
                     assist: activeTeamMember.Assist);
 
@@ -249,11 +249,11 @@ public class PlayMenu : Singleton<PlayMenu>, IMenuListener
     }
 
     #region ForegroundDim
-    public ColorStack.Instance CreateForegroundDim(Color color, float duration)
+    public ColorStack.Instance CreateForegroundDim(Color color, float duration = 0)
     {
         return foregroundDimStack.CreateInstance(color, duration);
     }
-    public void RemoveForegroundDim(ColorStack.Instance instance, float duration)
+    public void RemoveForegroundDim(ColorStack.Instance instance, float duration = 0)
     {
         foregroundDimStack.RemoveInstance(instance, duration);
     }

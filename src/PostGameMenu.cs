@@ -409,7 +409,7 @@ public class PostGameMenu : Singleton<PostGameMenu>, BasicButton.IClickHandler, 
 
 		foreach(EconomyAmount reward in this.result.AccountExperienceGained.LevelUpRewards)
 		{
-			economyStormPrefab.CreateAndPlay(reward, bar.LevelNumberPivot, animationDuration: 0.5f);
+			economyStormPrefab.CreateAndPlay(reward, bar.LevelNumberPivot, duration: 0.5f);
 
 			yield return new WaitForRealSeconds(0.1f);
 
@@ -703,7 +703,7 @@ public class PostGameMenu : Singleton<PostGameMenu>, BasicButton.IClickHandler, 
 		{
 			if(Tutorial.State.NavigationMode == Tutorial.NavigationModes.Standard)
 			{
-				MarketTransactionInfo skipResult = Market.Shared.AttemptSkipMainlineQuest();
+				Market.EconomyBuyResult skipResult = Market.Shared.AttemptSkipMainlineQuest();
 				if(skipResult.WasSuccessful)
 				{
 					// Play stuff
@@ -745,7 +745,7 @@ public class PostGameMenu : Singleton<PostGameMenu>, BasicButton.IClickHandler, 
 				if(Tutorial.State.NavigationMode == Tutorial.NavigationModes.Standard)
 				{
 					Game.Shared.ReturnHome();
-					CollectionDialog.Shared.Show(instant:true);
+					CollectionDialog.Shared.Show(beginShowCase:true);
 				}
 
 				return true;

@@ -5,6 +5,9 @@ public class QualityController : Singleton<QualityController> {
         Unconfigured = 0,
         Menu = 60,
         Play = 60,
+        // The names Game uses.
+        Max = Play,
+        InMenus = Menu,
     }
     protected void Awake() {
         Register();

@@ -249,7 +249,7 @@ public partial class ScanDialog : Singleton<ScanDialog>, BasicButton.IClickHandl
 
 			CancelablePromise.UseSlot(ref bumpAnimation, new BumpAnimation(this, bumpTarget, bumpAnimationConfig));
 			captureParticle.Play();
-			StartCoroutine(PlayParticleEffectThenOpenProfileDialog(character, wasScanned ? ProfileDialog.ShowModes.ScanAlreadyScanned  : ProfileDialog.ShowModes.ScanFirstTimeScan));
+			StartCoroutine(PlayParticleEffectThenOpenProfileDialog(character, wasScanned ? ProfileDialog.ShowModes.DuplicateScan  : ProfileDialog.ShowModes.AnimatedScan));
 
 			// The capture particle runs for exactly as long as the bump animation, including when
 			// it is cancelled.

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Collections;
 using UnityEngine;
 using TMPro;
+using I2.Loc;
 
 public class ScoreCounter : MonoBehaviour
 {

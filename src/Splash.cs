@@ -37,7 +37,7 @@ public class Splash : MonoBehaviour {
 		Resources.UnloadAsset(wideVersion.sprite.texture);
 		Resources.UnloadAsset(tallVersion.sprite.texture);
 
-		Hierarchy.ChangeParent(loadSpinner, image, keepLocalValues: true);
+		Hierarchy.ChangeParent(loadSpinner, image, worldPositionStays: false);
 
 		// One frame so the splash renders before the disclaimer check.
 		yield return null;

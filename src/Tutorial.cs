@@ -170,8 +170,19 @@ public class Tutorial: Singleton<Tutorial>
 		/// <summary>
 		/// Every restricted mode combined, with value 15.
 		/// </summary>
-		AssistBarExplainer = AssistUse | JarUnlockOnly | TeamMemberAssignment | PlayOnly
+		AssistBarExplainer = AssistUse | JarUnlockOnly | TeamMemberAssignment | PlayOnly,
+		// The other names callers give Free.
+		Default = Free,
+		None = Free,
+		All = Free,
+		Standard = Free,
+		Full = Free,
+		Normal = Free
 	}
+
+	// The tutorial's directions and paths, as Analytics.ReportTutorialStep takes them.
+	public enum Directory { }
+	public enum Path { }
 
 
 

@@ -1,0 +1,9 @@
+// Stand-in for I2 Localization's TermsPopup attribute: marks a string field as a term (an inspector aid).
+using UnityEngine;
+
+namespace I2.Loc
+{
+    public class TermsPopup : PropertyAttribute
+    {
+    }
+}

@@ -1,0 +1,192 @@
+// Stand-in for UnityEngine.Matrix4x4: a 4x4 float matrix (column vectors, as Unity) for transforms and Gizmos.matrix.
+using System;
+
+namespace UnityEngine
+{
+    [Serializable]
+    public struct Matrix4x4
+    {
+        public float m00, m10, m20, m30;
+        public float m01, m11, m21, m31;
+        public float m02, m12, m22, m32;
+        public float m03, m13, m23, m33;
+
+        public float this[int row, int column]
+        {
+            get
+            {
+                switch (row + column * 4)
+                {
+                    case 0: return m00;
+                    case 1: return m10;
+                    case 2: return m20;
+                    case 3: return m30;
+                    case 4: return m01;
+                    case 5: return m11;
+                    case 6: return m21;
+                    case 7: return m31;
+                    case 8: return m02;
+                    case 9: return m12;
+                    case 10: return m22;
+                    case 11: return m32;
+                    case 12: return m03;
+                    case 13: return m13;
+                    case 14: return m23;
+                    case 15: return m33;
+                    default: throw new IndexOutOfRangeException("Invalid matrix index!");
+                }
+            }
+            set
+            {
+                switch (row + column * 4)
+                {
+                    case 0: m00 = value; break;
+                    case 1: m10 = value; break;
+                    case 2: m20 = value; break;
+                    case 3: m30 = value; break;
+                    case 4: m01 = value; break;
+                    case 5: m11 = value; break;
+                    case 6: m21 = value; break;
+                    case 7: m31 = value; break;
+                    case 8: m02 = value; break;
+                    case 9: m12 = value; break;
+                    case 10: m22 = value; break;
+                    case 11: m32 = value; break;
+                    case 12: m03 = value; break;
+                    case 13: m13 = value; break;
+                    case 14: m23 = value; break;
+                    case 15: m33 = value; break;
+                    default: throw new IndexOutOfRangeException("Invalid matrix index!");
+                }
+            }
+        }
+
+        public static Matrix4x4 identity
+        {
+            get
+            {
+                Matrix4x4 m = new Matrix4x4();
+                m.m00 = m.m11 = m.m22 = m.m33 = 1f;
+                return m;
+            }
+        }
+
+        public static Matrix4x4 TRS(Vector3 position, Quaternion rotation, Vector3 scale)
+        {
+            Vector3 right = rotation * new Vector3(scale.x, 0f, 0f);
+            Vector3 up = rotation * new Vector3(0f, scale.y, 0f);
+            Vector3 forward = rotation * new Vector3(0f, 0f, scale.z);
+            Matrix4x4 m = new Matrix4x4();
+            m.m00 = right.x; m.m10 = right.y; m.m20 = right.z;
+            m.m01 = up.x; m.m11 = up.y; m.m21 = up.z;
+            m.m02 = forward.x; m.m12 = forward.y; m.m22 = forward.z;
+            m.m03 = position.x; m.m13 = position.y; m.m23 = position.z;
+            m.m33 = 1f;
+            return m;
+        }
+
+        public Vector3 MultiplyPoint(Vector3 p)
+        {
+            Vector3 r = MultiplyPoint3x4(p);
+            float w = m30 * p.x + m31 * p.y + m32 * p.z + m33;
+            return r / w;
+        }
+
+        public Vector3 MultiplyPoint3x4(Vector3 p)
+        {
+            return new Vector3(
+                m00 * p.x + m01 * p.y + m02 * p.z + m03,
+                m10 * p.x + m11 * p.y + m12 * p.z + m13,
+                m20 * p.x + m21 * p.y + m22 * p.z + m23);
+        }
+
+        public Vector3 MultiplyVector(Vector3 v)
+        {
+            return new Vector3(
+                m00 * v.x + m01 * v.y + m02 * v.z,
+                m10 * v.x + m11 * v.y + m12 * v.z,
+                m20 * v.x + m21 * v.y + m22 * v.z);
+        }
+
+        public static Matrix4x4 operator *(Matrix4x4 a, Matrix4x4 b)
+        {
+            Matrix4x4 m = new Matrix4x4();
+            for (int row = 0; row < 4; row++)
+            {
+                for (int column = 0; column < 4; column++)
+                {
+                    float sum = 0f;
+                    for (int k = 0; k < 4; k++)
+                    {
+                        sum += a[row, k] * b[k, column];
+                    }
+                    m[row, column] = sum;
+                }
+            }
+            return m;
+        }
+
+        // Gauss-Jordan elimination with partial pivoting; a singular matrix gives the zero matrix, as Unity.
+        public Matrix4x4 inverse
+        {
+            get
+            {
+                double[,] a = new double[4, 8];
+                for (int row = 0; row < 4; row++)
+                {
+                    for (int column = 0; column < 4; column++)
+                    {
+                        a[row, column] = this[row, column];
+                    }
+                    a[row, row + 4] = 1.0;
+                }
+                for (int column = 0; column < 4; column++)
+                {
+                    int pivot = column;
+                    for (int row = column + 1; row < 4; row++)
+                    {
+                        if (Math.Abs(a[row, column]) > Math.Abs(a[pivot, column]))
+                        {
+                            pivot = row;
+                        }
+                    }
+                    if (Math.Abs(a[pivot, column]) < 1e-12)
+                    {
+                        return new Matrix4x4();
+                    }
+                    for (int k = 0; k < 8; k++)
+                    {
+                        double swap = a[column, k];
+                        a[column, k] = a[pivot, k];
+                        a[pivot, k] = swap;
+                    }
+                    double scale = a[column, column];
+                    for (int k = 0; k < 8; k++)
+                    {
+                        a[column, k] /= scale;
+                    }
+                    for (int row = 0; row < 4; row++)
+                    {
+                        if (row != column && a[row, column] != 0.0)
+                        {
+                            double factor = a[row, column];
+                            for (int k = 0; k < 8; k++)
+                            {
+                                a[row, k] -= factor * a[column, k];
+                            }
+                        }
+                    }
+                }
+                Matrix4x4 m = new Matrix4x4();
+                for (int row = 0; row < 4; row++)
+                {
+                    for (int column = 0; column < 4; column++)
+                    {
+                        m[row, column] = (float)a[row, column + 4];
+                    }
+                }
+                return m;
+            }
+        }
+    }
+}

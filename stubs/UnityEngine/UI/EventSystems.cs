@@ -1,0 +1,237 @@
+// Stand-in for UnityEngine.EventSystems: UIBehaviour, the pointer handler interfaces, event data, raycast results and ExecuteEvents.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine.EventSystems
+{
+    public abstract class UIBehaviour : MonoBehaviour
+    {
+        protected virtual void Awake()
+        {
+        }
+
+        protected virtual void OnEnable()
+        {
+        }
+
+        protected virtual void Start()
+        {
+        }
+
+        protected virtual void OnDisable()
+        {
+        }
+
+        protected virtual void OnDestroy()
+        {
+        }
+
+        public virtual bool IsActive()
+        {
+            return isActiveAndEnabled;
+        }
+
+        protected virtual void OnRectTransformDimensionsChange()
+        {
+        }
+
+        protected virtual void OnCanvasGroupChanged()
+        {
+        }
+
+        internal void NotifyCanvasGroupChanged()
+        {
+            OnCanvasGroupChanged();
+        }
+    }
+
+    public interface IEventSystemHandler
+    {
+    }
+
+    public interface IPointerDownHandler : IEventSystemHandler
+    {
+        void OnPointerDown(PointerEventData eventData);
+    }
+
+    public interface IPointerUpHandler : IEventSystemHandler
+    {
+        void OnPointerUp(PointerEventData eventData);
+    }
+
+    public interface IPointerClickHandler : IEventSystemHandler
+    {
+        void OnPointerClick(PointerEventData eventData);
+    }
+
+    public interface IPointerExitHandler : IEventSystemHandler
+    {
+        void OnPointerExit(PointerEventData eventData);
+    }
+
+    public interface IInitializePotentialDragHandler : IEventSystemHandler
+    {
+        void OnInitializePotentialDrag(PointerEventData eventData);
+    }
+
+    public interface IBeginDragHandler : IEventSystemHandler
+    {
+        void OnBeginDrag(PointerEventData eventData);
+    }
+
+    public interface IDragHandler : IEventSystemHandler
+    {
+        void OnDrag(PointerEventData eventData);
+    }
+
+    public interface IEndDragHandler : IEventSystemHandler
+    {
+        void OnEndDrag(PointerEventData eventData);
+    }
+
+    public class BaseEventData
+    {
+        bool m_Used;
+
+        public BaseEventData(EventSystem eventSystem)
+        {
+        }
+
+        public bool used { get { return m_Used; } }
+
+        public void Use()
+        {
+            m_Used = true;
+        }
+
+        public void Reset()
+        {
+            m_Used = false;
+        }
+    }
+
+    public class PointerEventData : BaseEventData
+    {
+        public int pointerId;
+        public Vector2 position;
+        public Vector2 delta;
+        public Vector2 pressPosition;
+        public RaycastResult pointerCurrentRaycast;
+        public RaycastResult pointerPressRaycast;
+        public bool eligibleForClick;
+        public bool useDragThreshold = true;
+
+        public PointerEventData(EventSystem eventSystem) : base(eventSystem)
+        {
+        }
+
+        // The camera of the raycaster that found the press; a Graphic hit has no raycaster here (the event system
+        // tests Graphics itself), so it is the main camera.
+        public Camera pressEventCamera
+        {
+            get
+            {
+                BaseRaycaster module = pointerPressRaycast.module;
+                return module != null ? module.eventCamera : Camera.main;
+            }
+        }
+    }
+
+    public struct RaycastResult
+    {
+        public GameObject gameObject;
+        public BaseRaycaster module;
+        public float distance;
+        public float index;
+        public int depth;
+        public int sortingLayer;
+        public int sortingOrder;
+        public Vector3 worldPosition;
+        public Vector3 worldNormal;
+        public Vector2 screenPosition;
+
+        public bool isValid { get { return gameObject != null; } }
+    }
+
+    public abstract class BaseRaycaster : UIBehaviour
+    {
+        public abstract void Raycast(PointerEventData eventData, List<RaycastResult> resultAppendList);
+
+        public abstract Camera eventCamera { get; }
+
+        public virtual int sortOrderPriority { get { return int.MinValue; } }
+
+        public virtual int renderOrderPriority { get { return int.MinValue; } }
+    }
+
+    public static class ExecuteEvents
+    {
+        public delegate void EventFunction<T1>(T1 handler, BaseEventData eventData);
+
+        static readonly EventFunction<IPointerDownHandler> s_PointerDownHandler = (h, e) => h.OnPointerDown((PointerEventData)e);
+        static readonly EventFunction<IPointerUpHandler> s_PointerUpHandler = (h, e) => h.OnPointerUp((PointerEventData)e);
+        static readonly EventFunction<IPointerClickHandler> s_PointerClickHandler = (h, e) => h.OnPointerClick((PointerEventData)e);
+        static readonly EventFunction<IPointerExitHandler> s_PointerExitHandler = (h, e) => h.OnPointerExit((PointerEventData)e);
+        static readonly EventFunction<IInitializePotentialDragHandler> s_InitializePotentialDrag = (h, e) => h.OnInitializePotentialDrag((PointerEventData)e);
+        static readonly EventFunction<IBeginDragHandler> s_BeginDragHandler = (h, e) => h.OnBeginDrag((PointerEventData)e);
+        static readonly EventFunction<IDragHandler> s_DragHandler = (h, e) => h.OnDrag((PointerEventData)e);
+        static readonly EventFunction<IEndDragHandler> s_EndDragHandler = (h, e) => h.OnEndDrag((PointerEventData)e);
+
+        public static EventFunction<IPointerDownHandler> pointerDownHandler { get { return s_PointerDownHandler; } }
+        public static EventFunction<IPointerUpHandler> pointerUpHandler { get { return s_PointerUpHandler; } }
+        public static EventFunction<IPointerClickHandler> pointerClickHandler { get { return s_PointerClickHandler; } }
+        public static EventFunction<IPointerExitHandler> pointerExitHandler { get { return s_PointerExitHandler; } }
+        public static EventFunction<IInitializePotentialDragHandler> initializePotentialDrag { get { return s_InitializePotentialDrag; } }
+        public static EventFunction<IBeginDragHandler> beginDragHandler { get { return s_BeginDragHandler; } }
+        public static EventFunction<IDragHandler> dragHandler { get { return s_DragHandler; } }
+        public static EventFunction<IEndDragHandler> endDragHandler { get { return s_EndDragHandler; } }
+
+        // Calls functor on every handler of the object (components of disabled behaviours and inactive objects are
+        // skipped); a handler's exception is logged and the others still run. True when there was a handler.
+        public static bool Execute<T>(GameObject target, BaseEventData eventData, EventFunction<T> functor) where T : IEventSystemHandler
+        {
+            if (target == null || !target.activeInHierarchy)
+            {
+                return false;
+            }
+            var handlers = new List<T>();
+            foreach (Component component in target.GetComponents<Component>())
+            {
+                var behaviour = component as Behaviour;
+                if (component is T && (behaviour == null || behaviour.isActiveAndEnabled))
+                {
+                    handlers.Add((T)(object)component);
+                }
+            }
+            foreach (T handler in handlers)
+            {
+                try
+                {
+                    functor(handler, eventData);
+                }
+                catch (Exception e)
+                {
+                    Debug.LogException(e);
+                }
+            }
+            return handlers.Count > 0;
+        }
+
+        // Walks up from root and executes on the first object that has a handler; returns that object or null.
+        public static GameObject ExecuteHierarchy<T>(GameObject root, BaseEventData eventData, EventFunction<T> callbackFunction) where T : IEventSystemHandler
+        {
+            if (root == null)
+            {
+                return null;
+            }
+            for (Transform t = root.transform; t != null; t = t.parent)
+            {
+                if (Execute(t.gameObject, eventData, callbackFunction))
+                {
+                    return t.gameObject;
+                }
+            }
+            return null;
+        }
+    }
+}

@@ -55,9 +55,9 @@ namespace Host
             UnityEngine.Random.InitState(seed);
 
             var data = new SceneData(Path.Combine(Application.dataPath, "Game.json"), typeof(Game).Assembly);
+            Application.version = data.Version;
             EngineHost.BuildScene(data.BuildAssets);
             EngineHost.RunBeforeSceneLoad(typeof(Game).Assembly);
-            Application.version = data.Version;
             EngineHost.BuildScenes.Clear();
             EngineHost.BuildScenes.AddRange(data.SceneNames);
             EngineHost.SceneBuilder = data.BuildScene;
@@ -238,12 +238,14 @@ namespace Host
             var play = Play.Shared;
             if (play != null && play.State == Play.States.Running)
             {
-                output.AppendLine(string.Format(CultureInfo.InvariantCulture, "time {0:0.0}", play.PlayTimeRemaining));
+                // The score as Play keeps it (the counter's text runs behind it while it animates).
+                var score = typeof(Play).GetField("score", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(play);
+                output.AppendLine(string.Format(CultureInfo.InvariantCulture, "score {0} time {1:0.0}", score, play.PlayTimeRemaining));
                 for (int i = 0; i < play.DropCount; i++)
                 {
                     var drop = play.GetDrop(i);
                     var position = drop.transform.position;
-                    output.AppendLine(string.Format(CultureInfo.InvariantCulture, "drop {0} {1:0.00},{2:0.00}", drop.Character != null ? drop.Character.name : "?", position.x, position.y));
+                    output.AppendLine(string.Format(CultureInfo.InvariantCulture, "drop {0} {1:0.00},{2:0.00}", drop.name, position.x, position.y));
                 }
             }
             return output.ToString().TrimEnd();

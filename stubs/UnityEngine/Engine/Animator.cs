@@ -157,18 +157,15 @@ namespace UnityEngine
             }
             float length = state != null ? state.length : 0f;
             bool loop = state != null && state.loop && length > 0f;
-            if (!fresh && !loop && normalized >= 1f)
+            if (!fresh && !loop && normalized >= 1f && state != null && !string.IsNullOrEmpty(state.next))
             {
-                if (state != null && !string.IsNullOrEmpty(state.next))
-                {
-                    Enter(StringToHash(state.next), 0f);
-                }
+                Enter(StringToHash(state.next), 0f);
                 return;
             }
             int entry = entries;
             float from = normalized;
-            // Without a clip length the state ends at its first step.
-            float to = length > 0f ? from + deltaTime * speed / length : 1f;
+            // Without a clip length the state ends at its first step. A non-looping state's time keeps growing past 1, as Unity's does.
+            float to = length > 0f ? from + deltaTime * speed / length : from + 1f;
             bool inclusive = fresh;
             fresh = false;
             if (loop && to >= 1f)
@@ -181,8 +178,8 @@ namespace UnityEngine
             }
             else
             {
-                normalized = Mathf.Min(to, 1f);
-                if (!SendEvents(from, normalized, inclusive, length, entry))
+                normalized = to;
+                if (from < 1f && !SendEvents(from, Mathf.Min(to, 1f), inclusive, length, entry))
                 {
                     return;
                 }

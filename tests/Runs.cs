@@ -24,4 +24,13 @@ public static class Runs
         player.RunScript(new[] { "wait 2", "tap Splash/messageDialog/okButton", "wait 3" });
         return player;
     }
+
+    // Title menu with the first-time tutorial skipped, as a tester's TestHacks.SkipTutorial does.
+    public static HeadlessPlayer PastTutorial(string dataFolder, int seed = 0)
+    {
+        var player = ToTitle(dataFolder, seed);
+        QA.TestHacks.SkipTutorial();
+        player.Run("wait 1");
+        return player;
+    }
 }

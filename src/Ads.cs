@@ -152,11 +152,22 @@ public class Ads : Singleton< Ads > {
 
 	void AdShowFailed()
 	{
-
+		ResolveCurrentPromise(false);
 	}
 
 	void AdShowSuccess()
 	{
+		ResolveCurrentPromise(true);
+	}
 
+	/// <summary>
+	/// The listener's outcome reaches the caller of Play once.
+	/// </summary>
+	void ResolveCurrentPromise(bool isSuccess)
+	{
+		var promise = currentPromise;
+		currentPromise = null;
+		if (promise != null)
+			promise.RaiseDidResolve(isSuccess);
 	}
 }

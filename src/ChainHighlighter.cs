@@ -65,9 +65,9 @@ public class ChainHighlighter : MonoBehaviour
         {
             waitBeforeHintTime = 3;
         }
-        // Hints are cleared while a non-rainbow assist runs or once play time is over; a copy of
-        // the list is passed because EndHighlighting replaces dropsToHighlight.
-        if ((Play.Shared.IsAssistActive == true && Play.Shared.IsRainbowAssistActive == false) || Play.Shared.PlayTimeRemaining <= 0)
+        // Hints are cleared while a non-rainbow assist runs, unless this highlighter is the one searching for it, or
+        // once play time is over; a copy of the list is passed because EndHighlighting replaces dropsToHighlight.
+        if ((Play.Shared.IsAssistActive == true && Play.Shared.IsRainbowAssistActive == false && !IsActive) || Play.Shared.PlayTimeRemaining <= 0)
         {
             EndHighlighting(new List<Drop>(dropsToHighlight).ToArray());
         }

@@ -122,12 +122,13 @@ public class ChefHatDropPop : DropConsumeEffect
         }
         else
         {
-            // Creating the ChainPop one frame later keeps it from running before the drop is
-            // released from the chef hat.
-            yield return null; // wait to ensure drop has been released from chefHat before creating new chainPop
+            // The ChainPop, made one frame later, takes the drop over: its slot here is cleared so
+            // only the ChainPop releases it to the pool.
+            yield return null;
             var consumeEffect = Instantiate(chainPopPrefab);
             consumeEffect.disableSound = true;
             consumeEffect.Initialise(drop);
+            drops[System.Array.IndexOf(drops, drop)] = null;
         }
     }
 }

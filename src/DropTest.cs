@@ -102,7 +102,7 @@ public class DropTest : MonoBehaviour
 			// records, not from how often they dropped in that batch.
 			foreach (Character character in lastPurchaseCharacters)
 			{
-				if (character.Rarity != rarity)
+				if (character == null || character.Rarity != rarity)
 				{
 					continue;
 				}

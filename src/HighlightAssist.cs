@@ -9,6 +9,7 @@ public class HighlightAssist : BasicAssist<HighlightAssist.Level> {
     }
 
     protected override void OnBegin() {
+        highlighter.BeginSearching();
         base.OnBegin();
     }
 

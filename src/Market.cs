@@ -241,9 +241,9 @@ public class Market : Singleton<Market>, IStoreListener
         public static readonly EconomyBuyResult Fail = new EconomyBuyResult();
         public EconomyAmount Paid;
         /// <summary>
-        /// Success means a positive amount was paid, so a zero-cost purchase reports as failed.
+        /// Every result but a Fail is a success, a zero-cost purchase too.
         /// </summary>
-        public bool WasSuccessful { get { return Paid.Count > 0; } }
+        public bool WasSuccessful { get { return this != EconomyBuyResult.Fail && this != EconomyTradeResult.Fail && this != JarBuyResult.Fail; } }
     }
 
     public class EconomyTradeResult : EconomyBuyResult
@@ -764,6 +764,8 @@ public class Market : Singleton<Market>, IStoreListener
         if (state != States.Loaded)
         {
             Debug.LogErrorFormat(this, "Ignoring purchase initiation because store is {0}", state);
+            if (PurchaseCompleted != null)
+                PurchaseCompleted(PurchaseFailureReason.PurchasingUnavailable);
             return;
         }
 
@@ -776,6 +778,8 @@ public class Market : Singleton<Market>, IStoreListener
         if (state != States.Loaded)
         {
             Debug.LogErrorFormat(this, "Ignoring purchase initiation because store is {0}", state);
+            if (PurchaseCompleted != null)
+                PurchaseCompleted(PurchaseFailureReason.PurchasingUnavailable);
             return;
         }
 
@@ -818,7 +822,7 @@ public class Market : Singleton<Market>, IStoreListener
                 return new EconomyTradeResult()
                 {
                     Paid = new EconomyAmount(Currencies.Gems, option.GemCost),
-                    Received = new EconomyAmount(Currencies.Coins, option.LivesGained)
+                    Received = new EconomyAmount(Currencies.Lives, option.LivesGained)
                 };
             }
 

@@ -89,8 +89,8 @@ public class Menu : MonoBehaviour
     public void NotifyBegan()
     {
         isAnimating = false;
-        // This passes a new iterator instance, so it does not stop an AnimateOut already running.
-        StopCoroutine(AnimateOut());
+        // Stops an AnimateOut still running, so a menu shown again during its exit stays shown.
+        StopCoroutine("AnimateOut");
 
         isBegun = true;
         canvasGroup.interactable = true;
@@ -112,11 +112,11 @@ public class Menu : MonoBehaviour
         {
             menuListeners[i].OnEnded();
         }
-        StopCoroutine(AnimateOut());
+        StopCoroutine("AnimateOut");
         // Coroutines cannot start on an inactive object; in that case the menu is ended without
         // the exit animation.
         if (gameObject.activeInHierarchy)
-            StartCoroutine(AnimateOut());
+            StartCoroutine("AnimateOut");
     }
     protected IEnumerator AnimateOut()
     {

@@ -356,9 +356,8 @@ public class Play : Singleton<Play>,
 	public bool IsAssistActive {
 		get {
 			for (int i = 0; i < teamMembers.Length; i++) {
-				// Assumes every member has an assist; a member whose character has none makes this
-				// throw.
-				if (teamMembers[i].Assist.IsRunning)
+				// A member whose character has no assist is skipped.
+				if (teamMembers[i].Assist && teamMembers[i].Assist.IsRunning)
 					return true;
 			}
 
@@ -371,7 +370,7 @@ public class Play : Singleton<Play>,
 
 			for (int i = 0; i < teamMembers.Length; i++) {
 
-				if (teamMembers[i].Assist.IsRunning
+				if (teamMembers[i].Assist && teamMembers[i].Assist.IsRunning
 					&& (teamMembers[i].Assist is DropModifierAssist))
 					return true;
 			}
@@ -383,7 +382,7 @@ public class Play : Singleton<Play>,
 	public bool IsActiveAssistPausingTime {
 		get {
 			for (int i = 0; i < teamMembers.Length; i++) {
-				if (teamMembers[i].Assist.PausesTime
+				if (teamMembers[i].Assist && teamMembers[i].Assist.PausesTime
 					&& teamMembers[i].Assist.IsRunning)
 					return true;
 			}
@@ -673,9 +672,7 @@ public class Play : Singleton<Play>,
 
 			Assist assist = teamMember.Assist;
 
-			// IsRunning is read before the null check, so a member without an assist makes this
-			// throw.
-			if (assist.IsRunning)
+			if (assist && assist.IsRunning)
 				assist.End ();
 
 			if (assist)
@@ -1440,7 +1437,7 @@ public class Play : Singleton<Play>,
 		for (int i = 0; i < teamMembers.Length; i++) {
 			TeamMember teamMember = teamMembers[i];
 
-			if (teamMember.Assist.IsRunning) { return; }
+			if (teamMember.Assist && teamMember.Assist.IsRunning) { return; }
 		}
 
 		TeamMember member = teamMembers[teamMemberIndex];
@@ -1489,10 +1486,10 @@ public class Play : Singleton<Play>,
 	}
 
 	/// <summary>
-	/// Adding time never raises the timer above the base round length.
+	/// Adding time never raises the timer above the base round length, nor lowers it.
 	/// </summary>
 	public void IncreaseTimer (float amount) {
-		playTimeRemaining = Mathf.Min (playTimeRemaining + amount, playTimeDuration);
+		playTimeRemaining = Mathf.Max (playTimeRemaining, Mathf.Min (playTimeRemaining + amount, playTimeDuration));
 
 		timerView.ShowTime(playTimeRemaining,currentSessionDuration, showParticles: true);
 	}
@@ -1593,7 +1590,7 @@ public class Play : Singleton<Play>,
 
 			// Drops closest to the touch win. Drops of another character or already chained are
 			// skipped, except the last two links so the player can back-track.
-			Vector2 candidateCenter = candidate.Transform.TransformPoint (candidate.transform.position);
+			Vector2 candidateCenter = candidate.transform.position;
 			float candidateToTouchDistance = Vector2.Distance(candidateCenter, worldPosition);
 			if (!drop || candidateToTouchDistance < dropToTouchDistance) {
 
@@ -1680,7 +1677,7 @@ public class Play : Singleton<Play>,
 		for (int i = 0; i < teamMembers.Length; i++) {
 			TeamMember teamMember = teamMembers[i];
 
-			if (teamMember.Assist.IsRunning
+			if (teamMember.Assist && teamMember.Assist.IsRunning
 				&& !(teamMember.Assist is DropModifierAssist)) {
 				return;
 			}

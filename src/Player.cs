@@ -96,20 +96,21 @@ public class Player : Singleton<Player>
 		}
 
 		// The order matters. Slots read the account level in memory, which is still 0 at that
-		// point. Account level may deliver mail, so mail must load first. Quests use firstRunDay
-		// from AwakeAB. Lives may fire events that depend on the earlier state.
+		// point. Account level may deliver mail and level-up rewards, so mail and the balances
+		// must load first. Quests use firstRunDay from AwakeAB, and a mainline rollover reads the
+		// character records. Lives may fire events that depend on the earlier state.
 		using (Persistence.ISave save = Persistence.BeginSave())
 		{
 			AwakeAB(save);
 			AwakeSlots(save);
 			AwakeMail(save);
-			AwakeAccountLevel(save);
 			AwakeCoins();
 			AwakeGems();
 			AwakeLives(save);
+			AwakeAccountLevel(save);
 			AwakeBestScores(save);
-			AwakeQuests(save);
 			AwakeCharacters(save);
+			AwakeQuests(save);
 			AwakePreferences(save);
 			AwakeRate();
 		}
@@ -1081,8 +1082,7 @@ public class Player : Singleton<Player>
 	void RolloverDailyQuest(int day, Persistence.ISave save)
 	{
         // Old per-quest keys are deleted directly from PlayerPrefs rather than through the save
-        // batch.
-        PlayerPrefs.DeleteKey("Quest.Daily.PrefabName");
+        // batch. The prefab name stays, so the new quest can avoid repeating the old one.
         PlayerPrefs.DeleteKey("Quest.Daily.Reward.Count");
         PlayerPrefs.DeleteKey("Quest.Daily.Reward.Currency");
 

@@ -78,7 +78,8 @@ public class ScoreCounter : MonoBehaviour
         // The ticker animates only the change since the last total, not the shown addition value.
         int diff = total - this.total;
         this.total = total;
-        // The last drop in the list anchors all the floating texts, so drops must not be empty.
+        // The last drop in the list anchors all the floating texts; with no drops there is nothing to show.
+        if (drops.Count == 0) return;
         this.drop = drops[drops.Count - 1];
         this.addType = addType;
 

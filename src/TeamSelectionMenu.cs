@@ -73,7 +73,8 @@ public class TeamSelectionMenu : Singleton<TeamSelectionMenu>, BasicButton.IClic
             using (Persistence.ISave save = Persistence.BeginSave())
             {
                 // The boost cost is spent inside a save scope so the deduction is saved together.
-                hasPower = Player.Shared.TrySpendCoins(Boosts.Shared.TotalCost, save);
+                // With no lives nothing is spent: ConfirmTeam sends the player home.
+                hasPower = !Player.Shared.CanSpendLife() || Player.Shared.TrySpendCoins(Boosts.Shared.TotalCost, save);
             }
             // On failure no boost is switched off. Each enabled boost is warned so the player can
             // drop some.

@@ -246,7 +246,8 @@ public class Tutorial: Singleton<Tutorial>
 
 	private void Pump()
 	{
-		if (isTutorialOver)
+		// Nothing to pump until a menu shows: the state below reads the key menu.
+		if (isTutorialOver || Singleton<MenuController>.Shared.KeyMenu == null)
 			return;
 
 		if (UpdateTutorialState())
@@ -344,7 +345,7 @@ public class Tutorial: Singleton<Tutorial>
 
 				// No dialog and no coin top-up here, but navigation stays limited to jar
 				// unlocking.
-				if (game.State == Game.States.PostGame || isModalDialog || menu.KeyMenu == Singleton<PlayMenu>.Shared)
+				if (game.State == Game.States.PostGame || isModalDialog || menu.KeyMenu.gameObject == Singleton<PlayMenu>.Shared.gameObject)
 				{
 					// We're in end-levelmode, or we're in the settings dialog.
 					// Don't show the navigate to jars dialog just yet.

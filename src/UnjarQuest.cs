@@ -25,11 +25,12 @@ public class UnjarQuest
     }
 
     /// <summary>
-    /// True only if the player owns every character of this rarity; also true when there are none.
+    /// True only if the player owns every character of this rarity (of any rarity when it is null);
+    /// also true when there are none.
     /// </summary>
     public bool HasAllOfRarity()
     {
-        Character[] characters = Shopdex.Main.GetCharactersWithRarity(rarity);
+        Character[] characters = rarity == null ? Shopdex.Main.Characters : Shopdex.Main.GetCharactersWithRarity(rarity);
 
         foreach (var character in characters)
         {

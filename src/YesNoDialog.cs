@@ -37,12 +37,12 @@ public class YesNoDialog : Singleton<YesNoDialog>, BasicButton.IClickHandler, IM
     }
 
     /// <summary>
-    /// Every button routed here reports true, whichever it was; only back reports false.
+    /// The yes button (the one holding the yes label) reports true; the cancel button and back report false.
     /// </summary>
     bool BasicButton.IClickHandler.OnClicked(BasicButton source) {
         Singleton<MenuController>.Shared.Hide(this);
         if(onCloseCallback != null) {
-            onCloseCallback(true);
+            onCloseCallback(Hierarchy.IsDecendent(yesButtonLabel, source));
             onCloseCallback = null;
         }
         return false;

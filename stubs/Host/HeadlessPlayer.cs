@@ -24,13 +24,16 @@ namespace Host
         readonly string dataDirectory;
         readonly int seed;
         readonly bool debugBuild;
+        readonly string scene;
         bool quit;
 
-        public HeadlessPlayer(string dataDirectory, int seed = 0, bool debugBuild = false)
+        // scene: the scene to start in (a developer's own scene, e.g. "DropTest"); null for build index 0.
+        public HeadlessPlayer(string dataDirectory, int seed = 0, bool debugBuild = false, string scene = null)
         {
             this.dataDirectory = Path.GetFullPath(dataDirectory);
             this.seed = seed;
             this.debugBuild = debugBuild;
+            this.scene = scene;
         }
 
         // Where progress is saved when no --data is given.
@@ -61,7 +64,14 @@ namespace Host
             EngineHost.BuildScenes.Clear();
             EngineHost.BuildScenes.AddRange(data.SceneNames);
             EngineHost.SceneBuilder = data.BuildScene;
-            SceneManager.LoadScene(0);
+            if (scene != null)
+            {
+                SceneManager.LoadScene(scene);
+            }
+            else
+            {
+                SceneManager.LoadScene(0);
+            }
             RunFrames(1);
         }
 
@@ -77,11 +87,16 @@ namespace Host
             switch (words[0])
             {
                 case "tap":
-                    return Tap(argument);
+                    // At a world point ("X,Y"), as on the play field: a touch that lifts where it went down.
+                    return IsPoint(argument) ? Drag(new[] { ParsePoint(argument) }) : Tap(argument);
                 case "drag":
                     return Drag(argument.Split((char[])null, StringSplitOptions.RemoveEmptyEntries).Select(ParsePoint).ToArray());
                 case "key":
-                    Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), argument, true));
+                    // A chord ("LeftShift+F") presses its keys together.
+                    foreach (var key in argument.Split('+'))
+                    {
+                        Input.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), key, true));
+                    }
                     RunFrames(1);
                     return null;
                 case "wait":
@@ -146,7 +161,10 @@ namespace Host
             return null;
         }
 
-        // A touch that goes down at the first world point, moves through the others, one a frame, and lifts.
+        // A touch that goes down at the first world point, moves through the others, one a frame, and lifts, as
+        // Unity's touch input module sends it: down up the hierarchy from the object under the touch, the nearest
+        // drag handler told a drag may begin; on each move the drag begins (past the threshold unless a handler
+        // turned it off) and goes on; on lifting, up to the object pressed, a click if still eligible, the drag's end.
         public string Drag(Vector2[] points)
         {
             if (points.Length == 0)
@@ -154,27 +172,70 @@ namespace Host
                 return "drag needs points";
             }
             var eventData = NewPointer(ScreenPoint(points[0]));
-            var target = Raycast(eventData);
-            if (target == null)
+            var over = Raycast(eventData);
+            if (over == null)
             {
                 return "nothing to touch at " + points[0];
             }
+            eventData.eligibleForClick = true;
+            eventData.pressPosition = eventData.position;
             eventData.pointerPressRaycast = eventData.pointerCurrentRaycast;
-            // Down, drag and up all go to the handlers from the object first touched, as the event system keeps them.
-            ExecuteEvents.ExecuteHierarchy(target, eventData, ExecuteEvents.pointerDownHandler);
-            ExecuteEvents.ExecuteHierarchy(target, eventData, ExecuteEvents.initializePotentialDrag);
-            ExecuteEvents.ExecuteHierarchy(target, eventData, ExecuteEvents.beginDragHandler);
+            var pressed = ExecuteEvents.ExecuteHierarchy(over, eventData, ExecuteEvents.pointerDownHandler) ?? Handler<IPointerClickHandler>(over);
+            var dragged = Handler<IDragHandler>(over);
+            ExecuteEvents.Execute(dragged, eventData, ExecuteEvents.initializePotentialDrag);
             RunFrames(1);
+            bool dragging = false;
             foreach (var point in points.Skip(1))
             {
-                eventData.position = ScreenPoint(point);
-                Raycast(eventData);
-                ExecuteEvents.ExecuteHierarchy(target, eventData, ExecuteEvents.dragHandler);
+                var position = ScreenPoint(point);
+                eventData.delta = position - eventData.position;
+                eventData.position = position;
+                over = Raycast(eventData);
+                if (dragged != null && !dragging && (!eventData.useDragThreshold || (position - eventData.pressPosition).magnitude >= DragThreshold))
+                {
+                    ExecuteEvents.Execute(dragged, eventData, ExecuteEvents.beginDragHandler);
+                    dragging = true;
+                    // A drag taken by another object than the one pressed ends the press there.
+                    if (pressed != dragged)
+                    {
+                        ExecuteEvents.Execute(pressed, eventData, ExecuteEvents.pointerUpHandler);
+                        eventData.eligibleForClick = false;
+                        pressed = null;
+                    }
+                }
+                if (dragging)
+                {
+                    ExecuteEvents.Execute(dragged, eventData, ExecuteEvents.dragHandler);
+                }
                 RunFrames(1);
             }
-            ExecuteEvents.ExecuteHierarchy(target, eventData, ExecuteEvents.pointerUpHandler);
-            ExecuteEvents.ExecuteHierarchy(target, eventData, ExecuteEvents.endDragHandler);
+            eventData.delta = Vector2.zero;
+            ExecuteEvents.Execute(pressed, eventData, ExecuteEvents.pointerUpHandler);
+            if (pressed != null && eventData.eligibleForClick && pressed == Handler<IPointerClickHandler>(over))
+            {
+                ExecuteEvents.Execute(pressed, eventData, ExecuteEvents.pointerClickHandler);
+            }
+            if (dragging)
+            {
+                ExecuteEvents.Execute(dragged, eventData, ExecuteEvents.endDragHandler);
+            }
             RunFrames(1);
+            return null;
+        }
+
+        // Unity's EventSystem.pixelDragThreshold default.
+        const float DragThreshold = 10f;
+
+        // The object from this one up that has an enabled handler of the kind, as the event system looks it up.
+        static GameObject Handler<T>(GameObject target) where T : class, IEventSystemHandler
+        {
+            for (Transform t = target != null ? target.transform : null; t != null; t = t.parent)
+            {
+                if (t.gameObject.activeInHierarchy && t.GetComponents<Component>().Any(x => x is T && (!(x is Behaviour) || ((Behaviour)x).isActiveAndEnabled)))
+                {
+                    return t.gameObject;
+                }
+            }
             return null;
         }
 
@@ -194,6 +255,13 @@ namespace Host
         static Vector2 ScreenPoint(Vector3 world)
         {
             return Camera.main != null ? (Vector2)Camera.main.WorldToScreenPoint(world) : Vector2.zero;
+        }
+
+        static bool IsPoint(string text)
+        {
+            float number;
+            var parts = text.Split(',');
+            return parts.Length == 2 && parts.All(x => float.TryParse(x, NumberStyles.Float, CultureInfo.InvariantCulture, out number));
         }
 
         static Vector2 ParsePoint(string text)
@@ -235,6 +303,11 @@ namespace Host
             {
                 output.AppendLine("button " + button);
             }
+            // What OnGUI drew in the last frame (the debug build's frame counter).
+            foreach (var label in GUI.labels.Distinct())
+            {
+                output.AppendLine("gui " + label);
+            }
             var play = Play.Shared;
             if (play != null && play.State == Play.States.Running)
             {
@@ -246,6 +319,15 @@ namespace Host
                     var drop = play.GetDrop(i);
                     var position = drop.transform.position;
                     output.AppendLine(string.Format(CultureInfo.InvariantCulture, "drop {0} {1:0.00},{2:0.00}", drop.name, position.x, position.y));
+                }
+                // The tutorial's swipe hand while it is drawn.
+                foreach (var gesture in UnityEngine.Object.FindObjectsOfType<GestureTutorial>())
+                {
+                    var hand = (SpriteRenderer)typeof(GestureTutorial).GetField("hand", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(gesture);
+                    if (hand.enabled)
+                    {
+                        output.AppendLine(string.Format(CultureInfo.InvariantCulture, "swipe hand width {0} at {1:0.00},{2:0.00}", gesture.Width, hand.transform.position.x, hand.transform.position.y));
+                    }
                 }
             }
             return output.ToString().TrimEnd();
@@ -301,15 +383,30 @@ namespace Host
         }
 
         // The object at a path from its root ("TitleMenu/playButton"), or whose path ends so; active ones only.
+        // "PATH#N" is the Nth (from 1) of several objects at that path, in the order `show` lists them.
         static GameObject FindActive(string path)
         {
+            int hash = path.LastIndexOf('#'), nth;
+            if (hash < 0 || !int.TryParse(path.Substring(hash + 1), out nth))
+            {
+                hash = path.Length;
+                nth = 1;
+            }
+            path = path.Substring(0, hash);
             return UnityEngine.Object.FindObjectsOfType<Transform>()
                 .Where(x => x.gameObject.activeInHierarchy)
                 .Select(x => new { x, path = PathOf(x) })
                 .Where(x => x.path == path || x.path.EndsWith("/" + path))
                 .OrderBy(x => x.path.Length)
+                .ThenBy(x => SiblingOrder(x.x), StringComparer.Ordinal)
                 .Select(x => x.x.gameObject)
+                .Skip(nth - 1)
                 .FirstOrDefault();
+        }
+
+        static string SiblingOrder(Transform transform)
+        {
+            return transform.parent == null ? "" : SiblingOrder(transform.parent) + transform.GetSiblingIndex().ToString("D5");
         }
     }
 }

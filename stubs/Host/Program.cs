@@ -1,5 +1,5 @@
 // The headless player's program: starts the game and runs typed commands, one a line, from a script file or stdin.
-// Usage: Host [--data DIR] [--seed N] [--debug-build] [SCRIPT]
+// Usage: Host [--data DIR] [--seed N] [--debug-build] [--scene NAME] [SCRIPT]
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -14,6 +14,7 @@ namespace Host
             var seed = 0;
             var debugBuild = false;
             string script = null;
+            string scene = null;
             for (int i = 0; i < args.Length; i++)
             {
                 switch (args[i])
@@ -27,12 +28,15 @@ namespace Host
                     case "--debug-build":
                         debugBuild = true;
                         break;
+                    case "--scene":
+                        scene = args[++i];
+                        break;
                     default:
                         script = args[i];
                         break;
                 }
             }
-            var player = new HeadlessPlayer(data, seed, debugBuild);
+            var player = new HeadlessPlayer(data, seed, debugBuild, scene);
             player.Start();
             foreach (var line in script != null ? File.ReadLines(script) : ReadLines(Console.In))
             {

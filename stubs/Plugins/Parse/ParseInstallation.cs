@@ -5,13 +5,18 @@ namespace Parse
     public class ParseInstallation : ParseObject
     {
         private static ParseInstallation current;
+        private static int currentRun;
 
         public static ParseInstallation CurrentInstallation
         {
             get
             {
-                if (current == null)
+                // One installation a run of the player, as one a process start on a device.
+                if (current == null || currentRun != UnityEngine.EngineHost.Resets)
+                {
                     current = new ParseInstallation();
+                    currentRun = UnityEngine.EngineHost.Resets;
+                }
                 return current;
             }
         }

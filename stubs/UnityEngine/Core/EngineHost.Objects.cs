@@ -9,7 +9,7 @@ namespace UnityEngine
 {
     internal static partial class EngineHost
     {
-        internal enum Msg { Awake, OnEnable, Start, Update, LateUpdate, OnDisable, OnDestroy, OnApplicationPause }
+        internal enum Msg { Awake, OnEnable, Start, Update, LateUpdate, OnDisable, OnDestroy, OnApplicationPause, OnGUI }
 
         static readonly string[] messageNames = Enum.GetNames(typeof(Msg));
         static readonly Dictionary<Type, MethodInfo[]> messages = new Dictionary<Type, MethodInfo[]>();

@@ -60,6 +60,8 @@ namespace UnityEngine
             ResumeCoroutines(false);
             RunInvokes();
             SendToStarted(Msg.LateUpdate, count);
+            GUI.labels.Clear();
+            SendToStarted(Msg.OnGUI, count);
             ResumeCoroutines(true);
             ProcessDestroys();
             inFrame = false;
@@ -166,9 +168,13 @@ namespace UnityEngine
                     Send(b, Msg.OnApplicationPause, paused);
         }
 
+        // How many fresh engines there have been: a stand-in keeping state for one run of the player compares it.
+        internal static int Resets;
+
         // A fresh engine: every object gone (references to them compare equal to null), time 0, nothing scheduled.
         internal static void Reset()
         {
+            Resets++;
             foreach (Object o in objects)
                 o.m_Destroyed = true;
             foreach (Coroutine co in coroutines)

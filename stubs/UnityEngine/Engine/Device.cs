@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.SystemInfo, Handheld, QualitySettings and SortingLayer: fixed device values, no video, the project's sorting layers.
+// Stand-in for UnityEngine.SystemInfo, Handheld, QualitySettings and SortingLayer: fixed device values, no video (a movie's name is printed), the project's sorting layers.
 using System;
 using System.Security.Cryptography;
 using System.Text;
@@ -20,9 +20,10 @@ namespace UnityEngine
 
     public static class Handheld
     {
-        // Plays nothing.
+        // Plays nothing; prints the movie's name, as OpenURL prints its address.
         public static bool PlayFullScreenMovie(string path)
         {
+            Console.WriteLine("PlayFullScreenMovie " + path);
             return true;
         }
     }
@@ -46,7 +47,7 @@ namespace UnityEngine
     public struct SortingLayer
     {
         // The project's layers in drawing order; an id is the position + 1, except Default's, which is 0.
-        static readonly string[] names = { "UI0", "UIDolls0", "UI1", "UIDolls1", "Default" };
+        static readonly string[] names = { "Default", "Body", "UI0", "UIDolls0", "UI1", "UIDolls1", "UI", "Tutorial" };
 
         // 0 (Default) for a name that is not a layer.
         public static int NameToID(string name)

@@ -1,4 +1,5 @@
-// Stand-in for UnityEngine.Gizmos, GUI, GUIStyle, GUISkin and GUIContent: values only; nothing is drawn.
+// Stand-in for UnityEngine.Gizmos, GUI, GUIStyle, GUISkin and GUIContent: values only; nothing is drawn (GUI keeps the
+// last frame's label texts).
 namespace UnityEngine
 {
     public static class Gizmos
@@ -20,8 +21,12 @@ namespace UnityEngine
         public static Color color { get; set; } = Color.white;
         public static GUISkin skin { get; } = new GUISkin();
 
+        // The texts the last frame's OnGUI drew, for the host's screen.
+        internal static readonly System.Collections.Generic.List<string> labels = new System.Collections.Generic.List<string>();
+
         public static void Label(Rect position, string text, GUIStyle style)
         {
+            labels.Add(text);
         }
     }
 

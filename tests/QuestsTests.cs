@@ -1,0 +1,165 @@
+using System;
+using Host;
+using Xunit;
+
+public class QuestsTests
+{
+    // A round without chains: it runs out, the continue offer is declined, and the results screen
+    // goes on until the given text shows (or the time is up).
+    static string PlayRoundUntil(HeadlessPlayer player, string text)
+    {
+        player.RunScript(new[] { "tap playButton", "wait 36", "key Escape" });
+        for (int i = 0; i < 30 && !player.Show().Contains(text); i++)
+        {
+            player.Run("wait 1");
+        }
+        return player.Show();
+    }
+
+    // Writes progress as an earlier run would have left it, then starts the game on it again.
+    static HeadlessPlayer RestartWith(string data, Action<Persistence.ISave> write)
+    {
+        using (var save = Persistence.BeginSave())
+        {
+            write(save);
+        }
+        var player = Runs.Start(data);
+        player.Run("wait 3");
+        return player;
+    }
+
+    [Fact]
+    public void ARoundCompletesTheMainlineQuestShowsItsMailGrantsTheRewardAndRollsOver()
+    {
+        var player = Runs.PastTutorial(Runs.NewDataFolder());
+        Assert.Contains("mainlineQuestStatus/description: Play a game", player.Show());
+
+        var mail = PlayRoundUntil(player, "MailDialog");
+        Assert.Contains("MailDialog/titleText: Quest Complete!", mail);
+        Assert.Contains("MailDialog/rewardStatus/number: 100", mail);
+        Assert.Equal(100, Singleton<Player>.Shared.Coins);
+
+        player.RunScript(new[] { "tap MailDialog/claimButton", "wait 3" });
+        var results = player.Show();
+        Assert.StartsWith("menus: PostGameMenu", results);
+        Assert.Contains("coinCounter/numberText: 100", results);
+        Assert.Contains("PostGameMenu/mainlineQuestStatus/description: Score 1000 points in a game", results);
+        Assert.Equal(1, Singleton<Player>.Shared.GetCampaignProgress());
+    }
+
+    [Fact]
+    public void TheTitlesSkipButtonSkipsTheMainlineQuestForGems()
+    {
+        var data = Runs.NewDataFolder();
+        Runs.ToTitle(data);
+        var player = RestartWith(data, save => save.SetInt(Player.GemsKey, 12));
+        QA.TestHacks.SkipTutorial();
+        player.RunScript(new[] { "wait 1", "tap TitleMenu/tallElements/skipButton", "wait 2" });
+
+        Assert.Equal(2, Singleton<Player>.Shared.Gems);
+        Assert.Contains("mainlineQuestStatus/description: Score 1000 points in a game", player.Show());
+    }
+
+    [Fact]
+    public void ExperienceLevelsUpWithTheRewardPerLevelAndTheLevelMailOnTopOfTheSavedBalance()
+    {
+        var data = Runs.NewDataFolder();
+        Runs.ToTitle(data);
+        // Level 2 with the 1000 experience it needs for level 3, which has its mail.
+        var player = RestartWith(data, save =>
+        {
+            save.SetInt(Player.AccountLevelIndexKey, 1);
+            save.SetInt(Player.AccountExperienceKey, 1000);
+            save.SetInt(Player.GemsKey, 7);
+        });
+
+        var me = Singleton<Player>.Shared;
+        Assert.Equal(2, me.AccountLevelIndex);
+        Assert.Equal(7 + 2, me.Gems);
+        Assert.Contains("accountExperienceCounter/levelNumber: 3", player.Show());
+        // The trading-card mail of the first start is not sent again; the level mail is added.
+        Assert.Equal(2, me.MailCount);
+        Assert.Equal("LevelUpMailTitle", me.GetMail(1).Content.Title);
+        Assert.Equal(5, me.GetMail(1).Content.Reward.Count);
+    }
+
+    [Fact]
+    public void TheInboxListsReceivedMailAndClaimsItsReward()
+    {
+        var player = Runs.PastTutorial(Runs.NewDataFolder());
+        player.RunScript(new[] { "tap TitleMenu/tallElements/inboxButton", "wait 1" });
+        var inbox = player.Show();
+        Assert.Contains("menus: TitleMenu > InboxDialog", inbox);
+        Assert.Contains("InboxDialog/mailView/titleText: Welcome!", inbox);
+
+        player.RunScript(new[] { "tap InboxDialog/mailView/claimButton", "wait 2" });
+        Assert.Equal(200, Singleton<Player>.Shared.Coins);
+        Assert.Equal(0, Singleton<Player>.Shared.MailCount);
+        Assert.Contains("InboxDialog/emptyView/label: No mail", player.Show());
+    }
+
+    [Fact]
+    public void ANewDayRerollsTheDailyQuestToAnotherOneAndClearsTheDailyBest()
+    {
+        var data = Runs.NewDataFolder();
+        Runs.ToTitle(data);
+        int yesterday = DateUtils.GetDayIndex(DateTime.Now) - 1;
+        foreach (var name in new[] { "DailyMatch100", "DailyCoin500", "DailyScore3000", "DailyBubble5" })
+        {
+            RestartWith(data, save =>
+            {
+                save.SetInt(Player.DailyQuestDayKey, yesterday);
+                save.SetString("Quest.Daily.PrefabName", name);
+                save.SetInt(Player.DailyBestScoreDayKey, yesterday);
+                save.SetInt(Player.DailyBestScoreKey, 500);
+            });
+            Assert.NotEqual(name, Singleton<Player>.Shared.DailyQuest.name);
+            Assert.Null(Singleton<Player>.Shared.DailyBestScore);
+        }
+    }
+
+    [Fact]
+    public void AClaimedMainlineQuestRollsOverAtLoadToTheUnlockAnyQuest()
+    {
+        var data = Runs.NewDataFolder();
+        Runs.ToTitle(data);
+        // Quest 3 of the campaign was claimed (by a jar) and the game closed before the rollover;
+        // quest 4 asks to unlock any character, which none of the owned ones fulfil.
+        var player = RestartWith(data, save =>
+        {
+            save.SetInt(Player.CampaignProgressKey, 2);
+            save.SetString("Quest.Mainline.PrefabName", "PlayQuest3");
+            save.SetInt("Quest.Mainline.IsRewardClaimed", 1);
+        });
+
+        Assert.Equal(3, Singleton<Player>.Shared.GetCampaignProgress());
+        Assert.Equal("UnjarQuest1", Singleton<Player>.Shared.MainlineQuest.name);
+        Assert.Contains("mainlineQuestStatus/description: Unlock a character", player.Show());
+    }
+
+    [Fact]
+    public void TheRateDialogAsksAtItsPlayCountAndNoStopsIt()
+    {
+        var data = Runs.NewDataFolder();
+        Runs.ToTitle(data);
+        var player = RestartWith(data, save => save.SetInt("Plays", 4));
+        QA.TestHacks.SkipTutorial();
+        player.Run("wait 1");
+
+        // The round completes the first mainline quest; its mail comes first.
+        PlayRoundUntil(player, "MailDialog");
+        player.Run("tap MailDialog/claimButton");
+        var shown = player.Show();
+        for (int i = 0; i < 30 && !shown.Contains("RateDialog"); i++)
+        {
+            player.Run("wait 1");
+            shown = player.Show();
+        }
+        Assert.Contains("menus: PostGameMenu > RateDialog", shown);
+
+        player.RunScript(new[] { "tap RateDialog/noButton", "wait 1" });
+        Assert.StartsWith("menus: PostGameMenu", player.Show());
+        Assert.DoesNotContain("RateDialog", player.Show().Split('\n')[0]);
+        Assert.True(Persistence.GetBool("HasRated", false));
+    }
+}

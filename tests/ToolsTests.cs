@@ -1,0 +1,239 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+// The testers' and developers' tools: the debug build's keys, counter and buttons, the QA components a tester places in
+// a scene, the developers' own scenes, and the example components.
+public class ToolsTests
+{
+    [Fact]
+    public void ADebugBuildSchedulesTheLivesFullNoteDrawsTheFrameCounterAndItsKeysDriveTheRound()
+    {
+        var log = new StringWriter();
+        var error = Console.Error;
+        Console.SetError(log);
+        Host.HeadlessPlayer player;
+        try
+        {
+            player = Runs.Start(Runs.NewDataFolder(), seed: 1, debugBuild: true);
+            player.RunScript(new[] { "wait 2", "tap Splash/messageDialog/okButton", "wait 3" });
+        }
+        finally
+        {
+            Console.SetError(error);
+        }
+        Assert.Contains("Your lives are full", log.ToString());
+        Assert.Contains("\ngui ", player.Show());
+        QA.TestHacks.SkipTutorial();
+        OwnFirstCharacter();
+
+        player.RunScript(new[] { "tap playButton", "wait 1", "tap goButton", "wait 6" });
+        Assert.Equal(Play.States.Running, Play.Shared.State);
+        player.Run("key F");
+        Assert.Equal(10f, Time.timeScale);
+        player.Run("wait 0.1");
+        Assert.Equal(1f, Time.timeScale);
+        player.Run("key LeftShift+F");
+        Assert.Equal(0.1f, Time.timeScale);
+        player.Run("wait 0.1");
+
+        player.Run("key A");
+        Assert.True(Play.Shared.AssistStock > 0);
+        player.Run("key U");
+        Assert.Equal(0, Play.Shared.AssistStock);
+
+        player.RunScript(new[] { "key G", "wait 3" });
+        Assert.NotEqual(Play.States.Running, Play.Shared.State);
+        Assert.DoesNotContain("menus: PlayMenu", player.Show());
+    }
+
+    [Fact]
+    public void SettingsShowsTheDebugButtonsOnlyInADebugBuildAndResetWipesTheProgressAndQuits()
+    {
+        var data = Runs.NewDataFolder();
+        var release = Runs.ToTitle(data);
+        release.RunScript(new[] { "tap settingsButton", "wait 1" });
+        Assert.DoesNotContain("resetButton", release.Show());
+
+        var player = Runs.Start(data, debugBuild: true);
+        player.RunScript(new[] { "wait 3", "tap settingsButton", "wait 1" });
+        var settings = player.Show();
+        Assert.Contains("button MenuController/SettingsDialog/resetButton", settings);
+        Assert.Contains("button MenuController/SettingsDialog/adConsoleButton", settings);
+        player.Run("tap announcementDebugButton");
+        Assert.Contains("announcementDebugButton/label: Announcement\nDebugging On", player.Show());
+
+        player.Run("tap resetButton");
+        Assert.True(player.HasQuit);
+        Assert.Equal("{\"Ints\":{},\"Floats\":{},\"Strings\":{}}", File.ReadAllText(Path.Combine(data, "PlayerPrefs.json")));
+    }
+
+    [Fact]
+    public void TestHacksKeepHeartsTimeAndChargeToppedUpAndCycleTheAbilities()
+    {
+        var player = Runs.PastTutorial(Runs.NewDataFolder(), seed: 1);
+        foreach (var member in new[] { "Apple", "Blueberry", "Kiwi" })
+        {
+            Team.Shared.AddMember(Shopdex.Main.GetCharacter(member));
+        }
+        Game.Shared.ConfirmTeam();
+        player.Run("wait 5");
+        var hacks = Place<QA.TestHacks>(x =>
+        {
+            x.EnableUnlimitedHearts = true;
+            x.EnableUnlimitedTime = true;
+            x.EnableUnlimitedHelperCharge = true;
+            x.CycleAssistAbilities = true;
+            Set(x, "manualTeamSelect", new Character[0]);
+        });
+        var before = string.Join(",", Team.Shared.GetMembers().Select(x => x.name));
+        int assists = 0;
+        bool wasActive = false;
+        for (int i = 0; i < 1200; i++)
+        {
+            player.RunFrames(1);
+            assists += Play.Shared.IsAssistActive && !wasActive ? 1 : 0;
+            wasActive = Play.Shared.IsAssistActive;
+        }
+        Assert.True(assists >= 3, "assists " + assists);
+        Assert.Equal(Play.States.Running, Play.Shared.State);
+        Assert.NotEqual(before, string.Join(",", Team.Shared.GetMembers().Select(x => x.name)));
+        Assert.Equal(5, Player.Shared.Lives);
+        Assert.Equal(Play.States.Running, Play.Shared.State);
+        Assert.Equal(3, Play.Shared.AssistStock);
+    }
+
+    [Fact]
+    public void TheAssistAbilityTestPlaysARoundWithEachCharacterInTheFirstSlot()
+    {
+        var player = Runs.PastTutorial(Runs.NewDataFolder(), seed: 1);
+        OwnFirstCharacter();
+        Place<QA.TestHacks>(x =>
+        {
+            x.EnableUnlimitedHelperCharge = true;
+            Set(x, "manualTeamSelect", new Character[0]);
+        });
+        var test = Place<QA.AutomaticAssistAbilityTest>(x => { });
+        typeof(QA.AutomaticAssistAbilityTest).GetMethod("RunTest", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(test, null);
+        // Apple's round: its assist is pressed once the entry countdown is over.
+        player.Run("wait 12");
+        Assert.True(Play.Shared.PlayRecord.TotalAssistsUsed > 0);
+        // Then Blueberry's round in the first slot: two lives spent.
+        player.Run("wait 48");
+        Assert.Equal(3, Player.Shared.Lives);
+        Assert.Equal("Blueberry", Team.Shared.GetMember(0).name);
+    }
+
+    [Fact]
+    public void TheTeamMemberViewTestBrowsesTheCharactersWithTheArrowKeys()
+    {
+        var player = Runs.PastTutorial(Runs.NewDataFolder());
+        var holder = new GameObject("teamMemberView", typeof(RectTransform));
+        var view = Place<TeamMemberView>(x => Set(x, "dollPivot", new GameObject("dollPivot", typeof(RectTransform)).transform), holder);
+        Place<QA.TeamMemberViewTest>(x => x.shopdex = Shopdex.Main, holder);
+        player.Run("key RightArrow");
+        Assert.StartsWith("CoconutDoll", view.Doll.name);
+        player.Run("key LeftArrow");
+        Assert.StartsWith("MintDoll", view.Doll.name);
+    }
+
+    [Fact]
+    public void DropTestBuysJarsAndPrintsTheHistograms()
+    {
+        var player = new Host.HeadlessPlayer(Runs.NewDataFolder(), 1, false, "DropTest");
+        player.Start();
+        player.Run("wait 1");
+        using (var save = Persistence.BeginSave())
+        {
+            Player.Shared.GainCoins(5000, Player.EconomyEvents.Debugging, save);
+        }
+        player.Run("tap buyStaple");
+        var screen = player.Show();
+        Assert.Contains("DropTest/totalJarsText: Total staple: 10 ", screen);
+        Assert.Equal(0, Player.Shared.Coins);
+        var owned = Shopdex.Main.Characters.Count(x => Player.Shared.GetRecord(x).IsOwned);
+        Assert.Contains("DropTest/resultText: RarityCommon rarity: \n" + Shopdex.Main.Characters.Count(x => x.Rarity.name == "Common" && Player.Shared.GetRecord(x).IsOwned) + " owned", screen);
+        Assert.True(owned > 0);
+
+        player.Run("tap buySpecial");
+        Assert.Contains("Total special: 10 ", player.Show());
+    }
+
+    [Fact]
+    public void DropBuilderSpawnsTheBodiesAndAppendsTheAcceptedSetToItsFile()
+    {
+        var data = Runs.NewDataFolder();
+        var player = new Host.HeadlessPlayer(data, 1, false, "DropBuilder");
+        player.Start();
+        player.Run("wait 1");
+        Assert.Equal(40, UnityEngine.Object.FindObjectsOfType<Rigidbody2D>().Length);
+
+        player.RunScript(new[] { "tap acceptButton", "key W", "key Q" });
+        var lines = File.ReadAllLines(Path.Combine(data, "DropBuilder.txt")).Where(x => x.Length > 0).ToArray();
+        Assert.Equal(2, lines.Length);
+        Assert.Equal(4, lines[0].Split(',').Length);
+        Assert.Contains("status: 2 sets", player.Show());
+        Assert.Equal(40, UnityEngine.Object.FindObjectsOfType<Rigidbody2D>().Length);
+    }
+
+    [Fact]
+    public void FindDigitalExclusivesCollectsTheRecipeOnlyCharacters()
+    {
+        Runs.PastTutorial(Runs.NewDataFolder());
+        var finder = Place<FindDigitalExclusivesCharacters>(x => Set(x, "dragAllCharactersHere", Shopdex.Main.Characters));
+        typeof(FindDigitalExclusivesCharacters).GetMethod("FindStuff", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(finder, null);
+        var found = (Character[])typeof(FindDigitalExclusivesCharacters).GetField("digitalExclusiveCharacters", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(finder);
+        Assert.Equal(new[] { "Coconut" }, found.Select(x => x.name));
+    }
+
+    [Fact]
+    public void TheI2ExamplesSwitchLanguageRegisterABundleManagerAndFillParameters()
+    {
+        var player = Runs.PastTutorial(Runs.NewDataFolder());
+        var holder = new GameObject("examples");
+        var button = holder.AddComponent<I2.Loc.SimpleButton>();
+        var setter = holder.AddComponent<I2.Loc.dfSetLanguage>();
+        setter.Language = "English";
+        button.OnMouseUp();
+        Assert.Equal("English", I2.Loc.LocalizationManager.CurrentLanguage);
+
+        var bundles = holder.AddComponent<I2.Loc.RegisterBundlesManager>();
+        Assert.Contains(bundles, I2.Loc.ResourceManager.pInstance.mBundleManagers);
+        bundles.enabled = false;
+        Assert.DoesNotContain(bundles, I2.Loc.ResourceManager.pInstance.mBundleManagers);
+
+        Assert.Equal("Robin", holder.AddComponent<I2.Loc.GlobalParametersExample>().GetParameterValue("WINNER"));
+        I2.Loc.Localize.MainTranslation = "You are {PLAYER_COLOR}";
+        holder.AddComponent<I2.Loc.CallbackNotification>().OnModifyLocalization();
+        Assert.Equal("You are " + I2.Loc.LocalizationManager.GetTermTranslation("Color/Red"), I2.Loc.Localize.MainTranslation);
+    }
+
+    // ---- helpers
+
+    static void OwnFirstCharacter()
+    {
+        using (var save = Persistence.BeginSave())
+        {
+            Player.Shared.GetRecord(Shopdex.Main.Characters[0]).MakeOwned(save);
+        }
+    }
+
+    // As a tester adds a component to an object of the scene in the editor: its fields are set before it wakes.
+    static T Place<T>(Action<T> set, GameObject holder = null) where T : Component
+    {
+        holder = holder ?? new GameObject(typeof(T).Name);
+        holder.SetActive(false);
+        var component = holder.AddComponent<T>();
+        set(component);
+        holder.SetActive(true);
+        return component;
+    }
+
+    static void Set(object target, string field, object value)
+    {
+        target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
+    }
+}

@@ -15,22 +15,10 @@ namespace UnityEngine
     public struct AnimatorStateInfo
     {
         internal int nameHash;
-        internal int pathHash;
         internal float time;
-        internal float stateLength;
-        internal bool looping;
 
         public int shortNameHash { get { return nameHash; } }
-        public int fullPathHash { get { return pathHash; } }
         public float normalizedTime { get { return time; } }
-        public float length { get { return stateLength; } }
-        public bool loop { get { return looping; } }
-
-        public bool IsName(string name)
-        {
-            int hash = Animator.StringToHash(name);
-            return hash == nameHash || hash == pathHash;
-        }
     }
 
     public class Animator : Behaviour
@@ -137,12 +125,6 @@ namespace UnityEngine
             AnimatorStateInfo info = new AnimatorStateInfo();
             info.nameHash = stateHash;
             info.time = normalized;
-            if (state != null)
-            {
-                info.pathHash = StringToHash("Base Layer." + state.name);
-                info.stateLength = state.length;
-                info.looping = state.loop;
-            }
             return info;
         }
 

@@ -5,7 +5,6 @@ namespace UnityEngine
     {
         public static int width { get { return 1080; } }
         public static int height { get { return 1920; } }
-        public static float dpi { get { return 480f; } }
     }
 
     public class Camera : Behaviour

@@ -18,11 +18,6 @@ namespace UnityEngine
         public Vector2 offset;
         public bool isTrigger;
 
-        public Rigidbody2D attachedRigidbody
-        {
-            get { return GetComponentInParent<Rigidbody2D>(); }
-        }
-
         // The base collider is a point at its offset.
         internal virtual Shape2D WorldShape()
         {
@@ -58,8 +53,6 @@ namespace UnityEngine
     {
         public bool isKinematic;
         public float gravityScale = 1f;
-        public Vector2 velocity;
-        public float angularVelocity;
 
         // The area-weighted centre of the enabled colliders on this object, else its position.
         public Vector2 worldCenterOfMass

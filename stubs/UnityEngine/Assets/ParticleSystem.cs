@@ -61,22 +61,15 @@ namespace UnityEngine
                 Array.Copy(m_System.m_Bursts, bursts, count);
                 return count;
             }
-
-            public void SetBursts(Burst[] bursts)
-            {
-                m_System.m_Bursts = (Burst[])bursts.Clone();
-            }
         }
 
         [Serializable]
         public struct MinMaxCurve
         {
-            public float constantMin;
             public float constantMax;
 
             public MinMaxCurve(float constant)
             {
-                constantMin = 0f;
                 constantMax = constant;
             }
         }

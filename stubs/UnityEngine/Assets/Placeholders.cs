@@ -1,4 +1,4 @@
-// Stand-in for the namespaces the scripts only import (UnityEngine.Tilemaps, UnityEngine.U2D, UnityEngine.Assertions): one empty placeholder each, so the imports resolve.
+// Stand-in for the namespaces the scripts only import (UnityEngine.Tilemaps, UnityEngine.U2D, UnityEngine.Assertions, UnityEngine.Serialization): one empty placeholder each, so the imports resolve.
 namespace UnityEngine.Tilemaps
 {
     internal static class TilemapsPlaceholder
@@ -16,6 +16,13 @@ namespace UnityEngine.U2D
 namespace UnityEngine.Assertions
 {
     internal static class AssertionsPlaceholder
+    {
+    }
+}
+
+namespace UnityEngine.Serialization
+{
+    internal static class SerializationPlaceholder
     {
     }
 }

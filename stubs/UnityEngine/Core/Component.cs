@@ -118,26 +118,6 @@ namespace UnityEngine
             EngineHost.invokes.Add(new EngineHost.Invocation { owner = this, methodName = methodName, due = Time.time + time });
         }
 
-        public void CancelInvoke()
-        {
-            EngineHost.invokes.RemoveAll(i => i.owner == this);
-        }
-
-        public void CancelInvoke(string methodName)
-        {
-            EngineHost.invokes.RemoveAll(i => i.owner == this && i.methodName == methodName);
-        }
-
-        public bool IsInvoking()
-        {
-            return EngineHost.invokes.Exists(i => i.owner == this);
-        }
-
-        public bool IsInvoking(string methodName)
-        {
-            return EngineHost.invokes.Exists(i => i.owner == this && i.methodName == methodName);
-        }
-
         public static void print(object message)
         {
             Debug.Log(message);

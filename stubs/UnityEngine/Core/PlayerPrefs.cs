@@ -80,11 +80,6 @@ namespace UnityEngine
             Prefs.Strings[key] = value;
         }
 
-        public static bool HasKey(string key)
-        {
-            return Prefs.Ints.ContainsKey(key) || Prefs.Floats.ContainsKey(key) || Prefs.Strings.ContainsKey(key);
-        }
-
         public static void DeleteKey(string key)
         {
             Prefs.Ints.Remove(key);

@@ -150,11 +150,6 @@ namespace UnityEngine
             return m_Parent == null ? q : m_Parent.TransformVector(q);
         }
 
-        public Vector3 TransformDirection(Vector3 d)
-        {
-            return rotation * d;
-        }
-
         public Vector3 InverseTransformPoint(Vector3 p)
         {
             Vector3 q = m_Parent == null ? p : m_Parent.InverseTransformPoint(p);

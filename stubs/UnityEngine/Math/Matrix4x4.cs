@@ -85,29 +85,6 @@ namespace UnityEngine
             return m;
         }
 
-        public Vector3 MultiplyPoint(Vector3 p)
-        {
-            Vector3 r = MultiplyPoint3x4(p);
-            float w = m30 * p.x + m31 * p.y + m32 * p.z + m33;
-            return r / w;
-        }
-
-        public Vector3 MultiplyPoint3x4(Vector3 p)
-        {
-            return new Vector3(
-                m00 * p.x + m01 * p.y + m02 * p.z + m03,
-                m10 * p.x + m11 * p.y + m12 * p.z + m13,
-                m20 * p.x + m21 * p.y + m22 * p.z + m23);
-        }
-
-        public Vector3 MultiplyVector(Vector3 v)
-        {
-            return new Vector3(
-                m00 * v.x + m01 * v.y + m02 * v.z,
-                m10 * v.x + m11 * v.y + m12 * v.z,
-                m20 * v.x + m21 * v.y + m22 * v.z);
-        }
-
         public static Matrix4x4 operator *(Matrix4x4 a, Matrix4x4 b)
         {
             Matrix4x4 m = new Matrix4x4();
@@ -124,69 +101,6 @@ namespace UnityEngine
                 }
             }
             return m;
-        }
-
-        // Gauss-Jordan elimination with partial pivoting; a singular matrix gives the zero matrix, as Unity.
-        public Matrix4x4 inverse
-        {
-            get
-            {
-                double[,] a = new double[4, 8];
-                for (int row = 0; row < 4; row++)
-                {
-                    for (int column = 0; column < 4; column++)
-                    {
-                        a[row, column] = this[row, column];
-                    }
-                    a[row, row + 4] = 1.0;
-                }
-                for (int column = 0; column < 4; column++)
-                {
-                    int pivot = column;
-                    for (int row = column + 1; row < 4; row++)
-                    {
-                        if (Math.Abs(a[row, column]) > Math.Abs(a[pivot, column]))
-                        {
-                            pivot = row;
-                        }
-                    }
-                    if (Math.Abs(a[pivot, column]) < 1e-12)
-                    {
-                        return new Matrix4x4();
-                    }
-                    for (int k = 0; k < 8; k++)
-                    {
-                        double swap = a[column, k];
-                        a[column, k] = a[pivot, k];
-                        a[pivot, k] = swap;
-                    }
-                    double scale = a[column, column];
-                    for (int k = 0; k < 8; k++)
-                    {
-                        a[column, k] /= scale;
-                    }
-                    for (int row = 0; row < 4; row++)
-                    {
-                        if (row != column && a[row, column] != 0.0)
-                        {
-                            double factor = a[row, column];
-                            for (int k = 0; k < 8; k++)
-                            {
-                                a[row, k] -= factor * a[column, k];
-                            }
-                        }
-                    }
-                }
-                Matrix4x4 m = new Matrix4x4();
-                for (int row = 0; row < 4; row++)
-                {
-                    for (int column = 0; column < 4; column++)
-                    {
-                        m[row, column] = (float)a[row, column + 4];
-                    }
-                }
-                return m;
-            }
         }
     }
 }

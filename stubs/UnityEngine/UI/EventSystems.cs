@@ -149,8 +149,6 @@ namespace UnityEngine.EventSystems
         public Vector3 worldPosition;
         public Vector3 worldNormal;
         public Vector2 screenPosition;
-
-        public bool isValid { get { return gameObject != null; } }
     }
 
     public abstract class BaseRaycaster : UIBehaviour
@@ -171,7 +169,6 @@ namespace UnityEngine.EventSystems
         static readonly EventFunction<IPointerDownHandler> s_PointerDownHandler = (h, e) => h.OnPointerDown((PointerEventData)e);
         static readonly EventFunction<IPointerUpHandler> s_PointerUpHandler = (h, e) => h.OnPointerUp((PointerEventData)e);
         static readonly EventFunction<IPointerClickHandler> s_PointerClickHandler = (h, e) => h.OnPointerClick((PointerEventData)e);
-        static readonly EventFunction<IPointerExitHandler> s_PointerExitHandler = (h, e) => h.OnPointerExit((PointerEventData)e);
         static readonly EventFunction<IInitializePotentialDragHandler> s_InitializePotentialDrag = (h, e) => h.OnInitializePotentialDrag((PointerEventData)e);
         static readonly EventFunction<IBeginDragHandler> s_BeginDragHandler = (h, e) => h.OnBeginDrag((PointerEventData)e);
         static readonly EventFunction<IDragHandler> s_DragHandler = (h, e) => h.OnDrag((PointerEventData)e);
@@ -180,7 +177,6 @@ namespace UnityEngine.EventSystems
         public static EventFunction<IPointerDownHandler> pointerDownHandler { get { return s_PointerDownHandler; } }
         public static EventFunction<IPointerUpHandler> pointerUpHandler { get { return s_PointerUpHandler; } }
         public static EventFunction<IPointerClickHandler> pointerClickHandler { get { return s_PointerClickHandler; } }
-        public static EventFunction<IPointerExitHandler> pointerExitHandler { get { return s_PointerExitHandler; } }
         public static EventFunction<IInitializePotentialDragHandler> initializePotentialDrag { get { return s_InitializePotentialDrag; } }
         public static EventFunction<IBeginDragHandler> beginDragHandler { get { return s_BeginDragHandler; } }
         public static EventFunction<IDragHandler> dragHandler { get { return s_DragHandler; } }

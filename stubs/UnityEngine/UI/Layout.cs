@@ -180,19 +180,7 @@ namespace UnityEngine.UI
 
     public class AspectRatioFitter : UIBehaviour
     {
-        public enum AspectMode
-        {
-            None,
-            WidthControlsHeight,
-            HeightControlsWidth,
-            FitInParent,
-            EnvelopeParent,
-        }
-
-        [SerializeField] AspectMode m_AspectMode = AspectMode.None;
         [SerializeField] float m_AspectRatio = 1f;
-
-        public AspectMode aspectMode { get { return m_AspectMode; } set { m_AspectMode = value; } }
 
         public float aspectRatio { get { return m_AspectRatio; } set { m_AspectRatio = value; } }
     }

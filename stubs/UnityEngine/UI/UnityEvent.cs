@@ -126,13 +126,7 @@ namespace UnityEngine.Events
             }
         }
 
-        // Removes the listeners added at run time; the persistent calls stay, as in Unity.
-        public void RemoveAllListeners()
-        {
-            listeners.Clear();
-        }
-
-        // Persistent calls first, then a copy of the runtime listeners (a listener may remove itself).
+        // Persistent calls first, then a copy of the runtime listeners.
         internal List<Delegate> InvokePersistentCalls()
         {
             if (m_PersistentCalls != null)
@@ -154,11 +148,6 @@ namespace UnityEngine.Events
             listeners.Add(call);
         }
 
-        public void RemoveListener(UnityAction call)
-        {
-            listeners.Remove(call);
-        }
-
         public void Invoke()
         {
             foreach (Delegate listener in InvokePersistentCalls())
@@ -174,11 +163,6 @@ namespace UnityEngine.Events
         public void AddListener(UnityAction<T0> call)
         {
             listeners.Add(call);
-        }
-
-        public void RemoveListener(UnityAction<T0> call)
-        {
-            listeners.Remove(call);
         }
 
         public void Invoke(T0 arg0)

@@ -7,14 +7,12 @@ namespace UnityEngine
     {
         public Vector3 position;
         public Vector3 normal;
-        public Vector4 tangent;
         public Color32 color;
         public Vector2 uv0;
 
         public static UIVertex simpleVert = new UIVertex
         {
             normal = new Vector3(0f, 0f, -1f),
-            tangent = new Vector4(1f, 0f, 0f, -1f),
             color = new Color32(255, 255, 255, 255),
         };
     }

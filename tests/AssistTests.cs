@@ -43,11 +43,6 @@ public class AssistTests
         return (int.Parse(words[1]), float.Parse(words[3], CultureInfo.InvariantCulture));
     }
 
-    static List<Drop> Drops()
-    {
-        return Enumerable.Range(0, Play.Shared.DropCount).Select(Play.Shared.GetDrop).ToList();
-    }
-
     static void PlaysToTheEnd(HeadlessPlayer player)
     {
         Assert.False(Play.Shared.IsAssistActive);
@@ -60,13 +55,13 @@ public class AssistTests
     {
         var player = RoundWith("Kiwi");
         // Kiwi's assist takes the middle of the board (Inside, size M: 1.5 around the centre).
-        var inside = Drops().Where(x => ((Vector2)x.transform.position).magnitude < 1.65f).ToList();
+        var inside = Runs.Drops().Where(x => ((Vector2)x.transform.position).magnitude < 1.65f).ToList();
         Assert.NotEmpty(inside);
 
         Press(player, 1);
         player.Run("wait 1");
 
-        Assert.Empty(inside.Intersect(Drops()));
+        Assert.Empty(inside.Intersect(Runs.Drops()));
         var (score, time) = ScoreAndTime(player);
         Assert.Equal(inside.Count, score);
         Assert.True(time < 28.5f);
@@ -78,7 +73,7 @@ public class AssistTests
     {
         var player = RoundWith("Kiwi");
         // As if the drops had all rolled out of the middle.
-        foreach (var drop in Drops())
+        foreach (var drop in Runs.Drops())
         {
             drop.transform.position += new Vector3(5f, 0f, 0f);
         }
@@ -122,12 +117,12 @@ public class AssistTests
     public void SpawnDropsAChefHatOnEachTriggerDropEvent()
     {
         var player = RoundWith("Pepper");
-        var before = Drops();
+        var before = Runs.Drops();
 
         Press(player, 1);
         player.Run("wait 1.1");
 
-        var spawned = Drops().Except(before).ToList();
+        var spawned = Runs.Drops().Except(before).ToList();
         Assert.Equal(3, spawned.Count);
         Assert.All(spawned, x => Assert.IsType<ChefHatDrop>(x));
         PlaysToTheEnd(player);
@@ -138,13 +133,13 @@ public class AssistTests
     {
         var player = RoundWith("Plum");
         // Plum's sweep box covers the bottom row (y -2.5 to -0.5) between its BeginMarking and EndMarking events.
-        var row = Drops().Where(x => x.transform.position.y > -2.65f && x.transform.position.y < -0.35f).ToList();
+        var row = Runs.Drops().Where(x => x.transform.position.y > -2.65f && x.transform.position.y < -0.35f).ToList();
         Assert.True(row.Count >= 7);
 
         Press(player, 1);
         player.Run("wait 1.6");
 
-        var board = Drops();
+        var board = Runs.Drops();
         Assert.Empty(row.Intersect(board));
         Assert.Single(board.OfType<ChefHatDrop>());
         Assert.True(ScoreAndTime(player).score >= row.Count);
@@ -157,14 +152,14 @@ public class AssistTests
         var player = RoundWith("Kiwi", "Lemon");
         var time = ScoreAndTime(player).time;
         // Kiwi's assist empties the middle; Lemon's then chooses what refills it.
-        var left = Drops().Where(x => ((Vector2)x.transform.position).magnitude >= 1.65f).ToList();
+        var left = Runs.Drops().Where(x => ((Vector2)x.transform.position).magnitude >= 1.65f).ToList();
         Press(player, 1);
         player.Run("wait 0.1");
         Press(player, 2);
         player.Run("wait 3");
 
         Assert.True(Play.Shared.IsRainbowAssistActive);
-        var refill = Drops().Except(left).ToList();
+        var refill = Runs.Drops().Except(left).ToList();
         Assert.True(refill.Count >= 5);
         Assert.Single(refill.Select(x => x.Character).Distinct());
         Assert.True(ScoreAndTime(player).time < time - 2.5f);

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Globalization;
 using System.Linq;
 using Host;
 using UnityEngine;
@@ -23,7 +22,7 @@ public class RoundTests
     {
         var data = Runs.NewDataFolder();
         var player = Runs.PastTutorial(data, seed: 1);
-        OwnFirstCharacter();
+        Runs.OwnFirstCharacter();
         int lives = Player.Shared.Lives;
 
         player.RunScript(new[] { "tap playButton", "wait 1" });
@@ -37,13 +36,13 @@ public class RoundTests
         Assert.Contains("score 0 time", round);
         Assert.True(Play.Shared.DropCount > 0);
 
-        var chain = FindChain(3);
-        Assert.Null(player.Run("drag " + Points(chain)));
+        var chain = Runs.FindChain(3);
+        Assert.Null(player.Run("drag " + Runs.Points(chain)));
         player.Run("wait 1");
         int score = ChainScore(3);
         var scored = player.Show();
         Assert.Contains("score " + score + " time", scored);
-        Assert.DoesNotContain(LiveDrops(), x => Vector2.Distance(x.transform.position, chain[0]) < 0.01f);
+        Assert.DoesNotContain(Runs.Drops(), x => Vector2.Distance(x.transform.position, chain[0]) < 0.01f);
 
         player.RunScript(new[] { "tap shakeButton", "wait 32" });
         Assert.StartsWith("menus: PlayMenu > ContinueDialog", player.Show());
@@ -79,22 +78,22 @@ public class RoundTests
         var player = InRound();
         var before = Drops(player.Show());
 
-        var two = FindChain(2);
-        player.RunScript(new[] { "drag " + Points(two), "wait 1" });
+        var two = Runs.FindChain(2);
+        player.RunScript(new[] { "drag " + Runs.Points(two), "wait 1" });
         var afterTwo = player.Show();
         Assert.Contains("score 0 time", afterTwo);
-        Assert.All(two, point => Assert.Contains(LiveDrops(), x => Vector2.Distance(x.transform.position, point) < 0.01f));
+        Assert.All(two, point => Assert.Contains(Runs.Drops(), x => Vector2.Distance(x.transform.position, point) < 0.01f));
 
         // A drop of another character between two of one kind is not linked, so the chain stays short.
-        var all = LiveDrops().ToList();
+        var all = Runs.Drops().ToList();
         var mixed = all.SelectMany(a => all.Where(b => b.Character != a.Character && Play.Shared.CanDropsBridge(a, b))
                 .SelectMany(b => all.Where(c => c != a && c.Character == a.Character && Play.Shared.CanDropsBridge(b, c))
                     .Select(c => new[] { a, b, c })))
             .First();
-        player.RunScript(new[] { "drag " + Points(mixed.Select(x => (Vector2)x.transform.position)), "wait 1" });
+        player.RunScript(new[] { "drag " + Runs.Points(mixed.Select(x => (Vector2)x.transform.position)), "wait 1" });
         var afterMixed = player.Show();
         Assert.Contains("score 0 time", afterMixed);
-        Assert.All(mixed, x => Assert.Contains(x, LiveDrops()));
+        Assert.All(mixed, x => Assert.Contains(x, Runs.Drops()));
         Assert.Equal(before.Count(), Drops(afterMixed).Count());
     }
 
@@ -102,14 +101,14 @@ public class RoundTests
     public void ATouchWhereTwoDropsOverlapStartsTheChainOnTheNearerOne()
     {
         var player = InRound(seed: 2);
-        var drops = LiveDrops().ToList();
+        var drops = Runs.Drops().ToList();
         // A touch 30% of the way from drop b to a drop a of another kind that overlaps it (b the farther from the
         // field's centre), then on along b's kind.
         var start = drops.SelectMany(b => drops.Where(a => a.Character != b.Character && Vector2.Distance(a.transform.position, b.transform.position) < 0.2f
                     && b.transform.position.magnitude > a.transform.position.magnitude + 0.1f)
-                .Select(a => new { b, touch = Vector2.Lerp(b.transform.position, a.transform.position, 0.3f), rest = Paths(new List<Drop> { b }, drops, 3).FirstOrDefault() }))
+                .Select(a => new { b, touch = Vector2.Lerp(b.transform.position, a.transform.position, 0.3f), rest = Runs.Paths(new List<Drop> { b }, drops, 3).FirstOrDefault() }))
             .First(x => x.rest != null);
-        player.RunScript(new[] { "drag " + Points(new[] { start.touch }.Concat(start.rest.Skip(1).Select(x => (Vector2)x.transform.position))), "wait 1" });
+        player.RunScript(new[] { "drag " + Runs.Points(new[] { start.touch }.Concat(start.rest.Skip(1).Select(x => (Vector2)x.transform.position))), "wait 1" });
         Assert.Contains("score " + ChainScore(3) + " time", player.Show());
     }
 
@@ -119,19 +118,19 @@ public class RoundTests
         var player = InRound();
 
         // Seven drops of one kind ending next to others, so the hat left there has drops around it.
-        var chain = FindChain(7, end => LiveDrops().Count(x => x != end && x.Character != end.Character && Vector2.Distance(x.transform.position, end.transform.position) < 0.6f) >= 2);
-        player.RunScript(new[] { "drag " + Points(chain), "wait 3" });
+        var chain = Runs.FindChain(7, end => Runs.Drops().Count(x => x != end && x.Character != end.Character && Vector2.Distance(x.transform.position, end.transform.position) < 0.6f) >= 2);
+        player.RunScript(new[] { "drag " + Runs.Points(chain), "wait 3" });
         var withHat = player.Show();
         int score = ChainScore(7);
         Assert.Contains("score " + score + " time", withHat);
-        var hat = LiveDrops().Single(x => x is ChefHatDrop);
+        var hat = Runs.Drops().Single(x => x is ChefHatDrop);
         Assert.True(Vector2.Distance(hat.transform.position, chain.Last()) < 0.01f);
 
         // (Popped drops go back to their pools and may spawn again elsewhere.)
-        var before = LiveDrops().Select(x => new { x, at = (Vector2)x.transform.position }).ToList();
-        Assert.Null(player.Run("tap " + Points(new[] { (Vector2)hat.transform.position })));
+        var before = Runs.Drops().Select(x => new { x, at = (Vector2)x.transform.position }).ToList();
+        Assert.Null(player.Run("tap " + Runs.Points(new[] { (Vector2)hat.transform.position })));
         player.Run("wait 1");
-        int popped = before.Count(b => !LiveDrops().Any(x => x == b.x && (Vector2)x.transform.position == b.at));
+        int popped = before.Count(b => !Runs.Drops().Any(x => x == b.x && (Vector2)x.transform.position == b.at));
         Assert.True(popped >= 3, "the hat and the drops around it pop");
         Assert.Contains("score " + (score + ChainScore(popped)) + " time", player.Show());
 
@@ -139,61 +138,23 @@ public class RoundTests
         // handed out twice.
         for (int i = 0; i < 12; i++)
         {
-            player.RunScript(new[] { "drag " + Points(FindChain(3)), "wait 0.5" });
+            player.RunScript(new[] { "drag " + Runs.Points(Runs.FindChain(3)), "wait 0.5" });
         }
-        Assert.Equal(Play.Shared.DropCount, LiveDrops().Distinct().Count());
+        Assert.Equal(Play.Shared.DropCount, Runs.Drops().Distinct().Count());
     }
 
     // Title past the tutorial with the first character owned, then Play, Go and the drops in.
     static HeadlessPlayer InRound(int seed = 1)
     {
         var player = Runs.PastTutorial(Runs.NewDataFolder(), seed: seed);
-        OwnFirstCharacter();
+        Runs.OwnFirstCharacter();
         player.RunScript(new[] { "tap playButton", "wait 1", "tap goButton", "wait 6" });
         return player;
-    }
-
-    static void OwnFirstCharacter()
-    {
-        using (var save = Persistence.BeginSave())
-        {
-            Player.Shared.GetRecord(Shopdex.Main.Characters[0]).MakeOwned(save);
-        }
-    }
-
-    static IEnumerable<Drop> LiveDrops()
-    {
-        return Enumerable.Range(0, Play.Shared.DropCount).Select(Play.Shared.GetDrop);
     }
 
     // The "drop NAME X,Y" lines of a show.
     static IEnumerable<string> Drops(string show)
     {
         return show.Split('\n').Where(x => x.StartsWith("drop ")).Select(x => x.Trim());
-    }
-
-    // Where `length` drops of one kind lie that Play would link one after another (its own bridge rule).
-    static Vector2[] FindChain(int length, System.Func<Drop, bool> endsWell = null)
-    {
-        var drops = LiveDrops().Where(x => !(x is ChefHatDrop)).ToList();
-        return drops.SelectMany(x => Paths(new List<Drop> { x }, drops, length))
-            .First(x => endsWell == null || endsWell(x.Last()))
-            .Select(x => (Vector2)x.transform.position).ToArray();
-    }
-
-    static IEnumerable<List<Drop>> Paths(List<Drop> path, List<Drop> drops, int length)
-    {
-        if (path.Count == length)
-        {
-            return new[] { path };
-        }
-        var head = path.Last();
-        return drops.Where(x => x.Character == head.Character && !path.Contains(x) && Play.Shared.CanDropsBridge(head, x))
-            .SelectMany(x => Paths(path.Concat(new[] { x }).ToList(), drops, length));
-    }
-
-    static string Points(IEnumerable<Vector2> points)
-    {
-        return string.Join(" ", points.Select(p => string.Format(CultureInfo.InvariantCulture, "{0},{1}", p.x, p.y)));
     }
 }

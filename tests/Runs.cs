@@ -1,6 +1,10 @@
 using System;
+using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
+using System.Linq;
 using Host;
+using UnityEngine;
 
 // Starts the headless player on its own progress folder, as the README's start command does.
 public static class Runs
@@ -32,5 +36,47 @@ public static class Runs
         QA.TestHacks.SkipTutorial();
         player.Run("wait 1");
         return player;
+    }
+
+    // The character that Play's first team member is: owned, through the game's own record.
+    public static void OwnFirstCharacter()
+    {
+        using (var save = Persistence.BeginSave())
+        {
+            Player.Shared.GetRecord(Shopdex.Main.Characters[0]).MakeOwned(save);
+        }
+    }
+
+    // The drops live on the field.
+    public static List<Drop> Drops()
+    {
+        return Enumerable.Range(0, Play.Shared.DropCount).Select(Play.Shared.GetDrop).ToList();
+    }
+
+    // Where `length` drops of one kind lie that Play would link one after another (its own bridge rule).
+    public static Vector2[] FindChain(int length, Func<Drop, bool> endsWell = null)
+    {
+        var drops = Drops().Where(x => !(x is ChefHatDrop)).ToList();
+        return drops.SelectMany(x => Paths(new List<Drop> { x }, drops, length))
+            .First(x => endsWell == null || endsWell(x.Last()))
+            .Select(x => (Vector2)x.transform.position).ToArray();
+    }
+
+    // Every way to extend `path` to `length` linked drops of its kind.
+    public static IEnumerable<List<Drop>> Paths(List<Drop> path, List<Drop> drops, int length)
+    {
+        if (path.Count == length)
+        {
+            return new[] { path };
+        }
+        var head = path.Last();
+        return drops.Where(x => x.Character == head.Character && !path.Contains(x) && Play.Shared.CanDropsBridge(head, x))
+            .SelectMany(x => Paths(path.Concat(new[] { x }).ToList(), drops, length));
+    }
+
+    // World points as the host's drag and tap commands take them.
+    public static string Points(IEnumerable<Vector2> points)
+    {
+        return string.Join(" ", points.Select(p => string.Format(CultureInfo.InvariantCulture, "{0},{1}", p.x, p.y)));
     }
 }

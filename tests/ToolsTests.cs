@@ -28,7 +28,7 @@ public class ToolsTests
         Assert.Contains("Your lives are full", log.ToString());
         Assert.Contains("\ngui ", player.Show());
         QA.TestHacks.SkipTutorial();
-        OwnFirstCharacter();
+        Runs.OwnFirstCharacter();
 
         player.RunScript(new[] { "tap playButton", "wait 1", "tap goButton", "wait 6" });
         Assert.Equal(Play.States.Running, Play.Shared.State);
@@ -110,7 +110,7 @@ public class ToolsTests
     public void TheAssistAbilityTestPlaysARoundWithEachCharacterInTheFirstSlot()
     {
         var player = Runs.PastTutorial(Runs.NewDataFolder(), seed: 1);
-        OwnFirstCharacter();
+        Runs.OwnFirstCharacter();
         Place<QA.TestHacks>(x =>
         {
             x.EnableUnlimitedHelperCharge = true;
@@ -212,14 +212,6 @@ public class ToolsTests
     }
 
     // ---- helpers
-
-    static void OwnFirstCharacter()
-    {
-        using (var save = Persistence.BeginSave())
-        {
-            Player.Shared.GetRecord(Shopdex.Main.Characters[0]).MakeOwned(save);
-        }
-    }
 
     // As a tester adds a component to an object of the scene in the editor: its fields are set before it wakes.
     static T Place<T>(Action<T> set, GameObject holder = null) where T : Component

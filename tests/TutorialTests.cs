@@ -33,7 +33,7 @@ public class TutorialTests
         Assert.Equal(16, Lines(screen, "drop Blueberry").Length);
         Assert.Contains("swipe hand width 6", screen);
 
-        player.RunScript(new[] { "drag " + Points(FindChain(7)), "wait 3" });
+        player.RunScript(new[] { "drag " + Runs.Points(Runs.FindChain(7)), "wait 3" });
         screen = player.Show();
         Assert.Contains("bodyText: Tap the chef hat bubble to pop it!", screen);
         Assert.Contains("time 30.0", screen);
@@ -42,9 +42,9 @@ public class TutorialTests
 
         // A chain can't start now: only the hat pops.
         var matched = Play.Shared.PlayRecord.Chains.DropsMatched;
-        player.RunScript(new[] { "drag " + Points(FindChain(3)), "wait 1" });
+        player.RunScript(new[] { "drag " + Runs.Points(Runs.FindChain(3)), "wait 1" });
         Assert.Equal(matched, Play.Shared.PlayRecord.Chains.DropsMatched);
-        player.RunScript(new[] { "tap " + Points(new[] { Drops().First(x => x is ChefHatDrop).transform.position }), "wait 2" });
+        player.RunScript(new[] { "tap " + Runs.Points(new Vector2[] { Runs.Drops().First(x => x is ChefHatDrop).transform.position }), "wait 2" });
         screen = player.Show();
         Assert.Contains("bodyText: Great job! Keep chaining before the time runs out.", screen);
         Assert.Contains("button MenuController/TutorialOverlay/panel/confirmButton", screen);
@@ -102,41 +102,13 @@ public class TutorialTests
     static void PlayFirstRound(HeadlessPlayer player)
     {
         player.RunScript(new[] { "tap playButton", "wait 6", "drag -2,0 0,0 2,0", "wait 2" });
-        player.RunScript(new[] { "drag " + Points(FindChain(7)), "wait 3" });
-        player.RunScript(new[] { "tap " + Points(new[] { Drops().First(x => x is ChefHatDrop).transform.position }), "wait 2" });
+        player.RunScript(new[] { "drag " + Runs.Points(Runs.FindChain(7)), "wait 3" });
+        player.RunScript(new[] { "tap " + Runs.Points(new Vector2[] { Runs.Drops().First(x => x is ChefHatDrop).transform.position }), "wait 2" });
         player.RunScript(new[] { "tap confirmButton" });
     }
 
     static string[] Lines(string screen, string start)
     {
         return screen.Replace("\r", "").Split('\n').Where(x => x.StartsWith(start)).ToArray();
-    }
-
-    static List<Drop> Drops()
-    {
-        return Enumerable.Range(0, Play.Shared.DropCount).Select(Play.Shared.GetDrop).ToList();
-    }
-
-    static string Points(IEnumerable<Vector3> points)
-    {
-        return string.Join(" ", points.Select(p => p.x.ToString("0.###", CultureInfo.InvariantCulture) + "," + p.y.ToString("0.###", CultureInfo.InvariantCulture)));
-    }
-
-    // World points of `length` drops of one character that the game links one after another.
-    static Vector3[] FindChain(int length)
-    {
-        var drops = Drops().Where(x => !(x is ChefHatDrop)).ToList();
-        return drops.Select(x => Extend(new List<Drop> { x }, drops, length)).First(x => x != null).Select(x => x.transform.position).ToArray();
-    }
-
-    static List<Drop> Extend(List<Drop> path, List<Drop> drops, int length)
-    {
-        if (path.Count == length)
-        {
-            return path;
-        }
-        var head = path[path.Count - 1];
-        return drops.Where(x => x.Character == head.Character && !path.Contains(x) && Play.Shared.CanDropsBridge(head, x))
-            .Select(x => Extend(path.Concat(new[] { x }).ToList(), drops, length)).FirstOrDefault(x => x != null);
     }
 }

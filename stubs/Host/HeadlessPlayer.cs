@@ -180,8 +180,8 @@ namespace Host
             eventData.eligibleForClick = true;
             eventData.pressPosition = eventData.position;
             eventData.pointerPressRaycast = eventData.pointerCurrentRaycast;
-            var pressed = ExecuteEvents.ExecuteHierarchy(over, eventData, ExecuteEvents.pointerDownHandler) ?? Handler<IPointerClickHandler>(over);
-            var dragged = Handler<IDragHandler>(over);
+            var pressed = ExecuteEvents.ExecuteHierarchy(over, eventData, ExecuteEvents.pointerDownHandler) ?? ExecuteEvents.GetEventHandler<IPointerClickHandler>(over);
+            var dragged = ExecuteEvents.GetEventHandler<IDragHandler>(over);
             ExecuteEvents.Execute(dragged, eventData, ExecuteEvents.initializePotentialDrag);
             RunFrames(1);
             bool dragging = false;
@@ -211,7 +211,7 @@ namespace Host
             }
             eventData.delta = Vector2.zero;
             ExecuteEvents.Execute(pressed, eventData, ExecuteEvents.pointerUpHandler);
-            if (pressed != null && eventData.eligibleForClick && pressed == Handler<IPointerClickHandler>(over))
+            if (pressed != null && eventData.eligibleForClick && pressed == ExecuteEvents.GetEventHandler<IPointerClickHandler>(over))
             {
                 ExecuteEvents.Execute(pressed, eventData, ExecuteEvents.pointerClickHandler);
             }
@@ -225,19 +225,6 @@ namespace Host
 
         // Unity's EventSystem.pixelDragThreshold default.
         const float DragThreshold = 10f;
-
-        // The object from this one up that has an enabled handler of the kind, as the event system looks it up.
-        static GameObject Handler<T>(GameObject target) where T : class, IEventSystemHandler
-        {
-            for (Transform t = target != null ? target.transform : null; t != null; t = t.parent)
-            {
-                if (t.gameObject.activeInHierarchy && t.GetComponents<Component>().Any(x => x is T && (!(x is Behaviour) || ((Behaviour)x).isActiveAndEnabled)))
-                {
-                    return t.gameObject;
-                }
-            }
-            return null;
-        }
 
         static PointerEventData NewPointer(Vector2 screenPosition)
         {

@@ -186,19 +186,7 @@ namespace UnityEngine.EventSystems
         // skipped); a handler's exception is logged and the others still run. True when there was a handler.
         public static bool Execute<T>(GameObject target, BaseEventData eventData, EventFunction<T> functor) where T : IEventSystemHandler
         {
-            if (target == null || !target.activeInHierarchy)
-            {
-                return false;
-            }
-            var handlers = new List<T>();
-            foreach (Component component in target.GetComponents<Component>())
-            {
-                var behaviour = component as Behaviour;
-                if (component is T && (behaviour == null || behaviour.isActiveAndEnabled))
-                {
-                    handlers.Add((T)(object)component);
-                }
-            }
+            var handlers = Handlers<T>(target);
             foreach (T handler in handlers)
             {
                 try
@@ -216,18 +204,40 @@ namespace UnityEngine.EventSystems
         // Walks up from root and executes on the first object that has a handler; returns that object or null.
         public static GameObject ExecuteHierarchy<T>(GameObject root, BaseEventData eventData, EventFunction<T> callbackFunction) where T : IEventSystemHandler
         {
-            if (root == null)
+            GameObject handler = GetEventHandler<T>(root);
+            Execute(handler, eventData, callbackFunction);
+            return handler;
+        }
+
+        // The first object from root up that has a handler of the kind.
+        public static GameObject GetEventHandler<T>(GameObject root) where T : IEventSystemHandler
+        {
+            for (Transform t = root != null ? root.transform : null; t != null; t = t.parent)
             {
-                return null;
-            }
-            for (Transform t = root.transform; t != null; t = t.parent)
-            {
-                if (Execute(t.gameObject, eventData, callbackFunction))
+                if (Handlers<T>(t.gameObject).Count > 0)
                 {
                     return t.gameObject;
                 }
             }
             return null;
+        }
+
+        static List<T> Handlers<T>(GameObject target) where T : IEventSystemHandler
+        {
+            var handlers = new List<T>();
+            if (target == null || !target.activeInHierarchy)
+            {
+                return handlers;
+            }
+            foreach (Component component in target.GetComponents<Component>())
+            {
+                var behaviour = component as Behaviour;
+                if (component is T && (behaviour == null || behaviour.isActiveAndEnabled))
+                {
+                    handlers.Add((T)(object)component);
+                }
+            }
+            return handlers;
         }
     }
 }

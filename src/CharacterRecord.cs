@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using UnityEngine;
 
 /// <summary>
@@ -207,7 +208,7 @@ public class CharacterRecord : ScriptableObject {
         // default.
         string unlockedDateStr = Persistence.GetString(GetKey(UnlockDateKeyFormat), string.Empty);
         if (!unlockedDateStr.Equals(string.Empty))
-        unlockedDate = Convert.ToDateTime(unlockedDateStr);
+        unlockedDate = Convert.ToDateTime(unlockedDateStr, CultureInfo.InvariantCulture);
 
         // In case this character has enough experience for an level up...
         ConsumeExperience(0, save);
@@ -230,10 +231,10 @@ public class CharacterRecord : ScriptableObject {
 
         isOwned = true;
         save.SetBool(GetKey(IsOwnedKeyFormat), isOwned);
-        // The date is saved and re-parsed through the same local string form, so the cached value
-        // matches what Bind will later read back.
-        save.SetString(GetKey(UnlockDateKeyFormat), DateTime.Now.ToString());
-        unlockedDate = Convert.ToDateTime(DateTime.Now.ToString());
+        // The date is saved and re-parsed through the same invariant string form, so the cached value
+        // matches what Bind will later read back, whatever the device's culture then.
+        save.SetString(GetKey(UnlockDateKeyFormat), DateTime.Now.ToString(CultureInfo.InvariantCulture));
+        unlockedDate = Convert.ToDateTime(DateTime.Now.ToString(CultureInfo.InvariantCulture), CultureInfo.InvariantCulture);
         Debug.LogFormat(this, "Took ownership of {0} at {1}", character.name, DateTime.Now.ToString("d"));
 
         if (BecameOwned != null)
@@ -280,7 +281,7 @@ public class CharacterRecord : ScriptableObject {
         save.SetBool(GetKey(IsScannedKeyFormat), isScanned);
         // Scanning also overwrites the stored unlock date, but the cached unlockedDate is not
         // updated until the next Bind.
-        save.SetString(GetKey(UnlockDateKeyFormat), DateTime.Now.ToString());
+        save.SetString(GetKey(UnlockDateKeyFormat), DateTime.Now.ToString(CultureInfo.InvariantCulture));
         Debug.LogFormat(this, "Marked {0} as scanned", character.name);
 
         if (BecameScanned != null)

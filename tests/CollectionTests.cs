@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using StbImageWriteSharp;
@@ -36,7 +37,17 @@ public class CollectionTests
     {
         var data = Runs.NewDataFolder();
         var player = Runs.PastTutorial(data);
-        player.RunScript(new[] { "tap leftFooterButton", "wait 1", "camera " + DataMatrixImage("APPLE-0101"), "tap leftFooterButton", "wait 2" });
+        // Scanned under one culture, started again under another, as after a change of the device's region.
+        var culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try
+        {
+            player.RunScript(new[] { "tap leftFooterButton", "wait 1", "camera " + DataMatrixImage("APPLE-0101"), "tap leftFooterButton", "wait 2" });
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
         var scan = player.Show();
         Assert.StartsWith("menus: TitleMenu > CollectionDialog > ScanDialog > ProfileDialog", scan);
         Assert.Contains(Profile + "nameLabel: Apple", scan);
@@ -55,9 +66,18 @@ public class CollectionTests
         Assert.Contains(Profile + "nameLabel: Apple", again);
         Assert.Contains("button " + Profile + "closeButton", again);
 
-        Runs.Start(data).Run("wait 1");
+        CultureInfo.CurrentCulture = new CultureInfo("en-US");
+        try
+        {
+            Runs.Start(data).Run("wait 1");
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
         Assert.True(Record("Apple").IsScanned);
         Assert.False(Record("Apple").IsOwned);
+        Assert.InRange(Record("Apple").UnlockedDate, DateTime.Now.AddHours(-1), DateTime.Now);
     }
 
     [Fact]

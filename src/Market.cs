@@ -848,7 +848,7 @@ public class Market : Singleton<Market>, IStoreListener
 		}
 
 
-		var resultRarity = rarities[resultRarityRollIndex];
+		var resultRarity = option.Rarities[resultRarityRollIndex].rarity;
 		print("random value was " + resultDropChance + " picked rarity is " + resultRarity.DisplayName);
 
 

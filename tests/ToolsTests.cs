@@ -139,8 +139,16 @@ public class ToolsTests
         Assert.Contains("DropTest/resultText: RarityCommon rarity: \n" + Shopdex.Main.Characters.Count(x => x.Rarity.name == "Common" && Player.Shared.GetRecord(x).IsOwned) + " owned", screen);
         Assert.True(owned > 0);
 
+        // The special jar holds rare and ultra rare friends only.
+        using (var save = Persistence.BeginSave())
+        {
+            Player.Shared.GainGems(200, Player.EconomyEvents.Debugging, save);
+        }
         player.Run("tap buySpecial");
-        Assert.Contains("Total special: 10 ", player.Show());
+        screen = player.Show();
+        Assert.Contains("Total special: 10 ", screen);
+        Assert.Equal(0, Player.Shared.Gems);
+        Assert.Contains("DropTest/lastPurchaseResult: RarityCommon rarity: \n0 owned", screen);
     }
 
     [Fact]

@@ -15,8 +15,8 @@ public class PlayWithTeamSizeQuest : Quest
     public override string GetDescription()
 	{
         string one  = "MainlineTeamSizeOneSingleGame";
-        string two  = "MainlineTeamSizeOneMultiGame";
-        string three= "MainlineTeamSizeMultiOneGame";
+        string two  = "MainlineTeamSizeMultiOneGame";
+        string three= "MainlineTeamSizeOneMultiGame";
         string four = "MainlineTeamSizeMultiMultiGame";
         
         // There are four texts, one for each mix of team size and target being 1 or more than 1.

@@ -109,6 +109,7 @@ namespace I2.Loc
             // wraps: with 3 languages, index 2 becomes 0.
             if (CurrLang < 0) CurrLang = 0;
             else CurrLang = (CurrLang + 1) % langs.Count;
+            LocalizationManager.CurrentLanguage = langs[CurrLang];
             // Reschedules itself, so it repeats every 3 seconds for as long as the component
             // exists.
             Invoke("test", 3);

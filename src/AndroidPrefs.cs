@@ -209,10 +209,10 @@ public static class AndroidPrefs
         }
 
 		// The cloud copy replaces the whole dictionary, so keys that exist only locally are
-		// dropped. Re-stamping makes a later snapshot that is not newer than this sync get
-		// skipped.
+		// dropped. Saving writes it to the local file and re-stamps, so a later snapshot that is
+		// not newer than this sync gets skipped.
 		playerPrefs = loadedDict;
-        SetLastSaveDate();
+        Save();
     }
 
     static void OnSnapshotLoadFailure(string error)

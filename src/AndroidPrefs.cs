@@ -99,7 +99,7 @@ public static class AndroidPrefs
     /// </summary>
     public static Dictionary<string, object> GetDictFromData(byte[] data)
     {
-        string byteArrayToString = System.Text.Encoding.Default.GetString(data);
+        string byteArrayToString = System.Text.Encoding.UTF8.GetString(data);
         Dictionary<string, object> dict = new Dictionary<string, object>();
         foreach (var s in byteArrayToString.Split('\n'))
         {

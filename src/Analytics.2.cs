@@ -98,7 +98,7 @@ public static partial class Analytics {
         builder.Append(pair.Value.ToString());
       }
       else {
-        builder.Append("\"" + pair.Value.ToString().Replace("\n", "\\n").Replace("\r", "\\r").Replace("\"", "\\\"").Replace("'", "\\'") + "\"");
+        builder.Append("\"" + pair.Value.ToString().Replace("\\", "\\\\").Replace("\n", "\\n").Replace("\r", "\\r").Replace("\"", "\\\"") + "\"");
       }
     }
     builder.Append("}}");
@@ -196,7 +196,7 @@ public static partial class Analytics {
       string boostKey = "BoostUsed";
       Dictionary<string, object> boostData = new Dictionary<string, object> {
         { "BoostName", name.ToString() },
-        { "CoinCost", boosts.GetState(name) }
+        { "CoinCost", boosts.GetCoinCost(name) }
       };
       Emit(boostKey, boostData);
     }
@@ -312,7 +312,9 @@ public static partial class Analytics {
 
   public static void ReportAccountLeveledUp(int levelIndex) {
     const string key = "AccountLeveledUp";
-    Dictionary<string, object> analyticsData = new Dictionary<string, object> { };
+    Dictionary<string, object> analyticsData = new Dictionary<string, object> {
+      { "LevelIndex", levelIndex }
+    };
     Emit(key, analyticsData);
   }
 

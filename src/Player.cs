@@ -451,7 +451,7 @@ public class Player : Singleton<Player>
         
         for (int i = 0; i < result.LevelsGained; i++)
         {
-        	Analytics.ReportAccountLeveledUp(accountLevelIndex + 1 - result.LevelsGained + 1);
+        	Analytics.ReportAccountLeveledUp(accountLevelIndex + 1 - result.LevelsGained + i + 1);
         }
 
         // LeveledUp fires on every call, even when no level was gained, with the current level

@@ -11,8 +11,7 @@ public static class XMLSerializerHelper
     public static void SerializeObject<Ty>(Ty objectToSerialize, string fileName)
     {
         XmlSerializer serializer = new XmlSerializer(objectToSerialize.GetType());
-        TextWriter writer = new StreamWriter(fileName);
-        serializer.Serialize(writer, objectToSerialize);
-        writer.Close();
+        using (TextWriter writer = new StreamWriter(fileName))
+            serializer.Serialize(writer, objectToSerialize);
     }
 }

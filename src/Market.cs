@@ -301,8 +301,8 @@ public class Market : Singleton<Market>, IStoreListener
             go.MakeUnavailable();
         }
 
-        ChangeState(States.NotLoaded);
         initFailureReason = error;
+        ChangeState(States.NotLoaded);
     }
 
     void IStoreListener.OnInitialized(IStoreController storeController, IExtensionProvider storeExtensions)
@@ -842,7 +842,7 @@ public class Market : Singleton<Market>, IStoreListener
 
 
 		//getting the result rarity
-		while (resultMockTotalDropChanceForRarity < resultDropChance) {
+		while (resultRarityRollIndex < 0 || resultMockTotalDropChanceForRarity < resultDropChance) {
 			resultRarityRollIndex++;
 			resultMockTotalDropChanceForRarity += option.Rarities[resultRarityRollIndex].dropChance;
 		}

@@ -1,6 +1,7 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Threading.Tasks;
 using Parse;
 
@@ -61,7 +62,7 @@ public class AnnouncementManager : Singleton<AnnouncementManager>
         
         // Without a saved time, the default string gives a date far enough back that the first
         // check passes the 20-hour test.
-        var lastCheckDate = DateTime.Parse(PlayerPrefs.GetString(LAST_ANNOUNCEMENT_TIME, ANNOUNCEMENT_TIME_FORMAT)).ToUniversalTime();
+        var lastCheckDate = DateTime.Parse(PlayerPrefs.GetString(LAST_ANNOUNCEMENT_TIME, ANNOUNCEMENT_TIME_FORMAT), CultureInfo.InvariantCulture).ToUniversalTime();
 
         // && binds tighter than ||, so debugging forces a check regardless of the count and
         // elapsed time.
@@ -144,7 +145,7 @@ public class AnnouncementManager : Singleton<AnnouncementManager>
 			        }
 			        // The check time is saved only after an image announcement is shown, so other
 			        // paths do not delay the next check.
-			        PlayerPrefs.SetString(LAST_ANNOUNCEMENT_TIME, DateTime.Now.ToString());
+			        PlayerPrefs.SetString(LAST_ANNOUNCEMENT_TIME, DateTime.Now.ToString(CultureInfo.InvariantCulture));
 			        PlayerPrefs.SetInt(ANNOUNCEMENT_SHOWN_TIMES, announcementShownTimes);
 			        PlayerPrefs.Save();
 			        Analytics.ReportAnnouncementImpression(announcement, complete, announcementShownTimes);

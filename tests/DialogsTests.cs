@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using Host;
@@ -344,6 +345,34 @@ public class DialogsTests
             var player = ToAnnouncement();
             player.RunScript(new[] { "tap ImageAnnouncementDialog/closeButton", "wait 2" });
             Assert.Equal("TitleMenu", KeyMenu());
+        });
+    }
+
+    [Fact]
+    public void AnAnnouncementShownUnderOneCultureIsCheckedAgainAfterTheDeviceChangesRegion()
+    {
+        WithAnnouncement("Collection", () =>
+        {
+            var data = Runs.NewDataFolder();
+            var culture = CultureInfo.CurrentCulture;
+            try
+            {
+                CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+                var player = Runs.PastTutorial(data);
+                player.RunScript(new[] { "tap settingsButton", "wait 1", "key Escape", "wait 2", "tap ImageAnnouncementDialog/closeButton", "wait 2" });
+
+                // Started again under another culture, in a debug build whose settings button forces the next check.
+                CultureInfo.CurrentCulture = new CultureInfo("en-US");
+                player = Runs.Start(data, debugBuild: true);
+                player.Run("wait 3");
+                QA.TestHacks.SkipTutorial();
+                player.RunScript(new[] { "wait 1", "tap settingsButton", "wait 1", "tap announcementDebugButton", "key Escape", "wait 2" });
+                Assert.Equal("ImageAnnouncementDialog", KeyMenu());
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
         });
     }
 

@@ -71,6 +71,7 @@ public class MenuController : Singleton<MenuController>, BasicButton.IClickHandl
     private LayerMask keySharedLayer;
     
     private bool menuPushStarted = false;
+    private Coroutine pushRoutine;
     private bool backLocked;
     
     bool BasicButton.IClickHandler.OnClicked( BasicButton source ) {
@@ -249,6 +250,12 @@ public class MenuController : Singleton<MenuController>, BasicButton.IClickHandl
         if( menu.IsDialog )
             Push( menu, true );
         else {
+            // A dialog push still waiting for its frame is dropped with the rest, so the screen's
+            // own push is not.
+            if( menuPushStarted ) {
+                StopCoroutine( pushRoutine );
+                menuPushStarted = false;
+            }
             // Each Pop starts a coroutine that removes its entry before yielding, so Count falls
             // on every pass and the loop ends.
             while( stack.Count > 0 )
@@ -258,7 +265,7 @@ public class MenuController : Singleton<MenuController>, BasicButton.IClickHandl
     }
 
     private void Push( Menu menu, bool updateShared ) {
-        StartCoroutine( PushRoutine( menu, updateShared ) );
+        pushRoutine = StartCoroutine( PushRoutine( menu, updateShared ) );
     }
 
     private IEnumerator PushRoutine( Menu menu, bool updateShared ) {

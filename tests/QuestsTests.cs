@@ -135,18 +135,23 @@ public class QuestsTests
         Assert.Contains("mainlineQuestStatus/description: Unlock a character", player.Show());
     }
 
-    [Fact]
-    public void TheRateDialogAsksAtItsPlayCountAndNoStopsIt()
+    // The fifth round, which completes the first mainline quest, its mail claimed: the rate dialog is due.
+    static HeadlessPlayer ToRateDialogDue()
     {
         var data = Runs.NewDataFolder();
         Runs.ToTitle(data);
         var player = RestartWith(data, save => save.SetInt("Plays", 4));
         QA.TestHacks.SkipTutorial();
         player.Run("wait 1");
-
-        // The round completes the first mainline quest; its mail comes first.
         PlayRoundUntil(player, "MailDialog");
         player.Run("tap MailDialog/claimButton");
+        return player;
+    }
+
+    [Fact]
+    public void TheRateDialogAsksAtItsPlayCountAndNoStopsIt()
+    {
+        var player = ToRateDialogDue();
         var shown = player.Show();
         for (int i = 0; i < 30 && !shown.Contains("RateDialog"); i++)
         {
@@ -159,5 +164,19 @@ public class QuestsTests
         Assert.StartsWith("menus: PostGameMenu", player.Show());
         Assert.DoesNotContain("RateDialog", player.Show().Split('\n')[0]);
         Assert.True(Persistence.GetBool("HasRated", false));
+    }
+
+    [Fact]
+    public void TheCollectionFooterTappedAsTheRateDialogOpensGoesHomeToTheCollection()
+    {
+        var player = ToRateDialogDue();
+        // The frame the rate dialog is asked for, its push still waiting for the next frame.
+        for (int i = 0; i < 900 && Persistence.GetInt("PlaysRateLastShown", -1) < 0; i++)
+        {
+            player.RunFrames(1);
+        }
+
+        player.RunScript(new[] { "tap leftFooterButton", "wait 2" });
+        Assert.StartsWith("menus: TitleMenu > CollectionDialog", player.Show());
     }
 }

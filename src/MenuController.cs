@@ -439,7 +439,7 @@ public class MenuController : Singleton<MenuController>, BasicButton.IClickHandl
 
     /// <summary>
     /// Ends once both coin and gem animations end. If neither counter differs from the player, no
-    /// animation starts and the promise is never raised.
+    /// animation starts and the promise is raised on the next frame, once the caller has subscribed.
     /// </summary>
     public EndPromise AnimateEconomyUpdate() {
         var promise = new EndPromise.Invokable();
@@ -458,7 +458,14 @@ public class MenuController : Singleton<MenuController>, BasicButton.IClickHandl
             waits++;
             gemCounter.AnimateTo( Player.Shared.Gems, economyAnimationDuration ).DidEnd( callback );
         }
+        if( waits == 0 )
+            StartCoroutine( RaiseDidEndNextFrame( promise ) );
 
         return promise;
+    }
+
+    private IEnumerator RaiseDidEndNextFrame( EndPromise.Invokable promise ) {
+        yield return null;
+        promise.RaiseDidEnd();
     }
 }

@@ -112,6 +112,7 @@ public abstract class NumericCounter : MonoBehaviour
 	{
 		if (warnIndex != index)
 		{
+			promise.RaiseDidEnd();
 			yield break;
 		}
 
@@ -119,6 +120,7 @@ public abstract class NumericCounter : MonoBehaviour
 		{
 			yield return StartCoroutine(Flash(warnFlashColor, warnFlashDuration));
 		}
+		promise.RaiseDidEnd();
 	}
 
 	private IEnumerator RollNumberTo(int startValue, int targetValue, float duration)

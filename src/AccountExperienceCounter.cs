@@ -23,6 +23,11 @@ public class AccountExperienceCounter : MonoBehaviour
 		Singleton<Player>.Shared.ExperienceChanged += OnExperienceChanged;
 	}
 
+	protected void OnDestroy()
+	{
+		Singleton<Player>.Shared.ExperienceChanged -= OnExperienceChanged;
+	}
+
 	/// <summary>
 	/// The passed value is ignored; MakeLive rereads level, experience and threshold together.
 	/// </summary>

@@ -85,6 +85,10 @@ public class BoostToggle : MonoBehaviour, BasicButton.IClickHandler {
 		Singleton<Boosts>.Shared.BoostDidChangeState += OnBoostDidChangeState;
 	}
 
+	protected void OnDestroy() {
+		Singleton<Boosts>.Shared.BoostDidChangeState -= OnBoostDidChangeState;
+	}
+
 	void OnBoostDidChangeState(BoostNames name, bool state) {
 		if (name != boostName) { return; }
 

@@ -26,12 +26,17 @@ public class DailyQuestStatus : MonoBehaviour
     private Quest quest;
 
     /// <summary>
-    /// The timer subscription is never removed, so Player.Shared keeps a reference to this
-    /// component after it is destroyed.
+    /// The timer subscription is removed in OnDestroy, with the quest's.
     /// </summary>
     protected void Start()
     {
         Player.Shared.DailyTimerTicked += OnTimerTicked;
+    }
+
+    protected void OnDestroy()
+    {
+        Player.Shared.DailyTimerTicked -= OnTimerTicked;
+        ChangeQuest(null);
     }
 
     /// <summary>

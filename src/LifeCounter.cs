@@ -42,6 +42,12 @@ public class LifeCounter : MonoBehaviour
         Singleton<Player>.Shared.GrowthTimerTicked += OnGrowthTimerTicked;
     }
 
+    protected void OnDestroy()
+    {
+        Singleton<Player>.Shared.LivesChanged -= OnLivesChanged;
+        Singleton<Player>.Shared.GrowthTimerTicked -= OnGrowthTimerTicked;
+    }
+
     public void ResetAnimation()
     {
         if (lifeSpendAnimation != null)

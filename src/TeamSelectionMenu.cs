@@ -108,6 +108,12 @@ public class TeamSelectionMenu : Singleton<TeamSelectionMenu>, BasicButton.IClic
         Player.Shared.BonusSlotUnlocked += UpdatePendingTeamMemberViews;
     }
 
+    protected void OnDestroy()
+    {
+        Team.Shared.TeamMemberUpdated -= OnTeamMemberUpdated;
+        Player.Shared.BonusSlotUnlocked -= UpdatePendingTeamMemberViews;
+    }
+
 
     /// <summary>
     /// Fills views in order: members, then empty slots up to the limit, then at most one

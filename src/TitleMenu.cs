@@ -296,6 +296,13 @@ public class TitleMenu : Singleton<TitleMenu>, BasicButton.IClickHandler, IMenuL
         InterfaceElements other = elements == wideElements ? tallElements : wideElements;
         other.Container.gameObject.SetActive(false);
     }
+
+    protected void OnDestroy()
+    {
+        Player.Shared.MainlineQuestChanged -= OnMainlineQuestChanged;
+        Player.Shared.DailyQuestChanged -= OnDailyQuestChanged;
+        Player.Shared.DailyTimerTicked -= OnDailyTimerTicked;
+    }
         
     private void OnMainlineQuestChanged(Quest quest)
     {

@@ -51,7 +51,10 @@ public class ProgressBar : MonoBehaviour {
             var maskRect = mask.rectTransform;
 
             maskRect.anchorMin = maskRect.anchorMax = new Vector2(0.0f, 0.5f);
-            maskRect.anchoredPosition3D = foreRect.anchoredPosition3D;
+            // Once the foreground sits under the mask, its position is relative to the mask and
+            // the mask keeps its own.
+            if( foreRect.parent != maskRect )
+                maskRect.anchoredPosition3D = foreRect.anchoredPosition3D;
 
             var size = fore.size;
             foreRect.sizeDelta = maskRect.sizeDelta = size;

@@ -73,10 +73,10 @@ public class BasicButton : UIBehaviour, IPointerDownHandler, IPointerExitHandler
 	void IDragHandler.OnDrag(PointerEventData eventData) {
 		//Only cancels the button's release result if something is blocking
 		//from the outside.
-		if (transform.parent != null && ExecuteEvents.ExecuteHierarchy(transform.parent.gameObject, eventData, ExecuteEvents.dragHandler) != null) {
-			// Clearing the press here without calling OnReleased leaves the bump in place until
-			// OnEndDrag restores it.
+		if (transform.parent != null && ExecuteEvents.ExecuteHierarchy(transform.parent.gameObject, eventData, ExecuteEvents.dragHandler) != null && pointerId != null) {
+			// The press ends here as cancelled, so the bump is restored and no click follows.
 			pointerId = null;
+			OnReleased(true);
 		}
 	}
 	void IEndDragHandler.OnEndDrag(PointerEventData eventData) {
@@ -107,7 +107,7 @@ public class BasicButton : UIBehaviour, IPointerDownHandler, IPointerExitHandler
 		}
 	}
 
-	protected void OnDisabled() {
+	protected override void OnDisable() {
 		if (pointerId != null) {
 			pointerId = null;
 			OnReleased(true);

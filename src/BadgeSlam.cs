@@ -45,15 +45,13 @@ public class BadgeSlam : MonoBehaviour {
 
 	protected IEnumerator PlayRoutine(CancelablePromise.Invokable promise) {
 		float timer = 0f;
-		// Time advances both before and after the yield, so the animation runs about twice as fast
-		// as zoomDuration.
+		// Time advances once a frame, after the yield, so the animation lasts zoomDuration.
 		while (timer < zoomDuration && playPromise == promise && ! promise.IsCancelling) {
 			if (graphic != null) {
 				graphic.color = new Color(1f, 1f, 1f, Mathf.Lerp(0f, 1f, timer / zoomDuration));
 			}
 			transform.localScale = Vector3.one * Mathf.Lerp(zoomScale, 1f, timer / zoomDuration) * zoomBase;
 			transform.localEulerAngles = new Vector3(0f, 0f, Mathf.Lerp(zoomRotation, 0f, timer / zoomDuration));
-			timer += Time.unscaledDeltaTime;
 			yield return null;
 			timer += Time.unscaledDeltaTime;
 		}

@@ -192,8 +192,8 @@ public class MenuController : Singleton<MenuController>, BasicButton.IClickHandl
             return;
         }
         StartCoroutine( LockAndUnlockBackButton() );
-        // Throws when the stack is empty, as KeyMenu is then null.
-        Debug.Log( KeyMenu.name + " menu onBackClicked" );
+        if( KeyMenu != null )
+            Debug.Log( KeyMenu.name + " menu onBackClicked" );
         Menu menu = KeyMenu;
         if( (bool)menu )
             menu.NotifyBackClicked();
@@ -404,9 +404,9 @@ public class MenuController : Singleton<MenuController>, BasicButton.IClickHandl
             playPanelGroup.interactable = keyMenu.PlayPanel;
         }
 
-        // Runs even when the stack is empty, and keyMenu is then null.
-        saleBannerAnimator.SetBool( IsTitleMenu, 
-            keyMenu.gameObject == TitleMenu.Shared.gameObject || keyMenu.gameObject == TeamSelectionMenu.Shared.gameObject );
+        // With the stack empty keyMenu is null, and the flag is off.
+        saleBannerAnimator.SetBool( IsTitleMenu, keyMenu != null &&
+            ( keyMenu.gameObject == TitleMenu.Shared.gameObject || keyMenu.gameObject == TeamSelectionMenu.Shared.gameObject ) );
     }
     
     private bool HandleMenuEvent< HandlerTy >( System.Func< HandlerTy, bool > emit ) where HandlerTy : class {

@@ -30,7 +30,7 @@ public class TimerViewCountdown : TimerView
 	{
 		// Only the latest coroutine is kept, so an earlier one started by a second RunCountDown
 		// call is not stopped here.
-		if (coroutine != null)
+		if (coroutine != null && MenuController.Shared != null)
 			MenuController.Shared.StopCoroutine(coroutine);
 
 		SoundPlayer.StopClip(countDownTickSound);

@@ -71,6 +71,7 @@ public class MenuController : Singleton<MenuController>, BasicButton.IClickHandl
     private LayerMask keySharedLayer;
     
     private bool menuPushStarted = false;
+    private Coroutine pushRoutine;
     private bool backLocked;
     
     bool BasicButton.IClickHandler.OnClicked( BasicButton source ) {
@@ -191,8 +192,8 @@ public class MenuController : Singleton<MenuController>, BasicButton.IClickHandl
             return;
         }
         StartCoroutine( LockAndUnlockBackButton() );
-        // Throws when the stack is empty, as KeyMenu is then null.
-        Debug.Log( KeyMenu.name + " menu onBackClicked" );
+        if( KeyMenu != null )
+            Debug.Log( KeyMenu.name + " menu onBackClicked" );
         Menu menu = KeyMenu;
         if( (bool)menu )
             menu.NotifyBackClicked();
@@ -249,6 +250,12 @@ public class MenuController : Singleton<MenuController>, BasicButton.IClickHandl
         if( menu.IsDialog )
             Push( menu, true );
         else {
+            // A dialog push still waiting for its frame is dropped with the rest, so the screen's
+            // own push is not.
+            if( menuPushStarted ) {
+                StopCoroutine( pushRoutine );
+                menuPushStarted = false;
+            }
             // Each Pop starts a coroutine that removes its entry before yielding, so Count falls
             // on every pass and the loop ends.
             while( stack.Count > 0 )
@@ -258,7 +265,7 @@ public class MenuController : Singleton<MenuController>, BasicButton.IClickHandl
     }
 
     private void Push( Menu menu, bool updateShared ) {
-        StartCoroutine( PushRoutine( menu, updateShared ) );
+        pushRoutine = StartCoroutine( PushRoutine( menu, updateShared ) );
     }
 
     private IEnumerator PushRoutine( Menu menu, bool updateShared ) {
@@ -397,9 +404,9 @@ public class MenuController : Singleton<MenuController>, BasicButton.IClickHandl
             playPanelGroup.interactable = keyMenu.PlayPanel;
         }
 
-        // Runs even when the stack is empty, and keyMenu is then null.
-        saleBannerAnimator.SetBool( IsTitleMenu, 
-            keyMenu.gameObject == TitleMenu.Shared.gameObject || keyMenu.gameObject == TeamSelectionMenu.Shared.gameObject );
+        // With the stack empty keyMenu is null, and the flag is off.
+        saleBannerAnimator.SetBool( IsTitleMenu, keyMenu != null &&
+            ( keyMenu.gameObject == TitleMenu.Shared.gameObject || keyMenu.gameObject == TeamSelectionMenu.Shared.gameObject ) );
     }
     
     private bool HandleMenuEvent< HandlerTy >( System.Func< HandlerTy, bool > emit ) where HandlerTy : class {
@@ -432,7 +439,7 @@ public class MenuController : Singleton<MenuController>, BasicButton.IClickHandl
 
     /// <summary>
     /// Ends once both coin and gem animations end. If neither counter differs from the player, no
-    /// animation starts and the promise is never raised.
+    /// animation starts and the promise is raised on the next frame, once the caller has subscribed.
     /// </summary>
     public EndPromise AnimateEconomyUpdate() {
         var promise = new EndPromise.Invokable();
@@ -451,7 +458,14 @@ public class MenuController : Singleton<MenuController>, BasicButton.IClickHandl
             waits++;
             gemCounter.AnimateTo( Player.Shared.Gems, economyAnimationDuration ).DidEnd( callback );
         }
+        if( waits == 0 )
+            StartCoroutine( RaiseDidEndNextFrame( promise ) );
 
         return promise;
+    }
+
+    private IEnumerator RaiseDidEndNextFrame( EndPromise.Invokable promise ) {
+        yield return null;
+        promise.RaiseDidEnd();
     }
 }

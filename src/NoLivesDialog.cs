@@ -51,11 +51,11 @@ public class NoLivesDialog: Singleton<NoLivesDialog>, BasicButton.IClickHandler,
         // the last life gained, and an ad is ready.
         if (Singleton<Player>.Shared.HasWatchedAdSinceLastLifeGained || Singleton<Player>.Shared.Lives > 0 || !Singleton<Ads>.Shared.IsReadyToPlay)
         {
-            Analytics.ReportAdPresented(Ads.AdWatchReasons.ExtraLife);
             watchAdButton.gameObject.SetActive(false);
         }
         else
         {
+            Analytics.ReportAdPresented(Ads.AdWatchReasons.ExtraLife);
             watchAdButton.gameObject.SetActive(true);
         }
     }

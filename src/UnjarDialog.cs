@@ -74,6 +74,7 @@ public class UnjarDialog : Singleton<UnjarDialog>, BasicButton.IClickHandler, IM
   private Character character;
   private int gemCount;
   private int coinCount;
+  private bool isFinishing;
 
   public UnjarDialog() { }
 
@@ -84,6 +85,7 @@ public class UnjarDialog : Singleton<UnjarDialog>, BasicButton.IClickHandler, IM
     // Stops any running prepare, popped or finish coroutine so a hidden dialog never keeps fading
     // the backdrop or flying rewards.
     StopAllCoroutines();
+    isFinishing = false;
   }
   void IMenuListener.OnSuspended() { }
   void IMenuListener.OnResumed() { }
@@ -124,9 +126,9 @@ public class UnjarDialog : Singleton<UnjarDialog>, BasicButton.IClickHandler, IM
   #endregion
 
   public bool IsAnimationRunning {
-    // Only the reward storms count as animation; the jar pop and backdrop fades do not block
-    // input.
-    get { return CancelablePromise.IsRunning(coinPromise) || CancelablePromise.IsRunning(gemPromise); }
+    // The reward storms and the finish until the dialog hides count as animation; the jar pop and
+    // backdrop fades do not block input.
+    get { return isFinishing || CancelablePromise.IsRunning(coinPromise) || CancelablePromise.IsRunning(gemPromise); }
   }
 
   protected void Awake() {
@@ -321,6 +323,7 @@ public class UnjarDialog : Singleton<UnjarDialog>, BasicButton.IClickHandler, IM
   /// dismiss.
   /// </summary>
   private void Finish() {
+    isFinishing = true;
     StartCoroutine(FinishIE());
   }
 
@@ -351,6 +354,7 @@ public class UnjarDialog : Singleton<UnjarDialog>, BasicButton.IClickHandler, IM
 
     // Hiding runs OnDisable, which hides the jar, unloads the doll and destroys the particles.
     Singleton<MenuController>.Shared.Hide(this);
+    isFinishing = false;
   }
 
   private void ShowParticleEffect() {

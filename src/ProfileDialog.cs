@@ -232,8 +232,8 @@ public class ProfileDialog : Singleton<ProfileDialog>, BasicButton.IClickHandler
         nameLabel.fontSharedMaterial = character.Rarity.NameFontMaterial;
         rarityBadge.color = character.Rarity.RarityColor;
         rarityLabel.text = I2.Loc.ScriptLocalization.Get(character.Rarity.DisplayName);
-        // Each call adds another handler; OnEnded removes only one of them, so repeated calls
-        // leave extra subscriptions behind.
+        // Removed first, so repeated calls keep a single handler for OnEnded to remove.
+        record.BecameOwned -= DidBecomeOwned;
         record.BecameOwned += DidBecomeOwned;
 
         if (showMode == ShowModes.DuplicateScan)

@@ -55,9 +55,19 @@ public class CollectionTests
         Assert.Contains(Profile + "nameLabel: Apple", again);
         Assert.Contains("button " + Profile + "closeButton", again);
 
-        Runs.Start(data).Run("wait 1");
+        var restarted = Runs.Start(data);
+        restarted.Run("wait 1");
         Assert.True(Record("Apple").IsScanned);
         Assert.False(Record("Apple").IsOwned);
+
+        // Its tile opens the profile; once that is closed, the character becoming owned reaches no closed profile.
+        QA.TestHacks.SkipTutorial();
+        restarted.RunScript(new[] { "wait 3", "tap leftFooterButton", "wait 1", "tap " + AllTiles + "#1", "wait 1", "tap ProfileDialog/closeButton", "wait 1" });
+        using (var save = Persistence.BeginSave())
+        {
+            Record("Apple").MakeOwned(save);
+        }
+        Assert.True(Record("Apple").IsOwned);
     }
 
     [Fact]

@@ -43,7 +43,7 @@ public class RecipePartView : MonoBehaviour
     }
 
     /// <summary>
-    /// Init subscribes to six record events and does not unsubscribe, so a view should be
+    /// Init subscribes to six record events, which OnDestroy removes, so a view should be
     /// initialised only once.
     /// </summary>
     public void Init(Character character)
@@ -177,6 +177,19 @@ public class RecipePartView : MonoBehaviour
         }
 
         UpdateStatus();
+    }
+
+    private void OnDestroy()
+    {
+        if (this.record != null)
+        {
+            this.record.BecameOwned -= UpdateOwnedAndScanned;
+            this.record.BecameNew -= UpdateNewState;
+            this.record.BecameScanned -= UpdateOwnedAndScanned;
+            this.record.BecameRevealed -= UpdateOwnedAndScanned;
+            this.record.LevelOrExperienceChanged -= UpdateLevelOrExperience;
+            this.record.RaisedLevelCap -= UpdateLevelOrExperience;
+        }
     }
 
     public void UpdateNewState(bool isNew)

@@ -52,7 +52,7 @@ public class RecipeView : MonoBehaviour {
 					numFound++;
 				}
 				// Each record's BecameOwned is subscribed so the counter or owned list refreshes
-				// when a piece is won; Init adds a handler per call and nothing here removes it.
+				// when a piece is won; Init adds a handler per call and OnDestroy removes it.
 				record.BecameOwned += this.OnBecameOwned;
 				RecipePartView recipePart = Instantiate<RecipePartView>(recipePartViewPrefab);
 				recipePart.Init(c);
@@ -112,6 +112,12 @@ public class RecipeView : MonoBehaviour {
 		unfilteredOwnedHeader.gameObject.SetActive(recipe == null);
 		unfilteredAllHeader.gameObject.SetActive(recipe == null);
     }
+
+	protected void OnDestroy() {
+		foreach(Character c in recipe != null ? recipe.GetCharacters() : Shopdex.Main.Characters) {
+			Singleton<Player>.Shared.GetRecord(c).BecameOwned -= this.OnBecameOwned;
+		}
+	}
 
     /// <summary>
     /// Recounts from scratch rather than incrementing, so duplicate or repeated ownership events

@@ -56,6 +56,7 @@ public class BuyGemsPanel : MonoBehaviour, BasicButton.IClickHandler
 				priceCrossOff.gameObject.SetActive(true);
 				discountLabel.SetActive(true);
 				costText.text = option.LocalizedCost.ToString();
+				costTextFull.gameObject.SetActive(true);
 				costTextFull.text = option.LocalizedCostFull.ToString();
 			}
 			else
@@ -63,8 +64,6 @@ public class BuyGemsPanel : MonoBehaviour, BasicButton.IClickHandler
 				discountLabel.SetActive(false);
 				priceCrossOff.gameObject.SetActive(false);
 				costText.text = option.LocalizedCost.ToString();
-				// Hidden here but never reactivated in the discounted branch, which relies on it
-				// staying active.
 				costTextFull.gameObject.SetActive(false);
 			}
 		}

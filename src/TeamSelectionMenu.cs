@@ -182,7 +182,7 @@ public class TeamSelectionMenu : Singleton<TeamSelectionMenu>, BasicButton.IClic
             {
                 MenuController.Shared.AnimateEconomyUpdate();
                 UpdatePendingTeamMemberViews();
-                pendingTeamMemberViews[2].PlayUnlockEffect();
+                pendingTeamMemberViews[Team.Shared.MemberLimit - 1].PlayUnlockEffect();
             }
             else
             {

@@ -221,10 +221,11 @@ public class Tutorial: Singleton<Tutorial>
 			// Call and clear any one-shot subscribers.
 			if (Tutorial.OnPumped != null)
 			{
-				Tutorial.OnPumped();
 				// Handlers run once after the next pump and are then dropped. A caller needing
 				// another notification must subscribe again.
+				var onPumped = Tutorial.OnPumped;
 				Tutorial.OnPumped = null;
+				onPumped();
 			}
 
 			yield return null;
@@ -345,7 +346,7 @@ public class Tutorial: Singleton<Tutorial>
 
 				// No dialog and no coin top-up here, but navigation stays limited to jar
 				// unlocking.
-				if (game.State == Game.States.PostGame || isModalDialog || menu.KeyMenu.gameObject == Singleton<PlayMenu>.Shared.gameObject)
+				if (game.State == Game.States.PostGame || (isModalDialog && menu.KeyMenu.gameObject != Singleton<BuyDialog>.Shared.gameObject) || menu.KeyMenu.gameObject == Singleton<PlayMenu>.Shared.gameObject)
 				{
 					// We're in end-levelmode, or we're in the settings dialog.
 					// Don't show the navigate to jars dialog just yet.

@@ -144,7 +144,7 @@ public class AnnouncementManager : Singleton<AnnouncementManager>
 			        }
 			        // The check time is saved only after an image announcement is shown, so other
 			        // paths do not delay the next check.
-			        PlayerPrefs.SetString(LAST_ANNOUNCEMENT_TIME, DateTime.Now.ToString());
+			        PlayerPrefs.SetString(LAST_ANNOUNCEMENT_TIME, DateTime.Now.ToString("o"));
 			        PlayerPrefs.SetInt(ANNOUNCEMENT_SHOWN_TIMES, announcementShownTimes);
 			        PlayerPrefs.Save();
 			        Analytics.ReportAnnouncementImpression(announcement, complete, announcementShownTimes);

@@ -232,7 +232,7 @@ public class CharacterRecord : ScriptableObject {
         save.SetBool(GetKey(IsOwnedKeyFormat), isOwned);
         // The date is saved and re-parsed through the same local string form, so the cached value
         // matches what Bind will later read back.
-        save.SetString(GetKey(UnlockDateKeyFormat), DateTime.Now.ToString());
+        save.SetString(GetKey(UnlockDateKeyFormat), DateTime.Now.ToString("o"));
         unlockedDate = Convert.ToDateTime(DateTime.Now.ToString());
         Debug.LogFormat(this, "Took ownership of {0} at {1}", character.name, DateTime.Now.ToString("d"));
 
@@ -280,7 +280,7 @@ public class CharacterRecord : ScriptableObject {
         save.SetBool(GetKey(IsScannedKeyFormat), isScanned);
         // Scanning also overwrites the stored unlock date, but the cached unlockedDate is not
         // updated until the next Bind.
-        save.SetString(GetKey(UnlockDateKeyFormat), DateTime.Now.ToString());
+        save.SetString(GetKey(UnlockDateKeyFormat), DateTime.Now.ToString("o"));
         Debug.LogFormat(this, "Marked {0} as scanned", character.name);
 
         if (BecameScanned != null)

@@ -138,6 +138,13 @@ public class SpecialOfferDialog : Singleton<SpecialOfferDialog>, BasicButton.ICl
         }
     }
 
+    protected void OnDisable() {
+        Market market = Singleton<Market>.Shared;
+        if(market) {
+            market.StateChanged -= OnMarketStateChanged;
+        }
+    }
+
     /// <summary>
     /// A null option leaves the texts as they were.
     /// </summary>
@@ -287,7 +294,7 @@ public class SpecialOfferDialog : Singleton<SpecialOfferDialog>, BasicButton.ICl
             print("SO popup: not showing. Shown within last 20 hrs");
             return false;
         }
-        PlayerPrefs.SetString(LAST_SPECIAL_OFFER_TIME, DateTime.Now.ToString());
+        PlayerPrefs.SetString(LAST_SPECIAL_OFFER_TIME, DateTime.Now.ToString("o"));
         PlayerPrefs.Save();
         int shownCount = PlayerPrefs.GetInt(SPECIAL_OFFER_SHOWN_COUNT, 0);
         if(shownCount > MaximumSpecialOfferShownCount) {

@@ -140,6 +140,7 @@ public class GestureTutorial : MonoBehaviour
 			if (stateTimer >= enterLeaveDuration)
 			{
 				state = States.Left;
+				stateTimer = 0f;
 				hand.enabled = false;
 			}
 			break;

@@ -97,7 +97,7 @@ public class ImageAnnouncementDialog : Singleton<ImageAnnouncementDialog>, Basic
         }
 
         closeButton.SetActive(true);
-        yield return www.isDone;
+        yield return www;
 
         spinner.gameObject.SetActive(false);
         announcementImage.enabled = true;

@@ -4,6 +4,7 @@ using Parse;
 using TMPro;
 using System.Collections.Generic;
 using System;
+using System.Globalization;
 
 /// <summary>
 /// Full-screen special-offer pack dialog that also decides whether its popup and entry button
@@ -135,6 +136,13 @@ public class SpecialOfferDialog : Singleton<SpecialOfferDialog>, BasicButton.ICl
             }
             OnMarketStateChanged(market.State);
             market.StateChanged += OnMarketStateChanged;    
+        }
+    }
+
+    protected void OnDisable() {
+        Market market = Singleton<Market>.Shared;
+        if(market) {
+            market.StateChanged -= OnMarketStateChanged;
         }
     }
 
@@ -281,13 +289,13 @@ public class SpecialOfferDialog : Singleton<SpecialOfferDialog>, BasicButton.ICl
             return false;
         }
         // The default lies far in the past, so a first-ever check passes the 20-hour gap.
-        var lastShownTime = DateTime.Parse(PlayerPrefs.GetString(LAST_SPECIAL_OFFER_TIME, "2000-01-01T01:00:00.000"));
+        var lastShownTime = DateTime.Parse(PlayerPrefs.GetString(LAST_SPECIAL_OFFER_TIME, "2000-01-01T01:00:00.000"), CultureInfo.InvariantCulture);
         lastShownTime = lastShownTime.ToUniversalTime();
         if((DateTime.Now.ToLocalTime().Subtract(lastShownTime.ToLocalTime()) < new TimeSpan(20,0,0))) {
             print("SO popup: not showing. Shown within last 20 hrs");
             return false;
         }
-        PlayerPrefs.SetString(LAST_SPECIAL_OFFER_TIME, DateTime.Now.ToString());
+        PlayerPrefs.SetString(LAST_SPECIAL_OFFER_TIME, DateTime.Now.ToString(CultureInfo.InvariantCulture));
         PlayerPrefs.Save();
         int shownCount = PlayerPrefs.GetInt(SPECIAL_OFFER_SHOWN_COUNT, 0);
         if(shownCount > MaximumSpecialOfferShownCount) {

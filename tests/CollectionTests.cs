@@ -2,6 +2,7 @@ using System;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using Host;
 using StbImageWriteSharp;
 using UnityEngine;
 using Xunit;
@@ -67,9 +68,11 @@ public class CollectionTests
         Assert.Contains("button " + Profile + "closeButton", again);
 
         CultureInfo.CurrentCulture = new CultureInfo("en-US");
+        HeadlessPlayer restarted;
         try
         {
-            Runs.Start(data).Run("wait 1");
+            restarted = Runs.Start(data);
+            restarted.Run("wait 1");
         }
         finally
         {
@@ -78,6 +81,15 @@ public class CollectionTests
         Assert.True(Record("Apple").IsScanned);
         Assert.False(Record("Apple").IsOwned);
         Assert.InRange(Record("Apple").UnlockedDate, DateTime.Now.AddHours(-1), DateTime.Now);
+
+        // Its tile opens the profile; once that is closed, the character becoming owned reaches no closed profile.
+        QA.TestHacks.SkipTutorial();
+        restarted.RunScript(new[] { "wait 3", "tap leftFooterButton", "wait 1", "tap " + AllTiles + "#1", "wait 1", "tap ProfileDialog/closeButton", "wait 1" });
+        using (var save = Persistence.BeginSave())
+        {
+            Record("Apple").MakeOwned(save);
+        }
+        Assert.True(Record("Apple").IsOwned);
     }
 
     [Fact]

@@ -9,9 +9,9 @@ public class AssistPivotLerp : MonoBehaviour
 
 	public void LateUpdate()
 	{
-		// Moves by the gap between target and parent, not between target and self, every frame;
-		// Interpolation 0.5 with a gap of 2 adds 1 per frame.
-		transform.position += ( Target.transform.position - transform.parent.position ) * Interpolation;
+		// Moves by a share of the gap between target and self every frame; Interpolation 0.5 with
+		// a gap of 2 moves 1, then 0.5.
+		transform.position += ( Target.transform.position - transform.position ) * Interpolation;
 
 		Vector3 position = transform.position;
 		// Fixed depth keeps the pivot at z -0.1 whatever the lerp gives.

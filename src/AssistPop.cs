@@ -55,20 +55,18 @@ public class AssistPop : DropConsumeEffect {
         for (; animatedDrops < animeEventCount; animatedDrops++) {
             Drop drop = drops[animatedDrops];
 
-            if (drop == null) {
-                continue;
-            }
+            if (drop != null) {
+                drop.ChangeChainState(Doll.ChainStates.PopStarted);
+                SoundPlayer.Play(popSound, 1);
 
-            drop.ChangeChainState(Doll.ChainStates.PopStarted);
-            SoundPlayer.Play(popSound, 1);
-
-            for (int i = 0; i < popParticles.Length; i++) {
-                popParticles[i].transform.position = drop.transform.position;
-                popParticles[i].Play();
+                for (int i = 0; i < popParticles.Length; i++) {
+                    popParticles[i].transform.position = drop.transform.position;
+                    popParticles[i].Play();
+                }
             }
 
             // Only the last drop in the array turns gravity back on, stops the particles and plays
-            // a celebration sound, even if that slot is null and got skipped.
+            // a celebration sound, even if that slot is null.
             if (animatedDrops == drops.Length - 1) {
                 Play.Shared.GravityOn();
                 consumeDelay = 0.03f;

@@ -83,7 +83,8 @@ public class Chain : MonoBehaviour
 
     private SpriteRenderer NodeType(int length)
     {
-        return length < CoinsActivateLength ? Instantiate(nodePrefab) : Instantiate(coinNodePrefab);
+        // Either prefab stands in for the other when only one is set.
+        return (length < CoinsActivateLength && nodePrefab != null) || coinNodePrefab == null ? Instantiate(nodePrefab) : Instantiate(coinNodePrefab);
     }
 
     public void Add(Drop drop)
@@ -92,8 +93,7 @@ public class Chain : MonoBehaviour
 
         if (nodePrefab != null || coinNodePrefab != null)
         {
-            // Always uses nodePrefab, even when only coinNodePrefab is set.
-            newNode = Instantiate(nodePrefab);
+            newNode = NodeType(links.Count + 1);
             Hierarchy.ChangeParent(newNode, this, false);
             newNode.transform.localScale = new Vector3(0.5f, 0.5f, 1.0f);
             newNode.transform.SetLocalXY(Vector2.zero);

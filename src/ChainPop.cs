@@ -81,7 +81,7 @@ public class ChainPop : DropConsumeEffect
 					particles.Play();
 					Destroy(particles.gameObject, particles.duration - 0.1f);
 				}
-				if (animatedDrops == drops.Length - 1)
+				if (idx == drops.Length - 1)
 				{
                     if (!disableSound)
                         SoundPlayer.Play(celebrateSounds[Random.Range(0, celebrateSounds.Length)]);

@@ -11,8 +11,8 @@ public class PauseButton : BasicButton
 	/// <param name="isCancel">If set to <c>true</c> is cancel.</param>
 	protected override void OnReleased(bool isCancel)
 	{
-		// Pausing is only allowed during a running round with time left.
-		if (Play.Shared.State == Play.States.Running && !Play.Shared.IsPlayTimeOver) {
+		// Pausing is only allowed on a release over the button, during a running round with time left.
+		if (!isCancel && Play.Shared.State == Play.States.Running && !Play.Shared.IsPlayTimeOver) {
 			Play.Shared.scoreCounter.ManualDestroyTMP();
 			PauseDialog.Shared.Show();
 		}

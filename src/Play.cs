@@ -356,9 +356,8 @@ public class Play : Singleton<Play>,
 	public bool IsAssistActive {
 		get {
 			for (int i = 0; i < teamMembers.Length; i++) {
-				// Assumes every member has an assist; a member whose character has none makes this
-				// throw.
-				if (teamMembers[i].Assist.IsRunning)
+				// A member whose character has no assist is skipped.
+				if (teamMembers[i].Assist && teamMembers[i].Assist.IsRunning)
 					return true;
 			}
 
@@ -371,7 +370,7 @@ public class Play : Singleton<Play>,
 
 			for (int i = 0; i < teamMembers.Length; i++) {
 
-				if (teamMembers[i].Assist.IsRunning
+				if (teamMembers[i].Assist && teamMembers[i].Assist.IsRunning
 					&& (teamMembers[i].Assist is DropModifierAssist))
 					return true;
 			}
@@ -383,7 +382,7 @@ public class Play : Singleton<Play>,
 	public bool IsActiveAssistPausingTime {
 		get {
 			for (int i = 0; i < teamMembers.Length; i++) {
-				if (teamMembers[i].Assist.PausesTime
+				if (teamMembers[i].Assist && teamMembers[i].Assist.PausesTime
 					&& teamMembers[i].Assist.IsRunning)
 					return true;
 			}
@@ -398,8 +397,8 @@ public class Play : Singleton<Play>,
 	public bool IsAssistPressAllowed {
 		get {
 			return
-				playEntryTime > Mathf.Epsilon
-				&& !Tutorial.State.Play.IsTimerPaused;
+				playEntryTime <= Mathf.Epsilon
+				|| Tutorial.State.Play.IsTimerPaused;
 		}
 	}
 
@@ -586,10 +585,12 @@ public class Play : Singleton<Play>,
 
 
 	/// <summary>
-	/// Rebuilds assists and views like BeginRun, adding each member's score multiplier again onto
-	/// the running total.
+	/// Rebuilds assists and views like BeginRun, and the team's score multiplier from the new
+	/// members.
 	/// </summary>
 	public void CycleAssist () {
+		teamScorePer100 = 0;
+
 		teamMembers = new TeamMember[Singleton<Team>.Shared.MemberCount];
 
 		for (int i = 0; i < Singleton<Team>.Shared.MemberCount; i++) {
@@ -673,9 +674,7 @@ public class Play : Singleton<Play>,
 
 			Assist assist = teamMember.Assist;
 
-			// IsRunning is read before the null check, so a member without an assist makes this
-			// throw.
-			if (assist.IsRunning)
+			if (assist && assist.IsRunning)
 				assist.End ();
 
 			if (assist)
@@ -1440,7 +1439,7 @@ public class Play : Singleton<Play>,
 		for (int i = 0; i < teamMembers.Length; i++) {
 			TeamMember teamMember = teamMembers[i];
 
-			if (teamMember.Assist.IsRunning) { return; }
+			if (teamMember.Assist && teamMember.Assist.IsRunning) { return; }
 		}
 
 		TeamMember member = teamMembers[teamMemberIndex];
@@ -1680,7 +1679,7 @@ public class Play : Singleton<Play>,
 		for (int i = 0; i < teamMembers.Length; i++) {
 			TeamMember teamMember = teamMembers[i];
 
-			if (teamMember.Assist.IsRunning
+			if (teamMember.Assist && teamMember.Assist.IsRunning
 				&& !(teamMember.Assist is DropModifierAssist)) {
 				return;
 			}

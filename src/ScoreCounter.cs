@@ -374,12 +374,14 @@ public class ScoreCounter : MonoBehaviour
 
     public void ManualDestroyTMP()
     {
-        // Destroying does not empty the list; the coroutines still remove and destroy their own
-        // objects later.
+        // The coroutines that would still move and destroy these objects are stopped with them.
+        StopAllCoroutines();
         foreach (GameObject textObject in activeTextMeshObjects)
         {
             Destroy(textObject);
         }
+        activeTextMeshObjects.Clear();
+        remainingTime = 0;
         Play.Shared.GravityOn();
     }
 

@@ -66,7 +66,7 @@ public class ShakeButton : BasicButton
 
     protected override void OnReleased(bool isCancel)
     {
-        if(IsReady)
+        if(IsReady && !isCancel)
         {
             Play.Shared.OnShakePressed();
 

@@ -134,6 +134,10 @@ public class Shopdex : ScriptableObject {
 			while (desiredCount > currentCount) {
 				int selectedIndex = Random.Range(0, characters.Length);
 
+				// Once every colour is used up, the characters not yet chosen make the pool again.
+				if (remainingCharacters.Count == 0)
+					remainingCharacters = new List<Character>(characters).FindAll(x => !returnedCharacters.Contains(x));
+
 				Character selectedCharacter = RandomUtils.PickRandomWeighted(
 				                                                             remainingCharacters.ToArray(),
 				                                                             (record) => {

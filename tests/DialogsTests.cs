@@ -63,8 +63,12 @@ public class DialogsTests
     public void PauseFreezesTheRoundAndExitSpendsALifeAndGoesHome()
     {
         var player = Runs.PastTutorial(Runs.NewDataFolder());
-        player.RunScript(new[] { "tap playButton", "wait 6", "tap pauseButton", "wait 1" });
+        Runs.OwnFirstCharacter();
+        player.RunScript(new[] { "tap playButton", "wait 1", "tap goButton", "wait 6" });
+        // A chain's score popup cut short by the pause leaves no wait on the chef hats.
+        player.RunScript(new[] { "drag " + Runs.Points(Runs.FindChain(3)), "wait 0.1", "tap pauseButton", "wait 1" });
         Assert.Equal("PauseDialog", KeyMenu());
+        Assert.Equal(0f, Play.Shared.scoreCounter.remainingTime);
         Assert.Equal(0f, Time.timeScale);
         var left = Play.Shared.PlayTimeRemaining;
         player.Run("wait 3");

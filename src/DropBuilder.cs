@@ -176,14 +176,15 @@ public class DropBuilder : MonoBehaviour, BasicButton.IClickHandler
 
         if (File.Exists(FilePath))
         {
-            // Each line is a comma-separated name list; unknown names become null and lines that
-            // are not exactly four distinct entries are dropped.
+            // Each line is a comma-separated name list; unknown names become null, and lines that
+            // hold one or are not exactly four distinct entries are dropped.
             var loadedDropSets = File.ReadAllLines(FilePath)
                 .Select(x => x.Trim())
                 .Where(x => !string.IsNullOrEmpty(x))
                 .Select(x => x.Split(',').Select(y => y.Trim()).Where(y => !string.IsNullOrEmpty(y)))
                 .Select(x => x.Select(y => shopdex.Characters.FirstOrDefault(z => z.name == y)))
                 .Where(x => x.Count() == 4)
+                .Where(x => !x.Contains(null))
                 .Where(x => x.SequenceEqual(x.Distinct()))
                 .Select(x => new DropSet(x.ToArray()))
                 .ToList();

@@ -73,7 +73,7 @@ public class ToolsTests
     [Fact]
     public void TestHacksKeepHeartsTimeAndChargeToppedUpAndCycleTheAbilities()
     {
-        var player = StartWith(1, "QA.TestHacks {\"EnableUnlimitedHearts\": true, \"EnableUnlimitedTime\": true, \"EnableUnlimitedHelperCharge\": true, \"CycleAssistAbilities\": true}");
+        var player = StartWith(1, "QA.TestHacks {\"EnableUnlimitedHearts\": true, \"EnableUnlimitedTime\": true, \"EnableUnlimitedHelperCharge\": true}");
         player.Run("menu QA.TestHacks SkipTutorial");
         foreach (var member in new[] { "Apple", "Blueberry", "Kiwi" })
         {
@@ -81,6 +81,10 @@ public class ToolsTests
         }
         player.Run("menu QA.TestHacks ConfirmTeamAndBeginGame");
         var before = string.Join(",", Team.Shared.GetMembers().Select(x => x.name));
+        // The tester ticks the cycling while an assist they pressed runs.
+        player.RunScript(new[] { "wait 5", "tap team2/useButton" });
+        Assert.True(Play.Shared.IsAssistActive);
+        UnityEngine.Object.FindObjectOfType<QA.TestHacks>().CycleAssistAbilities = true;
         int assists = 0;
         bool wasActive = false;
         for (int i = 0; i < 1350; i++)
@@ -94,6 +98,21 @@ public class ToolsTests
         Assert.NotEqual(before, string.Join(",", Team.Shared.GetMembers().Select(x => x.name)));
         Assert.Equal(5, Player.Shared.Lives);
         Assert.Equal(3, Play.Shared.AssistStock);
+
+        // The new team's score multiplier counts once, however often the team is set.
+        while (Play.Shared.IsAssistActive)
+        {
+            player.RunFrames(1);
+        }
+        int score = Score(player);
+        player.RunScript(new[] { "drag " + Runs.Points(Runs.FindChain(3)), "wait 0.5" });
+        int teamScorePer100 = Team.Shared.GetMembers().Sum(x => Player.Shared.GetRecord(x).GetScorePer100());
+        Assert.Equal(score + 3 * 1000 * teamScorePer100 / 100 / 100, Score(player));
+    }
+
+    static int Score(Host.HeadlessPlayer player)
+    {
+        return int.Parse(player.Show().Split('\n').Single(x => x.StartsWith("score ")).Split(' ')[1]);
     }
 
     [Fact]
@@ -157,6 +176,12 @@ public class ToolsTests
         Assert.Equal(4, lines[0].Split(',').Length);
         Assert.Contains("status: 2 sets", player.Show());
         Assert.Equal(40, UnityEngine.Object.FindObjectsOfType<Rigidbody2D>().Length);
+
+        // A saved set naming a character the shop no longer has is passed over on the next start.
+        File.AppendAllText(Path.Combine(data, "DropBuilder.txt"), "\nApple,Blueberry,Kiwi,Nobody\n");
+        player = Runs.Start(data, 1, false, "DropBuilder");
+        player.Run("wait 1");
+        Assert.Contains("status: 2 sets", player.Show());
     }
 
     [Fact]

@@ -60,8 +60,8 @@ namespace QA
             }
 
             // The flag makes this start only once; after that the coroutine chain keeps itself
-            // going by calling CycleAbilityMethod again.
-            if (CycleAssistAbilities && !calledAbilityMethod)
+            // going by calling CycleAbilityMethod again, and this starts it anew when it stopped.
+            if (CycleAssistAbilities && !calledAbilityMethod && !Play.Shared.IsAssistActive)
             {
                 calledAbilityMethod = true;
                 CycleAbilityMethod();
@@ -130,12 +130,12 @@ namespace QA
 
         void CycleAbilityMethod()
         {
+            // Cleared when no coroutine starts, so Update starts the cycle again.
+            calledAbilityMethod = Play.Shared.State == Play.States.Running && !Play.Shared.IsAssistActive;
             if (Play.Shared.State == Play.States.Running)
             {
                 if (!Play.Shared.IsAssistActive)
                 {
-                    // If an assist is already active no coroutine starts, and nothing restarts the
-                    // cycle from here, so cycling stops until the flag path runs again.
                     StartCoroutine(RunAbilities(index, delay));
                 }
 
@@ -180,8 +180,7 @@ namespace QA
 
         void ReplaceTeam()
         {
-            // The candidate list is never cleared, so every call appends the full roster again and
-            // duplicates build up.
+            candidates.Clear();
             for(int i = 0; i < Shopdex.Main.ColourGroups.Length; i++)
             {
                 for (int iM = 0; iM < Shopdex.Main.ColourGroups[i].Members.Length; iM++)
@@ -192,7 +191,6 @@ namespace QA
 
             Character[] newChars = new Character[3];
 
-            // Removing the current member drops only one copy of it from the candidates.
             for (int i = 0; i < 3; i++)
             {
                 //Save the current character in case we call this method again
@@ -210,6 +208,7 @@ namespace QA
                     newChars[i] = manualTeamSelect[i];
                 else
                     newChars[i] = candidates[rando];
+                candidates.Remove(newChars[i]);
             }
             Team.Shared.SetMembers(newChars);
         }

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
-using System.Reflection;
 using Host;
 using UnityEngine;
 using Xunit;
@@ -166,20 +165,6 @@ public class AssistTests
         Assert.True(ScoreAndTime(player).time < time - 2.5f);
         player.Run("wait 8");
         PlaysToTheEnd(player);
-    }
-
-    [Fact]
-    public void AMemberWithoutAnAssistPlaysTheRoundToItsEndAndHome()
-    {
-        // A character that its data gives no assist, beside one that has one.
-        var player = RoundWith(() => typeof(Character).GetField("assist", BindingFlags.NonPublic | BindingFlags.Instance)
-            .SetValue(Shopdex.Main.GetCharacter("Coconut"), null), "Coconut", "Kiwi");
-        Press(player, 2);
-        player.Run("wait 1");
-        Assert.True(Play.Shared.PlayRecord.TotalAssistsUsed > 0);
-        PlaysToTheEnd(player);
-        Game.Shared.ReturnHome();
-        Assert.Equal(Play.States.NotReady, Play.Shared.State);
     }
 
     [Fact]

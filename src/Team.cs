@@ -102,6 +102,11 @@ public class Team : Singleton<Team>
         }
     }
 
+    protected void OnDestroy()
+    {
+        Player.Shared.BonusSlotUnlocked -= OnBonusSlotUnlocked;
+    }
+
 
     /// <summary>
     /// Only the limit changes here. Existing members stay as they are.

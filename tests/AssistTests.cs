@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Globalization;
 using System.Linq;
 using Host;
 using UnityEngine;
@@ -36,13 +35,6 @@ public class AssistTests
         player.Run("tap team" + member + "/useButton");
     }
 
-    // The score and time left as the screen shows them.
-    static (int score, float time) ScoreAndTime(HeadlessPlayer player)
-    {
-        var words = player.Show().Split('\n').Single(x => x.StartsWith("score ")).Split(' ');
-        return (int.Parse(words[1]), float.Parse(words[3], CultureInfo.InvariantCulture));
-    }
-
     static void PlaysToTheEnd(HeadlessPlayer player)
     {
         Assert.False(Play.Shared.IsAssistActive);
@@ -62,7 +54,7 @@ public class AssistTests
         player.Run("wait 1");
 
         Assert.Empty(inside.Intersect(Runs.Drops()));
-        var (score, time) = ScoreAndTime(player);
+        var (score, time) = Runs.ScoreAndTime(player);
         Assert.Equal(inside.Count, score);
         Assert.True(time < 28.5f);
         PlaysToTheEnd(player);
@@ -77,12 +69,12 @@ public class AssistTests
         {
             drop.transform.position += new Vector3(5f, 0f, 0f);
         }
-        var before = ScoreAndTime(player);
+        var before = Runs.ScoreAndTime(player);
 
         Press(player, 1);
         player.Run("wait 1");
 
-        var after = ScoreAndTime(player);
+        var after = Runs.ScoreAndTime(player);
         Assert.Equal(0, after.score);
         Assert.True(after.time < before.time - 0.5f);
         PlaysToTheEnd(player);
@@ -93,23 +85,23 @@ public class AssistTests
     {
         // More time (10 s) puts the time left above the round's 30 s.
         var player = RoundWith(() => Boosts.Shared.ChangeState(BoostNames.MoreTime, true), "Blueberry");
-        var boosted = ScoreAndTime(player).time;
+        var boosted = Runs.ScoreAndTime(player).time;
         Assert.True(boosted > 35f);
 
         Press(player, 1);
         // The clock stands while the assist's clip plays, until its EndAssist event.
         player.Run("wait 0.9");
         Assert.True(Play.Shared.IsAssistActive);
-        Assert.Equal(boosted, ScoreAndTime(player).time, 1);
+        Assert.Equal(boosted, Runs.ScoreAndTime(player).time, 1);
         player.Run("wait 0.3");
         Assert.False(Play.Shared.IsAssistActive);
 
         // Once cooled down (15 s), it adds its 5 s.
         player.Run("wait 15.5");
-        var low = ScoreAndTime(player).time;
+        var low = Runs.ScoreAndTime(player).time;
         Press(player, 1);
         player.Run("wait 1.1");
-        Assert.InRange(ScoreAndTime(player).time, low + 4.8f, low + 5.01f);
+        Assert.InRange(Runs.ScoreAndTime(player).time, low + 4.8f, low + 5.01f);
         PlaysToTheEnd(player);
     }
 
@@ -142,7 +134,7 @@ public class AssistTests
         var board = Runs.Drops();
         Assert.Empty(row.Intersect(board));
         Assert.Single(board.OfType<ChefHatDrop>());
-        Assert.True(ScoreAndTime(player).score >= row.Count);
+        Assert.True(Runs.ScoreAndTime(player).score >= row.Count);
         PlaysToTheEnd(player);
     }
 
@@ -150,7 +142,7 @@ public class AssistTests
     public void DropModifierTurnsTheNextSpawnsIntoOneKindWhileTheClockRuns()
     {
         var player = RoundWith("Kiwi", "Lemon");
-        var time = ScoreAndTime(player).time;
+        var time = Runs.ScoreAndTime(player).time;
         // Kiwi's assist empties the middle; Lemon's then chooses what refills it.
         var left = Runs.Drops().Where(x => ((Vector2)x.transform.position).magnitude >= 1.65f).ToList();
         Press(player, 1);
@@ -162,7 +154,7 @@ public class AssistTests
         var refill = Runs.Drops().Except(left).ToList();
         Assert.True(refill.Count >= 5);
         Assert.Single(refill.Select(x => x.Character).Distinct());
-        Assert.True(ScoreAndTime(player).time < time - 2.5f);
+        Assert.True(Runs.ScoreAndTime(player).time < time - 2.5f);
         player.Run("wait 8");
         PlaysToTheEnd(player);
     }
@@ -178,9 +170,9 @@ public class AssistTests
         var chain = highlighter.dropsToHighlight;
         Assert.True(chain.Count >= 3);
         Assert.Single(chain.Select(x => x.Character).Distinct());
-        var time = ScoreAndTime(player).time;
+        var time = Runs.ScoreAndTime(player).time;
         player.Run("wait 3");
-        Assert.Equal(time, ScoreAndTime(player).time);
+        Assert.Equal(time, Runs.ScoreAndTime(player).time);
 
         player.Run("wait 1");
         PlaysToTheEnd(player);

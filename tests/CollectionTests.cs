@@ -1,8 +1,6 @@
 using System;
-using System.Globalization;
 using System.IO;
 using System.Linq;
-using Host;
 using StbImageWriteSharp;
 using UnityEngine;
 using Xunit;
@@ -39,16 +37,7 @@ public class CollectionTests
         var data = Runs.NewDataFolder();
         var player = Runs.PastTutorial(data);
         // Scanned under one culture, started again under another, as after a change of the device's region.
-        var culture = CultureInfo.CurrentCulture;
-        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
-        try
-        {
-            player.RunScript(new[] { "tap leftFooterButton", "wait 1", "camera " + DataMatrixImage("APPLE-0101"), "tap leftFooterButton", "wait 2" });
-        }
-        finally
-        {
-            CultureInfo.CurrentCulture = culture;
-        }
+        Runs.UnderCulture("de-DE", () => player.RunScript(new[] { "tap leftFooterButton", "wait 1", "camera " + DataMatrixImage("APPLE-0101"), "tap leftFooterButton", "wait 2" }));
         var scan = player.Show();
         Assert.StartsWith("menus: TitleMenu > CollectionDialog > ScanDialog > ProfileDialog", scan);
         Assert.Contains(Profile + "nameLabel: Apple", scan);
@@ -67,17 +56,12 @@ public class CollectionTests
         Assert.Contains(Profile + "nameLabel: Apple", again);
         Assert.Contains("button " + Profile + "closeButton", again);
 
-        CultureInfo.CurrentCulture = new CultureInfo("en-US");
-        HeadlessPlayer restarted;
-        try
+        var restarted = Runs.UnderCulture("en-US", () =>
         {
-            restarted = Runs.Start(data);
-            restarted.Run("wait 1");
-        }
-        finally
-        {
-            CultureInfo.CurrentCulture = culture;
-        }
+            var started = Runs.Start(data);
+            started.Run("wait 1");
+            return started;
+        });
         Assert.True(Record("Apple").IsScanned);
         Assert.False(Record("Apple").IsOwned);
         Assert.InRange(Record("Apple").UnlockedDate, DateTime.Now.AddHours(-1), DateTime.Now);

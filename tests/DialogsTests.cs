@@ -1,5 +1,4 @@
 using System;
-using System.Globalization;
 using System.IO;
 using System.Linq;
 using Host;
@@ -358,25 +357,17 @@ public class DialogsTests
         WithAnnouncement("Collection", () =>
         {
             var data = Runs.NewDataFolder();
-            var culture = CultureInfo.CurrentCulture;
-            try
-            {
-                CultureInfo.CurrentCulture = new CultureInfo("de-DE");
-                var player = Runs.PastTutorial(data);
-                player.RunScript(new[] { "tap settingsButton", "wait 1", "key Escape", "wait 2", "tap ImageAnnouncementDialog/closeButton", "wait 2" });
+            Runs.UnderCulture("de-DE", () => Runs.PastTutorial(data).RunScript(new[] { "tap settingsButton", "wait 1", "key Escape", "wait 2", "tap ImageAnnouncementDialog/closeButton", "wait 2" }));
 
-                // Started again under another culture, in a debug build whose settings button forces the next check.
-                CultureInfo.CurrentCulture = new CultureInfo("en-US");
-                player = Runs.Start(data, debugBuild: true);
+            // Started again under another culture, in a debug build whose settings button forces the next check.
+            Runs.UnderCulture("en-US", () =>
+            {
+                var player = Runs.Start(data, debugBuild: true);
                 player.Run("wait 3");
                 QA.TestHacks.SkipTutorial();
-                player.RunScript(new[] { "wait 1", "tap settingsButton", "wait 1", "tap announcementDebugButton", "key Escape", "wait 2" });
-                Assert.Equal("ImageAnnouncementDialog", KeyMenu());
-            }
-            finally
-            {
-                CultureInfo.CurrentCulture = culture;
-            }
+                return player.RunScript(new[] { "wait 1", "tap settingsButton", "wait 1", "tap announcementDebugButton", "key Escape", "wait 2" });
+            });
+            Assert.Equal("ImageAnnouncementDialog", KeyMenu());
         });
     }
 

@@ -79,4 +79,26 @@ public static class Runs
     {
         return string.Join(" ", points.Select(p => string.Format(CultureInfo.InvariantCulture, "{0},{1}", p.x, p.y)));
     }
+
+    // The score and time left as the screen shows them.
+    public static (int score, float time) ScoreAndTime(HeadlessPlayer player)
+    {
+        var words = player.Show().Split('\n').Single(x => x.StartsWith("score ")).Split(' ');
+        return (int.Parse(words[1]), float.Parse(words[3], CultureInfo.InvariantCulture));
+    }
+
+    // Runs `run` under the named culture, as on a device set to that region, then puts the culture back.
+    public static T UnderCulture<T>(string name, Func<T> run)
+    {
+        var culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo(name);
+        try
+        {
+            return run();
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
+    }
 }

@@ -104,15 +104,10 @@ public class ToolsTests
         {
             player.RunFrames(1);
         }
-        int score = Score(player);
+        int score = Runs.ScoreAndTime(player).score;
         player.RunScript(new[] { "drag " + Runs.Points(Runs.FindChain(3)), "wait 0.5" });
         int teamScorePer100 = Team.Shared.GetMembers().Sum(x => Player.Shared.GetRecord(x).GetScorePer100());
-        Assert.Equal(score + 3 * 1000 * teamScorePer100 / 100 / 100, Score(player));
-    }
-
-    static int Score(Host.HeadlessPlayer player)
-    {
-        return int.Parse(player.Show().Split('\n').Single(x => x.StartsWith("score ")).Split(' ')[1]);
+        Assert.Equal(score + 3 * 1000 * teamScorePer100 / 100 / 100, Runs.ScoreAndTime(player).score);
     }
 
     [Fact]

@@ -7,16 +7,6 @@ using Xunit;
 // A round from the title menu through team selection, chains, chef hats, time out and results, and back.
 public class RoundTests
 {
-    // Play.chainScoresPer100 in Game.json: the per-100 score of a drop in a chain of 1, 2, 3... drops.
-    static readonly int[] ChainScoresPer100 = { 0, 0, 1000, 1200, 1400, 1600, 1800, 2000, 2500, 3000 };
-
-    // Play.ConsumeDrops' rule: length x the chain's per-100 score x the team's per-100 score / 100 / 100.
-    static int ChainScore(int length)
-    {
-        int teamScorePer100 = Player.Shared.GetRecord(Shopdex.Main.Characters[0]).GetScorePer100();
-        return length * ChainScoresPer100[Mathf.Min(length - 1, ChainScoresPer100.Length - 1)] * teamScorePer100 / 100 / 100;
-    }
-
     [Fact]
     public void PlaysARoundFromTheTitleToTheResultsAndBackAndKeepsTheProgress()
     {
@@ -39,7 +29,7 @@ public class RoundTests
         var chain = Runs.FindChain(3);
         Assert.Null(player.Run("drag " + Runs.Points(chain)));
         player.Run("wait 1");
-        int score = ChainScore(3);
+        int score = Runs.ChainScore(3);
         var scored = player.Show();
         Assert.Contains("score " + score + " time", scored);
         Assert.DoesNotContain(Runs.Drops(), x => Vector2.Distance(x.transform.position, chain[0]) < 0.01f);
@@ -109,7 +99,7 @@ public class RoundTests
                 .Select(a => new { b, touch = Vector2.Lerp(b.transform.position, a.transform.position, 0.3f), rest = Runs.Paths(new List<Drop> { b }, drops, 3).FirstOrDefault() }))
             .First(x => x.rest != null);
         player.RunScript(new[] { "drag " + Runs.Points(new[] { start.touch }.Concat(start.rest.Skip(1).Select(x => (Vector2)x.transform.position))), "wait 1" });
-        Assert.Contains("score " + ChainScore(3) + " time", player.Show());
+        Assert.Contains("score " + Runs.ChainScore(3) + " time", player.Show());
     }
 
     [Fact]
@@ -121,7 +111,7 @@ public class RoundTests
         var chain = Runs.FindChain(7, end => Runs.Drops().Count(x => x != end && x.Character != end.Character && Vector2.Distance(x.transform.position, end.transform.position) < 0.6f) >= 2);
         player.RunScript(new[] { "drag " + Runs.Points(chain), "wait 3" });
         var withHat = player.Show();
-        int score = ChainScore(7);
+        int score = Runs.ChainScore(7);
         Assert.Contains("score " + score + " time", withHat);
         var hat = Runs.Drops().Single(x => x is ChefHatDrop);
         Assert.True(Vector2.Distance(hat.transform.position, chain.Last()) < 0.01f);
@@ -132,7 +122,7 @@ public class RoundTests
         player.Run("wait 1");
         int popped = before.Count(b => !Runs.Drops().Any(x => x == b.x && (Vector2)x.transform.position == b.at));
         Assert.True(popped >= 3, "the hat and the drops around it pop");
-        Assert.Contains("score " + (score + ChainScore(popped)) + " time", player.Show());
+        Assert.Contains("score " + (score + Runs.ChainScore(popped)) + " time", player.Show());
 
         // The popped drops went back to their pools once: however often the pools turn over after, no drop is
         // handed out twice.

@@ -80,6 +80,16 @@ public static class Runs
         return string.Join(" ", points.Select(p => string.Format(CultureInfo.InvariantCulture, "{0},{1}", p.x, p.y)));
     }
 
+    // Play.chainScoresPer100 in Game.json: the per-100 score of a drop in a chain of 1, 2, 3... drops.
+    static readonly int[] ChainScoresPer100 = { 0, 0, 1000, 1200, 1400, 1600, 1800, 2000, 2500, 3000 };
+
+    // Play.ConsumeDrops' rule: length x the chain's per-100 score x the team's per-100 score (its members' sum) / 100 / 100.
+    public static int ChainScore(int length)
+    {
+        int teamScorePer100 = Team.Shared.GetMembers().Sum(x => Player.Shared.GetRecord(x).GetScorePer100());
+        return length * ChainScoresPer100[Mathf.Min(length - 1, ChainScoresPer100.Length - 1)] * teamScorePer100 / 100 / 100;
+    }
+
     // The score and time left as the screen shows them.
     public static (int score, float time) ScoreAndTime(HeadlessPlayer player)
     {

@@ -106,8 +106,7 @@ public class ToolsTests
         }
         int score = Runs.ScoreAndTime(player).score;
         player.RunScript(new[] { "drag " + Runs.Points(Runs.FindChain(3)), "wait 0.5" });
-        int teamScorePer100 = Team.Shared.GetMembers().Sum(x => Player.Shared.GetRecord(x).GetScorePer100());
-        Assert.Equal(score + 3 * 1000 * teamScorePer100 / 100 / 100, Runs.ScoreAndTime(player).score);
+        Assert.Equal(score + Runs.ChainScore(3), Runs.ScoreAndTime(player).score);
     }
 
     [Fact]

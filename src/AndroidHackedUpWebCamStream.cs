@@ -83,10 +83,14 @@ public class AndroidHackedUpWebCamStream : WebCamStream
 
     protected void StartScanning()
     {
-        // In the editor no bridge is created, so the calls below would fail on null.
+        // In the editor no bridge is created, so there is nothing to start.
         if (bridge == null && !Application.isEditor)
         {
             bridge = new AndroidJavaClass("com.torvara.camerafocushook.Bridge");
+        }
+        if (bridge == null)
+        {
+            return;
         }
 
         Debug.LogFormat(this, "Starting web cam bridge");

@@ -55,6 +55,7 @@ public class ColorStack : MonoBehaviour
 			}
 			instance.State = false;
 			instance.StateChangeTime = Time.unscaledTime;
+			instance.StateChangeDuration = duration;
 		}
 	}
 

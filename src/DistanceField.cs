@@ -29,7 +29,8 @@ public static class DistanceField
 	private class Generator
 	{
 		/// <summary>
-		/// Given to every pixel of a column that has no alpha 0.5 transition.
+		/// Given to every pixel of a transparent column that has no alpha 0.5 transition; an opaque
+		/// one gets its negation.
 		/// </summary>
 		public const float MaxDistance = -1000;
 
@@ -112,7 +113,7 @@ public static class DistanceField
 
 				for (; start < Height; start++)
 				{
-					Distances[ToIndex(x, start)] = MaxDistance;
+					Distances[ToIndex(x, start)] = transparentStart ? -MaxDistance : MaxDistance;
 				}
 			}
 		}

@@ -260,7 +260,7 @@ public class Doll : MonoBehaviour
         sr.sprite = sprite;
         spriteRenderers = new SpriteRenderer[] { sr };
         // Shifts the art by the portrait offset so the bounds centre ends up at the local origin.
-        dollAnim.transform.localPosition -= (Vector3)PortraitOffset;
+        dollAnim.transform.localPosition += (Vector3)PortraitOffset;
     }
 
     public void MakeDrop()

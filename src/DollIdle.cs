@@ -28,8 +28,9 @@ public class DollIdle : StateMachineBehaviour
 
     public override void OnStateUpdate( Animator animator, AnimatorStateInfo stateInfo, int layerIndex )
     {
-        var normalizedTime = stateInfo.normalizedTime;
-        // Fires once per crossing of the halfway point; lastTime resets when normalized time wraps
+        // Normalized time counts the loops in its whole part, so only its fraction is compared.
+        var normalizedTime = stateInfo.normalizedTime % 1f;
+        // Fires once per crossing of the halfway point; lastTime resets when the fraction wraps
         // back below 0.5 on a loop.
         if ( lastTime < RareIdleChance && normalizedTime >= RareIdleChance )
         {

@@ -223,6 +223,9 @@ public class DollSimpleAnimator : MonoBehaviour
             if ( activeInstances[i].Doll == doll )
             {
                 Apply( activeInstances[i].Doll, activeInstances[i].GetFinal() );
+                // Forgotten with its transitions, so the doll's next push starts again from the
+                // default state and is animated.
+                instances.Remove( activeInstances[i] );
                 // Decrementing i after RemoveAt keeps the next entry from being skipped.
                 activeInstances.RemoveAt( i-- );
             }

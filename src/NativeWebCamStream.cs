@@ -140,10 +140,9 @@ public class NativeWebCamStream : WebCamStream
             lastWidth = webCamTexture.width;
             lastHeight = webCamTexture.height;
             lastIsBackFacing = isBackFacing;
-            // The raw angle and mirroring are cached even when the check above used zeros, so a
-            // small texture can report a change each frame until it grows.
-            lastRotation = webCamTexture.videoRotationAngle;
-            lastVerticalMirror = webCamTexture.videoVerticallyMirrored;
+            // The values the check above used are cached, zeros while the texture is small.
+            lastRotation = rotation;
+            lastVerticalMirror = verticalMirror;
 
             Debug.LogFormat (this, "Web cam texture became {0}x{1}@{2} (videoRotationAngle={3}, videoVerticallyMirrored={4})", 
                 width,

@@ -3,7 +3,7 @@ using UnityEngine;
 public class QualityController : Singleton<QualityController> {
     public enum Framerates {
         Unconfigured = 0,
-        Menu = 60,
+        Menu = 30,
         Play = 60,
         // The names Game uses.
         Max = Play,

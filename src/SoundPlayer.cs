@@ -126,6 +126,8 @@ public class SoundPlayer : MonoBehaviour {
         if (musicUserVolume > 0) {
             float musicVolume = Mathf.Pow(musicUserVolume, 0.25f);
             musicGroup.audioMixer.SetFloat("MusicVolume", Mathf.Lerp(VolumeDBMin, VolumeDBMax, musicVolume));
+            // A clip swap while muted left the source faded to 0.
+            musicSource.volume = 1f;
             if (!musicSource.isPlaying) {
                 musicSource.Play();
             }

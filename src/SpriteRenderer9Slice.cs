@@ -85,6 +85,11 @@ public class SpriteRenderer9Slice : UIBehaviour
 	[ContextMenu("Update mesh")]
 	public void UpdateMesh()
 	{
+		if (sprite == null)
+		{
+			return;
+		}
+
 		var uvOuter = DataUtility.GetOuterUV(sprite);
 		var uvInner = DataUtility.GetInnerUV(sprite);
 		// Borders are in sprite pixels; dividing by pixelsPerUnit puts them in mesh units, e.g. 20

@@ -56,7 +56,12 @@ public class TesselatedNineSlice : Graphic  {
 
 	protected override void OnPopulateMesh(VertexHelper vh)
 	{
-		// Both the sprite and its borders are required, so a null sprite is not handled here.
+		// Without a sprite the plain rect is drawn, as mainTexture gives the white texture.
+		if (sprite == null)
+		{
+			base.OnPopulateMesh(vh);
+			return;
+		}
 		vh.Clear();
 
 		var uvOuter = DataUtility.GetOuterUV(sprite);

@@ -42,12 +42,14 @@ public class TimerMaterialController : MonoBehaviour
 		// disabled only takes effect on the next enable.
 		material = new Material(original);
 		material.SetFloat(ProgressId, progress);
+		graphic.material = material;
 	}
 
 	protected void OnDisable()
 	{
 		if (material != null)
 		{
+			graphic.material = original;
 			Destroy(material);
 			material = null;
 		}

@@ -37,12 +37,12 @@ public class UICurveEffect: BaseMeshEffect
 
 			// Registration only happens while enabled, so it matches the OnEnable and OnDisable
 			// pairing and an effect is never left registered twice.
-			if (enabled && curve)
+			if (isActiveAndEnabled && curve)
 				curve.RemoveEffect(this);
 
 			curve = value;
 
-			if (enabled && curve)
+			if (isActiveAndEnabled && curve)
 				curve.AddEffect(this);
 
 			SetDirty();

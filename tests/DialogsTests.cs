@@ -219,6 +219,13 @@ public class DialogsTests
         Assert.True(SoundPlayer.IsMusicMuted);
         Assert.Contains("musicOption/offContainer: Off", player.Show());
         Assert.False(UnityEngine.Object.FindObjectOfType<SoundPlayer>().GetComponent<AudioSource>().isPlaying);
+
+        // A round swaps the music in and out while it is off; turning it on again is heard.
+        player.RunScript(new[] { "key Escape", "wait 1", "tap playButton", "wait 6", "tap pauseButton", "wait 1", "tap PauseDialog/exitButton", "wait 2" });
+        player.RunScript(new[] { "tap settingsButton", "wait 1", "tap musicOption/button", "wait 1" });
+        music = UnityEngine.Object.FindObjectOfType<SoundPlayer>().GetComponent<AudioSource>();
+        Assert.True(music.isPlaying);
+        Assert.Equal(1f, music.volume);
     }
 
     [Fact]

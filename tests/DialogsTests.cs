@@ -218,12 +218,12 @@ public class DialogsTests
         player.RunScript(new[] { "wait 3", "tap settingsButton", "wait 1" });
         Assert.True(SoundPlayer.IsMusicMuted);
         Assert.Contains("musicOption/offContainer: Off", player.Show());
-        Assert.False(UnityEngine.Object.FindObjectOfType<SoundPlayer>().GetComponent<AudioSource>().isPlaying);
+        music = UnityEngine.Object.FindObjectOfType<SoundPlayer>().GetComponent<AudioSource>();
+        Assert.False(music.isPlaying);
 
         // A round swaps the music in and out while it is off; turning it on again is heard.
         player.RunScript(new[] { "key Escape", "wait 1", "tap playButton", "wait 6", "tap pauseButton", "wait 1", "tap PauseDialog/exitButton", "wait 2" });
         player.RunScript(new[] { "tap settingsButton", "wait 1", "tap musicOption/button", "wait 1" });
-        music = UnityEngine.Object.FindObjectOfType<SoundPlayer>().GetComponent<AudioSource>();
         Assert.True(music.isPlaying);
         Assert.Equal(1f, music.volume);
     }

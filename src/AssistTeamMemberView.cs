@@ -195,7 +195,7 @@ public class AssistTeamMemberView : MonoBehaviour, BasicButton.IClickHandler {
 
             // A fresh instance is made per call, so each level-up that reaches the cap spawns its
             // own burst, destroyed after its duration.
-            ParticleSystem particles = Instantiate(maxLevelUpParticles) as ParticleSystem;
+            ParticleSystem particles = Instantiate(maxLevelUpParticles);
             Hierarchy.ChangeParent(particles, transform, false);
 
             particles.transform.position = teamMemberView.Doll.transform.position;
@@ -207,7 +207,7 @@ public class AssistTeamMemberView : MonoBehaviour, BasicButton.IClickHandler {
 
     public void PlayParticles() {
         for (int i = 0; i < abilityParticles.Length; i++) {
-            ParticleSystem particles = Instantiate(abilityParticles[i]) as ParticleSystem;
+            ParticleSystem particles = Instantiate(abilityParticles[i]);
             Hierarchy.ChangeParent(particles, buttonImage.transform, false);
 
             particles.transform.position = teamMemberView.Doll.transform.position;

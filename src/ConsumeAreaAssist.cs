@@ -23,7 +23,7 @@ public class ConsumeAreaAssist : BasicAssist<ConsumeAreaAssist.Level> {
 
         // No pop instance is made for an empty selection.
         if (dropPopEffectPrefab != null && drops.Length > 0) {
-            AssistPop assistPopInstance = Instantiate(dropPopEffectPrefab) as AssistPop;
+            AssistPop assistPopInstance = Instantiate(dropPopEffectPrefab);
             assistPopInstance.Initialise(drops);
         }
 

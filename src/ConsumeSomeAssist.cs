@@ -29,7 +29,7 @@ public class ConsumeSomeAssist : BasicAssist<ConsumeSomeAssist.Level> {
 
         // Skips the effect when no drops were picked.
         if (dropPopEffectPrefab != null && drops.Length > 0) {
-            AssistPop assistPopInstance = Instantiate(dropPopEffectPrefab) as AssistPop;
+            AssistPop assistPopInstance = Instantiate(dropPopEffectPrefab);
             assistPopInstance.Initialise(drops);
         }
 

@@ -39,7 +39,7 @@ public class DropSpawn : MonoBehaviour
 	{
 		// Spreads drops evenly from the left edge to the right edge; a single drop goes in the
 		// middle, e.g. count 3 gives 0, 0.5 and 1.
-		float percentageAlong = count > 1 ? (float)index / (float)(count - 1) : 0.5f;
+		float percentageAlong = count > 1 ? (float)index / (count - 1) : 0.5f;
 		float halfSizeX = size.x * 0.5f;
 		return transform.TransformPoint(new Vector2(Mathf.Lerp(-halfSizeX, halfSizeX, percentageAlong), 0f));
 	}

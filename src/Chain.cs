@@ -267,7 +267,7 @@ public class Chain : MonoBehaviour
         // and 18. A period of 0 or less loops forever.
         for (int i = substantialLength; i <= drops.Length; i += substantialBonusPeriod)
         {
-            var hat = Play.Shared.CreateChefHat();
+            Play.Shared.CreateChefHat();
             chefHatPositions.Add(drops[i - 1].transform.localPosition);
         }
 

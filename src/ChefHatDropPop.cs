@@ -31,18 +31,16 @@ public class ChefHatDropPop : DropConsumeEffect
         {
             if (drops[i] is ChefHatDrop)
             {
-                int oldIndex = i;
                 Drop temp = drops[i];
                 Drop temp2 = drops[0];
                 drops[0] = temp;
-                drops[oldIndex] = temp2;
+                drops[i] = temp2;
             }
         }
     }
 
     public void Initialise(Drop chefHatDrop)
     {
-        this.drops = this.drops;
         this.animatedDrops = 0;
         this.initialHatScale = Vector3.one;
         base.Initialise(chefHatDrop);
@@ -51,19 +49,16 @@ public class ChefHatDropPop : DropConsumeEffect
         {
             if (drops[i] is ChefHatDrop)
             {
-                int oldIndex = i;
                 Drop temp = drops[i];
                 Drop temp2 = drops[0];
                 drops[0] = temp;
-                drops[oldIndex] = temp2;
+                drops[i] = temp2;
             }
         }
     }
 
     public void LateUpdate()
     {
-        float previousTime = TimeSinceInitialise - Time.deltaTime;
-        float currentTime = TimeSinceInitialise;
         // Only the last drop is scaled by the hat curve; earlier ones are skipped.
         Drop drop1 = drops[drops.Length - 1];
         

@@ -14,7 +14,7 @@ public class Chain : MonoBehaviour
     }
 
     /// <summary>
-    /// Chains of this length or more earn coins; UpdateEarntCoins repeats this 4 as a literal.
+    /// Chains of this length or more earn coins.
     /// </summary>
     const int CoinsActivateLength = 4;
 
@@ -155,7 +155,7 @@ public class Chain : MonoBehaviour
     private void UpdateEarntCoins(int length)
     {
         // Below four links no coins are earned, so Bonus reads 0.
-        coins.Length = length < 4 ? 0 : length;
+        coins.Length = length < CoinsActivateLength ? 0 : length;
     }
 
     private void NumberAboveDrop(Drop drop)

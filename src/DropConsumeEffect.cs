@@ -55,7 +55,7 @@ public class DropConsumeEffect : MonoBehaviour
 		this.drops = _drops;
 		if (reversePopOrder)
 		{
-			this.drops = System.Linq.Enumerable.ToArray<Drop>(System.Linq.Enumerable.Reverse<Drop>(this.drops));
+			this.drops = Enumerable.Reverse(this.drops).ToArray();
 		}
 		this.delayRange = delayRangeCurve.Evaluate(drops.Length);
 		this.passableDrops = 0;
@@ -84,7 +84,7 @@ public class DropConsumeEffect : MonoBehaviour
 		}
 		if (reversePopOrder)
 		{
-			this.drops = System.Linq.Enumerable.ToArray<Drop>(System.Linq.Enumerable.Reverse<Drop>(this.drops));
+			this.drops = Enumerable.Reverse(this.drops).ToArray();
 		}
 		this.delayRange = delayRangeCurve.Evaluate(drops.Length);
 		this.passableDrops = 0;

@@ -31,10 +31,10 @@ public class ChefHatDropPop : DropConsumeEffect
         {
             if (drops[i] is ChefHatDrop)
             {
-                Drop temp = drops[i];
-                Drop temp2 = drops[0];
-                drops[0] = temp;
-                drops[i] = temp2;
+                Drop hat = drops[i];
+                Drop first = drops[0];
+                drops[0] = hat;
+                drops[i] = first;
             }
         }
     }
@@ -49,10 +49,10 @@ public class ChefHatDropPop : DropConsumeEffect
         {
             if (drops[i] is ChefHatDrop)
             {
-                Drop temp = drops[i];
-                Drop temp2 = drops[0];
-                drops[0] = temp;
-                drops[i] = temp2;
+                Drop hat = drops[i];
+                Drop first = drops[0];
+                drops[0] = hat;
+                drops[i] = first;
             }
         }
     }
@@ -67,7 +67,7 @@ public class ChefHatDropPop : DropConsumeEffect
             Drop drop = drops[i];
             if (drop != null)
             {
-                Transform transform = drop.GetVisualsTransform();
+                Transform visualsTransform = drop.GetVisualsTransform();
                 if (i < drops.Length - 1)
                 {
                     continue;
@@ -75,7 +75,7 @@ public class ChefHatDropPop : DropConsumeEffect
 				// The scale curve runs over that drop's pop delay plus the effect duration, with
 				// progress clamped to 0..1.
 				float popDuration = GetPopDelay(i) + duration;
-                transform.localScale = initialHatScale * hatScaleCurve.Evaluate(Mathf.Clamp01(TimeSinceInitialise / popDuration));
+                visualsTransform.localScale = initialHatScale * hatScaleCurve.Evaluate(Mathf.Clamp01(TimeSinceInitialise / popDuration));
             }
         }
 

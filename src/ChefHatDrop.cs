@@ -60,29 +60,29 @@ public class ChefHatDrop : Drop, IDropTapAction
 		// effect releases them after its animation.
 		Play.Shared.ConsumeDrops(dropArray, new Play.ConsumeDropsInfo() { DontReleaseDrops = consumeEffect != null },  2);
 
-        var drop = new List<Drop>();
+        var highlightedDrops = new List<Drop>();
         // Drops in the explosion radius get the highlight material once each; the direction is
         // computed but no force is applied.
         if (explosionRadius > Mathf.Epsilon && Mathf.Abs(explosionForce) >= Mathf.Epsilon)
         {
-            Collider2D[] colliders1 = Physics2D.OverlapCircleAll(transform.position, explosionRadius);
-            for(int i = 0; i < colliders1.Length; i++)
+            Collider2D[] explosionColliders = Physics2D.OverlapCircleAll(transform.position, explosionRadius);
+            for(int i = 0; i < explosionColliders.Length; i++)
             {
-				Drop drop1 = colliders1[i].GetComponent<Drop>();
-                if(drop1 == null)
+				Drop nearbyDrop = explosionColliders[i].GetComponent<Drop>();
+                if(nearbyDrop == null)
                 {
                     continue;
                 }
                 else
                 {
-                    if (drop.Contains(drop1))
+                    if (highlightedDrops.Contains(nearbyDrop))
                     {
                         continue;
                     }
-                    drop.Add(drop1);
-                    drop1.Doll.ChangeAllMaterials(highlightDollMaterial);
+                    highlightedDrops.Add(nearbyDrop);
+                    nearbyDrop.Doll.ChangeAllMaterials(highlightDollMaterial);
                 }
-				var target = drop1.Body.worldCenterOfMass;
+				var target = nearbyDrop.Body.worldCenterOfMass;
                 Vector2 direction = (target - (Vector2)transform.position).normalized;
             }
         }

@@ -234,7 +234,7 @@ public abstract class Assist: MonoBehaviour
         var play = Singleton<Play>.Shared;
 
         var drops = new List<Drop>();
-        for (int i = 0, __count = play.DropCount; i < __count; ++i)
+        for (int i = 0, dropCount = play.DropCount; i < dropCount; ++i)
         {
             var drop = play.GetDrop(i);
             if (!drop.IsEligibleForMatching)
@@ -263,7 +263,7 @@ public abstract class Assist: MonoBehaviour
 
         if (area == PlayEnvironment.Areas.Entire)
         {
-            for (int i = 0, __count = play.DropCount; i < __count; ++i)
+            for (int i = 0, dropCount = play.DropCount; i < dropCount; ++i)
             {
                 var drop = play.GetDrop(i);
                 if (!drop.IsEligibleForMatching)
@@ -308,7 +308,7 @@ public abstract class Assist: MonoBehaviour
             }
             else
             {
-                for (int i = 0, __count = play.DropCount; i < __count; ++i)
+                for (int i = 0, dropCount = play.DropCount; i < dropCount; ++i)
                 {
                     var drop = play.GetDrop(i);
                     if (!drop.IsEligibleForMatching)

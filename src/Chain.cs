@@ -81,7 +81,7 @@ public class Chain : MonoBehaviour
             substantialLength += Boosts.Shared.MoreHatsChainLengthModifier;
     }
 
-    private SpriteRenderer NodeType(int length)
+    private SpriteRenderer InstantiateNode(int length)
     {
         // Either prefab stands in for the other when only one is set.
         return (length < CoinsActivateLength && nodePrefab != null) || coinNodePrefab == null ? Instantiate(nodePrefab) : Instantiate(coinNodePrefab);
@@ -93,7 +93,7 @@ public class Chain : MonoBehaviour
 
         if (nodePrefab != null || coinNodePrefab != null)
         {
-            newNode = NodeType(links.Count + 1);
+            newNode = InstantiateNode(links.Count + 1);
             Hierarchy.ChangeParent(newNode, this, false);
             newNode.transform.localScale = new Vector3(0.5f, 0.5f, 1.0f);
             newNode.transform.SetLocalXY(Vector2.zero);
@@ -165,9 +165,9 @@ public class Chain : MonoBehaviour
         chainLinksText.gameObject.SetActive(true);
         chainLinksText.SetText(string.Empty + links.Count);
         var currentHeight = drop.transform.position.y + 0.45f;
-        Vector2 chainLinksTextHeight = chainLinksText.gameObject.transform.position;
-        chainLinksTextHeight.y = currentHeight;
-        chainLinksText.gameObject.transform.position = chainLinksTextHeight;
+        Vector2 chainLinksTextPosition = chainLinksText.gameObject.transform.position;
+        chainLinksTextPosition.y = currentHeight;
+        chainLinksText.gameObject.transform.position = chainLinksTextPosition;
         var yFinalPosition = currentHeight + 0.35f;
         iTween.MoveTo(chainLinksText.gameObject, new Vector3(chainLinksText.transform.position.x, yFinalPosition, chainLinksText.transform.position.z), 0.43f);
     }

@@ -286,9 +286,9 @@ public class DropBuilder : MonoBehaviour, BasicButton.IClickHandler
         Debug.LogFormat(this, "Presenting {0}", current);
         
         // Clears every Rigidbody2D in the scene, not just figures spawned here.
-        foreach (var character in FindObjectsOfType<Rigidbody2D>())
+        foreach (var body in FindObjectsOfType<Rigidbody2D>())
         {
-            Destroy(character.gameObject);
+            Destroy(body.gameObject);
         }
 
         // Drops ten copies of each member, forty figures in all, scattered within a unit circle of

@@ -91,10 +91,10 @@ public class DropTest : MonoBehaviour
 		}
 
 		// Report last purchases results
-		string lastPurchasesImg = string.Empty;
+		string lastPurchasesString = string.Empty;
 		foreach (Rarity rarity in Singleton<Market>.Shared.rarities)
 		{
-			lastPurchasesImg += rarity.DisplayName + " rarity: \n";
+			lastPurchasesString += rarity.DisplayName + " rarity: \n";
 
 			int total = 0;
 			Dictionary<int, int> dupeMap = new Dictionary<int, int>();
@@ -129,7 +129,7 @@ public class DropTest : MonoBehaviour
 				}
 			}
 
-			lastPurchasesImg += total + " owned \n";
+			lastPurchasesString += total + " owned \n";
 
 			List<KeyValuePair<int, int>> pairs =
 				new List<KeyValuePair<int, int>>(dupeMap);
@@ -140,13 +140,13 @@ public class DropTest : MonoBehaviour
 				
 			foreach (KeyValuePair<int, int> kvp in pairs)
 			{
-				lastPurchasesImg += " duplicated " + kvp.Key + " times - " + kvp.Value + " \n";
+				lastPurchasesString += " duplicated " + kvp.Key + " times - " + kvp.Value + " \n";
 			}
-			lastPurchasesImg += "\n";
+			lastPurchasesString += "\n";
 		}
 
 		resultText.text = finalString;
-		lastPurchaseResult.text = lastPurchasesImg;
+		lastPurchaseResult.text = lastPurchasesString;
 		totalJarsText.text = string.Format(
 			"Total staple: {0} \n Total special: {1} \n Total limited: {2}",
 			totalStapleJars,

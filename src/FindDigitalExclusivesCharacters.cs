@@ -12,7 +12,7 @@ public class FindDigitalExclusivesCharacters : MonoBehaviour
     /// is RecipeOnly, replacing earlier contents.
     /// </summary>
     [ContextMenu("FindDigitalExclusiveCharacters")]
-    void FindStuff()
+    void FindDigitalExclusiveCharacters()
     {
         List<Character> characters = new List<Character>();
         foreach (Character character in dragAllCharactersHere)

@@ -1290,7 +1290,7 @@ public class Play : Singleton<Play>,
 	/// Scores a chain. Chain score per 100 is chosen by length, capped at the table's last entry,
 	/// then scaled by team score per 100.
 	/// </summary>
-	public void ConsumeDrops (Drop[] chain, ConsumeDropsInfo info, int isChefHat) {
+	public void ConsumeDrops (Drop[] chain, ConsumeDropsInfo info, int addType) {
 		dropToAddScore = new List<Drop> ();
 
 		for (int i = 0; i < chain.Length; i++) {
@@ -1339,7 +1339,7 @@ public class Play : Singleton<Play>,
 		int scoreDelta =
 			(int)((long)chain.Length * chainScorePer100 * teamScorePer100 / 100 / 100);
 
-		AddScore (scoreDelta, isChefHat);
+		AddScore (scoreDelta, addType);
 
 		// gain assists from matching
 		if (!info.IsAssisted) {
@@ -1357,9 +1357,9 @@ public class Play : Singleton<Play>,
 		}
 	}
 
-	public void AddScore (int scoreDelta, int isChefHat) {
+	public void AddScore (int scoreDelta, int addType) {
 		score += scoreDelta;
-		scoreCounter.ShowAddition (scoreDelta, score, dropToAddScore, isChefHat);
+		scoreCounter.ShowAddition (scoreDelta, score, dropToAddScore, addType);
 	}
 	/// <summary>
 	/// -1 is a reset signal; other amounts add to charge and whole units move into stock up to
@@ -1565,7 +1565,7 @@ public class Play : Singleton<Play>,
 				DontReleaseDrops = true,
 				Delay = pop.GetTimeUntilConsume (0)
 			},
-			isChefHat:1);
+			addType:1);
 	}
 
 	public Drop GetDropAt (Vector2 worldPosition) {

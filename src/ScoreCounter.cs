@@ -99,7 +99,7 @@ public class ScoreCounter : MonoBehaviour
         additionVisuals.transform.position = additionVisualPos;
 
         // Type 3 pins the addition text to a fixed world point instead of the drop.
-        if(addType == 3)
+        if(addType == UserScoreChainEvent.ProviderTypes.Assist)
         {
             additionVisuals.transform.position = new Vector3(0f, 2f, 0f);
         }
@@ -283,7 +283,7 @@ public class ScoreCounter : MonoBehaviour
                 {
                     instance.AdditionVisuals.gameObject.transform.position = this.drop.gameObject.transform.position;
                 }
-                if(addType == 3)
+                if(addType == UserScoreChainEvent.ProviderTypes.Assist)
                 {
                     instance.AdditionVisuals.gameObject.transform.position = new Vector3(0f, 2f, 0f);
                 }    

@@ -387,7 +387,7 @@ public class SweepAssist : BasicAssist<SweepAssist.Level>, IAssistManaged, IAssi
                 {
                     IsAssisted = true,
                     DontReleaseDrops = hadPopped
-                }, 3);
+                }, UserScoreChainEvent.ProviderTypes.Assist);
                 hadPopped = true;
                 break;
         }

@@ -469,7 +469,7 @@ public class Play : Singleton<Play>,
 
 			if (character.Assist) {
 
-				assist = Instantiate (character.Assist) as Assist;
+				assist = Instantiate (character.Assist);
 
 				// Zero is passed as the level regardless of the member's record.
 				assist.Init(0); //NOTE: 0 is just a 'safe fallback'
@@ -519,7 +519,7 @@ public class Play : Singleton<Play>,
 
 			// Pre-warms pools; e.g. 30 desired drops, 5 characters, factor 1.5 gives 9 pooled
 			// drops each, truncated toward zero.
-			int count = (int) (((float) dropDesiredCount / (float) dropSources.Length) * dropPoolWarmingFactor);
+			int count = (int) (((float) dropDesiredCount / dropSources.Length) * dropPoolWarmingFactor);
 			for (int j = 0; j < count; j++) {
 				Drop drop = character.Create ();
 				drop.gameObject.SetActive (false);
@@ -603,7 +603,7 @@ public class Play : Singleton<Play>,
 
 			if (character.Assist) {
 
-				assist = Instantiate (character.Assist) as Assist;
+				assist = Instantiate (character.Assist);
 
 				assist.Init(0); //NOTE: 0 is just a 'safe fallback'
 

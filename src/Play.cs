@@ -1352,8 +1352,7 @@ public class Play : Singleton<Play>,
 
 		if (!info.IsAssisted) {
 			// Assisted matches never charge assists.
-			float assistCharge = chain.Length * assistChargePerDrop;
-			this.GainAssistCharge (assistCharge, info.Delay);
+			GainAssistCharge (chain.Length * assistChargePerDrop, info.Delay);
 		}
 	}
 

@@ -513,15 +513,15 @@ public class Play : Singleton<Play>,
 				Pool = new List<Drop> ()
 			};
 
-			Drop character = baseDropPrefab.CreatePrefab (dropCharacters[i], i);
-			Hierarchy.ChangeParent (character, this, false);
-			dropSource.Prefab = character;
+			Drop prefab = baseDropPrefab.CreatePrefab (dropCharacters[i], i);
+			Hierarchy.ChangeParent (prefab, this, false);
+			dropSource.Prefab = prefab;
 
 			// Pre-warms pools; e.g. 30 desired drops, 5 characters, factor 1.5 gives 9 pooled
 			// drops each, truncated toward zero.
 			int count = (int) (((float) dropDesiredCount / dropSources.Length) * dropPoolWarmingFactor);
 			for (int j = 0; j < count; j++) {
-				Drop drop = character.Create ();
+				Drop drop = prefab.Create ();
 				drop.gameObject.SetActive (false);
 
 				dropSource.Pool.Add (drop);

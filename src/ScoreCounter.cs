@@ -125,7 +125,7 @@ public class ScoreCounter : MonoBehaviour
         PlayRingParticles(releaseChain.transform.position);
 
         var releaseChainCommentText = Instantiate(releaseChainComment);
-        releaseChainCommentText.text = SetReleaseCommentText(drops.Count);
+        releaseChainCommentText.text = GetReleaseCommentText(drops.Count);
         Hierarchy.ChangeParent(releaseChainCommentText, this, false);
 
         releaseChainCommentText.transform.localScale = Vector3.zero;
@@ -172,7 +172,7 @@ public class ScoreCounter : MonoBehaviour
         releaseParticles.Play();
     }
 
-    private string SetReleaseCommentText(int chainCount)
+    private string GetReleaseCommentText(int chainCount)
     {
         string newText = string.Empty;
 
@@ -210,7 +210,7 @@ public class ScoreCounter : MonoBehaviour
         return newText;
     }
 
-    private float SmoohtInOut(float startTime, float duration)
+    private float SmoothInOut(float startTime, float duration)
     {
         // The weight ramps in over 0.2 s and out over the last 0.5 s of the duration, and is zero
         // outside that span.
@@ -235,7 +235,7 @@ public class ScoreCounter : MonoBehaviour
         for (int i = 0; i < instances.Count; ++i)
         {
             var instance = instances[i];
-            totalWeight += SmoohtInOut(instance.StartTime, duration);
+            totalWeight += SmoothInOut(instance.StartTime, duration);
         }
 
         // Calculate the total score and the weighted total
@@ -243,7 +243,7 @@ public class ScoreCounter : MonoBehaviour
         for (int i = 0; i < instances.Count; ++i)
         {
             var instance = instances[i];
-            visibleWeight += SmoohtInOut(instance.StartTime, duration);
+            visibleWeight += SmoothInOut(instance.StartTime, duration);
 
             // Update the tick
 
@@ -275,7 +275,7 @@ public class ScoreCounter : MonoBehaviour
                 float scaleX = Mathf.Pow(2.0f, squish);
                 
                 instance.AdditionVisuals.color = SetAlpha(instance.AdditionVisuals.color, alphaOut);
-                instance.AdditionVisuals.transform.position = Get(this.additionPivots, (positionProgress * this.additionPivots.Length) )
+                instance.AdditionVisuals.transform.position = GetPivotPosition(this.additionPivots, (positionProgress * this.additionPivots.Length) )
                     + new Vector3(0, 2, 1) * Mathf.Pow(weightFraction, 1.4f);
                 instance.AdditionVisuals.transform.localScale = new Vector3(scaleX, 1.0f / scaleX, 1) * alpha;
 
@@ -399,7 +399,7 @@ public class ScoreCounter : MonoBehaviour
         // must have at least one key.
         return curve.keys[curve.length - 1].time / 1.8f;
     }
-    private Vector3 Get(Transform[] pivots, float index)
+    private Vector3 GetPivotPosition(Transform[] pivots, float index)
     {
         // Index is clamped to the pivot range and interpolates between neighbours. For example,
         // 1.25 gives a quarter of the way from pivot 1 to pivot 2.

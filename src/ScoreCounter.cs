@@ -28,7 +28,7 @@ public class ScoreCounter : MonoBehaviour
     [Header("Combos")]
     private int addType = 0;
     private Drop drop;
-    private TextMeshProUGUI tempClone;
+    private TextMeshProUGUI releaseChainClone;
 
     [SerializeField]
     private float additionSquishAmount = 0.3f;
@@ -120,7 +120,7 @@ public class ScoreCounter : MonoBehaviour
         releaseChain.transform.position = drop.gameObject.transform.position;
         releaseChain.gameObject.SetActive(true);
 
-        tempClone = releaseChain;
+        releaseChainClone = releaseChain;
 
         PlayRingParticles(releaseChain.transform.position);
 

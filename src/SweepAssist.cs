@@ -290,8 +290,8 @@ public class SweepAssist : BasicAssist<SweepAssist.Level>, IAssistManaged, IAssi
     {
         for (int i = 0; i < particles.Length; i++)
         {
-            var emision = particles[i].emission;
-            emision.enabled = enabled;
+            var emission = particles[i].emission;
+            emission.enabled = enabled;
             particles[i].Play();
         }
     }
@@ -307,7 +307,7 @@ public class SweepAssist : BasicAssist<SweepAssist.Level>, IAssistManaged, IAssi
         Debug.Log(name + " affected: " + markedDrops.Count);
 
         int count = markedDrops.Count;
-        Vector3 labelPos = Play.Shared.GetRandomSpawnPosition();
+        Vector3 hatPosition = Play.Shared.GetRandomSpawnPosition();
         // The foreground dim is removed instantly and its reference dropped so it is not removed
         // twice.
         PlayMenu.Shared.RemoveForegroundDim(PlayMenu.Shared.foregroundDimInstance, 0f);
@@ -329,7 +329,7 @@ public class SweepAssist : BasicAssist<SweepAssist.Level>, IAssistManaged, IAssi
             // The seventh drop's position is where the hat appears; with fewer than seven drops a
             // random spawn position is kept, though no hat is made then.
             if (i == 6)
-                labelPos = affectedDrops[i].transform.localPosition;
+                hatPosition = affectedDrops[i].transform.localPosition;
             RegisterDrop(affectedDrops[i], false);
         }
 
@@ -339,7 +339,7 @@ public class SweepAssist : BasicAssist<SweepAssist.Level>, IAssistManaged, IAssi
             Debug.LogFormat("___ CREATING DROP HAT: {0}", count);
             var drop = Play.Shared.CreateAssistChefHat();
             if (drop)
-                drop.transform.localPosition = labelPos;
+                drop.transform.localPosition = hatPosition;
         }
 
         AssistPop popInstance = null;

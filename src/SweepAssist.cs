@@ -313,8 +313,6 @@ public class SweepAssist : BasicAssist<SweepAssist.Level>, IAssistManaged, IAssi
         PlayMenu.Shared.RemoveForegroundDim(PlayMenu.Shared.foregroundDimInstance, 0f);
         PlayMenu.Shared.foregroundDimInstance = null;
 
-        var play = Play.Shared;
-
         // Reversing before the copy sets the order drops are unmarked, popped and replaced in.
         if (reverseFlushOrder)
             markedDrops.Reverse();
@@ -383,7 +381,7 @@ public class SweepAssist : BasicAssist<SweepAssist.Level>, IAssistManaged, IAssi
                 }
                 break;
             case Outcomes.Pop:
-                play.ConsumeDrops(affectedDrops, new Play.ConsumeDropsInfo
+                Play.Shared.ConsumeDrops(affectedDrops, new Play.ConsumeDropsInfo
                 {
                     IsAssisted = true,
                     DontReleaseDrops = hadPopped

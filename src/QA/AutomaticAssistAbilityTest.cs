@@ -34,7 +34,7 @@ namespace QA
             yield return new WaitForSeconds(1.0f);
             TestHacks.ReplaceCurrentAssistant(shopkinIndex);
             yield return new WaitForSeconds(1.0f);
-            TestHacks.ComfirmTeamAndBeginGame();
+            TestHacks.ConfirmTeamAndBeginGame();
             yield return new WaitForSeconds(4.0f);
 
             // Each press waits for the assist to become ready again, so the test waits through

@@ -91,7 +91,7 @@ namespace QA
         }
 
         [ContextMenu("ConfirmTeamAndBeginGame")]
-        public static void ComfirmTeamAndBeginGame()
+        public static void ConfirmTeamAndBeginGame()
         {
             Game.Shared.ConfirmTeam();
         }

@@ -469,7 +469,7 @@ public class Play : Singleton<Play>,
 
 			if (character.Assist) {
 
-				assist = Instantiate (character.Assist) as Assist;
+				assist = Instantiate (character.Assist);
 
 				// Zero is passed as the level regardless of the member's record.
 				assist.Init(0); //NOTE: 0 is just a 'safe fallback'
@@ -513,15 +513,15 @@ public class Play : Singleton<Play>,
 				Pool = new List<Drop> ()
 			};
 
-			Drop character = baseDropPrefab.CreatePrefab (dropCharacters[i], i);
-			Hierarchy.ChangeParent (character, this, false);
-			dropSource.Prefab = character;
+			Drop prefab = baseDropPrefab.CreatePrefab (dropCharacters[i], i);
+			Hierarchy.ChangeParent (prefab, this, false);
+			dropSource.Prefab = prefab;
 
 			// Pre-warms pools; e.g. 30 desired drops, 5 characters, factor 1.5 gives 9 pooled
 			// drops each, truncated toward zero.
-			int count = (int) (((float) dropDesiredCount / (float) dropSources.Length) * dropPoolWarmingFactor);
+			int count = (int) (((float) dropDesiredCount / dropSources.Length) * dropPoolWarmingFactor);
 			for (int j = 0; j < count; j++) {
-				Drop drop = character.Create ();
+				Drop drop = prefab.Create ();
 				drop.gameObject.SetActive (false);
 
 				dropSource.Pool.Add (drop);
@@ -603,7 +603,7 @@ public class Play : Singleton<Play>,
 
 			if (character.Assist) {
 
-				assist = Instantiate (character.Assist) as Assist;
+				assist = Instantiate (character.Assist);
 
 				assist.Init(0); //NOTE: 0 is just a 'safe fallback'
 
@@ -1290,7 +1290,7 @@ public class Play : Singleton<Play>,
 	/// Scores a chain. Chain score per 100 is chosen by length, capped at the table's last entry,
 	/// then scaled by team score per 100.
 	/// </summary>
-	public void ConsumeDrops (Drop[] chain, ConsumeDropsInfo info, int isChefHat) {
+	public void ConsumeDrops (Drop[] chain, ConsumeDropsInfo info, int addType) {
 		dropToAddScore = new List<Drop> ();
 
 		for (int i = 0; i < chain.Length; i++) {
@@ -1339,7 +1339,7 @@ public class Play : Singleton<Play>,
 		int scoreDelta =
 			(int)((long)chain.Length * chainScorePer100 * teamScorePer100 / 100 / 100);
 
-		AddScore (scoreDelta, isChefHat);
+		AddScore (scoreDelta, addType);
 
 		// gain assists from matching
 		if (!info.IsAssisted) {
@@ -1352,14 +1352,13 @@ public class Play : Singleton<Play>,
 
 		if (!info.IsAssisted) {
 			// Assisted matches never charge assists.
-			float assistCharge = chain.Length * assistChargePerDrop;
-			this.GainAssistCharge (assistCharge, info.Delay);
+			GainAssistCharge (chain.Length * assistChargePerDrop, info.Delay);
 		}
 	}
 
-	public void AddScore (int scoreDelta, int isChefHat) {
+	public void AddScore (int scoreDelta, int addType) {
 		score += scoreDelta;
-		scoreCounter.ShowAddition (scoreDelta, score, dropToAddScore, isChefHat);
+		scoreCounter.ShowAddition (scoreDelta, score, dropToAddScore, addType);
 	}
 	/// <summary>
 	/// -1 is a reset signal; other amounts add to charge and whole units move into stock up to
@@ -1565,7 +1564,7 @@ public class Play : Singleton<Play>,
 				DontReleaseDrops = true,
 				Delay = pop.GetTimeUntilConsume (0)
 			},
-			isChefHat:1);
+			addType:1);
 	}
 
 	public Drop GetDropAt (Vector2 worldPosition) {

@@ -189,7 +189,7 @@ public static partial class Analytics {
       Emit(recordKey, recordData);
     }
 
-    for (int i = 0; i < 6; ++i) {
+    for (int i = 0; i < Boosts.BoostNameCount; ++i) {
       BoostNames name = (BoostNames)i;
       if (!boosts.GetState(name)) { continue; }
 

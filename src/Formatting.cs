@@ -14,7 +14,7 @@ public static class Formatting
 	{
 		// Example: 1.25 gives 125 - 100 = 25; values at or below 1.0 give null so no bonus is
 		// shown.
-		int percentBonus = Mathf.RoundToInt(value * 100) - DistantFutureDays;
+		int percentBonus = Mathf.RoundToInt(value * 100) - 100;
 		return percentBonus <= 0 ? (int?)null : percentBonus;
 	}
 	public enum DecomposedTimerStates
@@ -192,8 +192,8 @@ public static class Formatting
 	{
 		// Example: 43 gives 0 and 4, so 1; 120 gives 1 and 2, so 2; 105 gives 1 and 0, so 1, since
 		// only tens count for rounding up.
-		int floored = scorePer100 / DistantFutureDays;
-		int remaining = (scorePer100 % DistantFutureDays) / 10;
+		int floored = scorePer100 / 100;
+		int remaining = (scorePer100 % 100) / 10;
 		if (remaining == 0)
 		{
 			return floored.ToString();

@@ -255,9 +255,7 @@ public class Boosts : Singleton<Boosts>
 
 
         CoinBonusRange chance = RandomUtils.PickRandomWeighted(coinBonus, weightGetter);        
-        float output = chance.value;
-
-        return output;
+        return chance.value;
     }
 
 

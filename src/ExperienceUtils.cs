@@ -62,11 +62,9 @@ public static class ExperienceUtils
 		bool didHitCap = levelIndex >= levelIndexMax;
 		int wastedExperience = runningAmount;
 
-		ExperienceGainResult result = new ExperienceGainResult(
+		return new ExperienceGainResult(
 			experienceGainedPerLevel.ToArray(),
 			didHitCap,
 			wastedExperience);
-
-		return result;
 	}
 }

@@ -44,11 +44,7 @@ public static class Formatting
 		}
 
 		TimerDecomposition timer = new TimerDecomposition();
-		{
-			var T = timer;
-			T.Seconds = s;
-			timer = T;
-		}
+		timer.Seconds = s;
 		// The && short-circuits: once a unit is below its period, larger units stay 0 and the
 		// state is NearFuture.
 		if (ChainTimerDecompose(60, ref timer.Seconds, ref timer.Minutes) &&

@@ -42,7 +42,7 @@ public class AnnouncementManager : Singleton<AnnouncementManager>
         installation.SaveAsync();
 		// Counts how many of the forced showings have occurred; announcements are fetched while
 		// this is below 3.
-		announcementShownTimes = (int) PlayerPrefs.GetInt(ANNOUNCEMENT_SHOWN_TIMES, 0);
+		announcementShownTimes = PlayerPrefs.GetInt(ANNOUNCEMENT_SHOWN_TIMES, 0);
 
     }
 

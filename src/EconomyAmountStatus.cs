@@ -23,7 +23,7 @@ public class EconomyAmountStatus : MonoBehaviour {
 		}
 		// Uses Unity's object truth check so a destroyed Image counts as missing; currencies
 		// outside the three cases keep the current sprite.
-		if ((bool)icon) {
+		if (icon) {
 			switch (amount.Currency) {
 			case Currencies.Lives:
 				icon.sprite = lifeSprite;

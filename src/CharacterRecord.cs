@@ -48,13 +48,13 @@ public class CharacterRecord : ScriptableObject {
     /// <summary>
     /// Starts Hidden so that a missing or unparsable persisted value leaves the character hidden.
     /// </summary>
-    private RevealState isRevealed = RevealState.Hidden;
+    private RevealState revealState = RevealState.Hidden;
     /// <summary>
     /// Whether a Character has ever been revealed, flagging them as Scanned for Profit recipe ingredients.
     /// </summary>
     public bool IsRevealed {
         get {
-            return isRevealed == RevealState.Revealed;
+            return revealState == RevealState.Revealed;
         }
     }
 
@@ -63,7 +63,7 @@ public class CharacterRecord : ScriptableObject {
     /// </summary>
     public bool IsRevealQueued {
         get {
-            return isRevealed == RevealState.Reveal;
+            return revealState == RevealState.Reveal;
         }
     }
 
@@ -187,7 +187,7 @@ public class CharacterRecord : ScriptableObject {
         isScanned = Persistence.GetBool(GetKey(IsScannedKeyFormat), def: false);
         // Passing the current field as the default means an absent or unparsable value keeps
         // Hidden.
-        isRevealed = Persistence.GetEnum(GetKey(IsRevealedKeyFormat), isRevealed);
+        revealState = Persistence.GetEnum(GetKey(IsRevealedKeyFormat), revealState);
         // Persisted counters are clamped to zero so a negative stored value cannot lower the cap,
         // level or experience.
         levelCapRaises = Mathf.Max(
@@ -302,8 +302,8 @@ public class CharacterRecord : ScriptableObject {
         if (IsRevealQueued || IsRevealed)
             return false;
 
-        isRevealed = RevealState.Reveal;
-        save.SetEnum(GetKey(IsRevealedKeyFormat), isRevealed);
+        revealState = RevealState.Reveal;
+        save.SetEnum(GetKey(IsRevealedKeyFormat), revealState);
         Debug.LogFormat(this, "Marked {0} as revealQueued", character.name);
 
         return true;
@@ -317,8 +317,8 @@ public class CharacterRecord : ScriptableObject {
         if (IsRevealed)
             return false;
 
-        isRevealed = RevealState.Revealed;
-        save.SetEnum(GetKey(IsRevealedKeyFormat), isRevealed);
+        revealState = RevealState.Revealed;
+        save.SetEnum(GetKey(IsRevealedKeyFormat), revealState);
         Debug.LogFormat(this, "Marked {0} as revealed", character.name);
 
         if (BecameRevealed != null)

@@ -10,7 +10,7 @@ public class AnnouncementManager : Singleton<AnnouncementManager>
 {
     private const string LAST_ANNOUNCEMENT_TIME = "LastAnnoucnementCheckTime";
 	private const string ANNOUNCEMENT_SHOWN_TIMES = "AnnouncementShownTimes";
-	private const string ANNOUNCEMENT_TIME_FORMAT = "2000-01-01T01:00:00.000";
+	private const string DEFAULT_ANNOUNCEMENT_TIME = "2000-01-01T01:00:00.000";
     private bool announcementAvailable;
     private POAnnouncement announcement;
 	private int announcementShownTimes;
@@ -62,7 +62,7 @@ public class AnnouncementManager : Singleton<AnnouncementManager>
         
         // Without a saved time, the default string gives a date far enough back that the first
         // check passes the 20-hour test.
-        var lastCheckDate = DateTime.Parse(PlayerPrefs.GetString(LAST_ANNOUNCEMENT_TIME, ANNOUNCEMENT_TIME_FORMAT), CultureInfo.InvariantCulture).ToUniversalTime();
+        var lastCheckDate = DateTime.Parse(PlayerPrefs.GetString(LAST_ANNOUNCEMENT_TIME, DEFAULT_ANNOUNCEMENT_TIME), CultureInfo.InvariantCulture).ToUniversalTime();
 
         // && binds tighter than ||, so debugging forces a check regardless of the count and
         // elapsed time.
@@ -73,7 +73,7 @@ public class AnnouncementManager : Singleton<AnnouncementManager>
             Debug.Log($"Resetting date check to force announcement ({(3 - announcementShownTimes)} left)");
             // Resets to the default date so the fetch returns announcements regardless of the last
             // check.
-            lastCheckDate = DateTime.Parse(ANNOUNCEMENT_TIME_FORMAT).ToUniversalTime();
+            lastCheckDate = DateTime.Parse(DEFAULT_ANNOUNCEMENT_TIME).ToUniversalTime();
 
             Debug.Log("Time to check for announcement");
         }

@@ -86,9 +86,9 @@ public static class AndroidPrefs
     public static byte[] GetPlayerPrefData()
     {
         string dataToByteArray = string.Empty;
-        foreach (KeyValuePair<string, object> a in playerPrefs)
+        foreach (KeyValuePair<string, object> pair in playerPrefs)
         {
-            dataToByteArray += a.Key + "|" + a.Value.ToString() + "\n";
+            dataToByteArray += pair.Key + "|" + pair.Value.ToString() + "\n";
         }
         return Encoding.UTF8.GetBytes(dataToByteArray);
     }

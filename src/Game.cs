@@ -92,9 +92,9 @@ public class Game : Singleton<Game> {
         Singleton<MenuController>.Shared.Show(Singleton<PlayMenu>.Shared);
 
         CharacterRecord[] members = new CharacterRecord[Singleton<Team>.Shared.MemberCount];
-        var x = Singleton<Player>.Shared;
+        var player = Singleton<Player>.Shared;
         for (int i = 0; i < members.Length; ++i) {
-            members[i] = x.GetRecord(Singleton<Team>.Shared.GetMember(i));
+            members[i] = player.GetRecord(Singleton<Team>.Shared.GetMember(i));
         }
 
         // Power boost 1

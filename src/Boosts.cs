@@ -55,7 +55,9 @@ public class Boosts : Singleton<Boosts>
         public float value;
 
         public float probability;
-    } public const int BoostNameCount = 6;
+    }
+
+    public const int BoostNameCount = 6;
 
 
     public event BoostDidChangeStateDelegate BoostDidChangeState;

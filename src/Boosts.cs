@@ -55,7 +55,9 @@ public class Boosts : Singleton<Boosts>
         public float value;
 
         public float probability;
-    } public const int BoostNameCount = 6;
+    }
+
+    public const int BoostNameCount = 6;
 
 
     public event BoostDidChangeStateDelegate BoostDidChangeState;
@@ -255,9 +257,7 @@ public class Boosts : Singleton<Boosts>
 
 
         CoinBonusRange chance = RandomUtils.PickRandomWeighted(coinBonus, weightGetter);        
-        float output = chance.value;
-
-        return output;
+        return chance.value;
     }
 
 

@@ -14,21 +14,21 @@ public class PlayWithTeamSizeQuest : Quest
     }
     public override string GetDescription()
 	{
-        string one  = "MainlineTeamSizeOneSingleGame";
-        string two  = "MainlineTeamSizeMultiOneGame";
-        string three= "MainlineTeamSizeOneMultiGame";
-        string four = "MainlineTeamSizeMultiMultiGame";
+        string oneMemberOneGame     = "MainlineTeamSizeOneSingleGame";
+        string manyMembersOneGame   = "MainlineTeamSizeMultiOneGame";
+        string oneMemberManyGames   = "MainlineTeamSizeOneMultiGame";
+        string manyMembersManyGames = "MainlineTeamSizeMultiMultiGame";
         
         // There are four texts, one for each mix of team size and target being 1 or more than 1.
         // Only the last one takes both numbers, size first.
         if (this.minimumTeamSize == 1 && TargetAmount == 1)
         {
-            return string.Format(I2.Loc.ScriptLocalization.Get(one)) + Suffix;
+            return string.Format(I2.Loc.ScriptLocalization.Get(oneMemberOneGame)) + Suffix;
         } else if (this.minimumTeamSize != 1 && TargetAmount == 1) {
-            return string.Format(I2.Loc.ScriptLocalization.Get(two), this.minimumTeamSize) + Suffix;
+            return string.Format(I2.Loc.ScriptLocalization.Get(manyMembersOneGame), this.minimumTeamSize) + Suffix;
         } else if (this.minimumTeamSize == 1 && TargetAmount != 1) {
-            return string.Format(I2.Loc.ScriptLocalization.Get(three), TargetAmount) + Suffix;
+            return string.Format(I2.Loc.ScriptLocalization.Get(oneMemberManyGames), TargetAmount) + Suffix;
         } else
-            return string.Format(I2.Loc.ScriptLocalization.Get(four), this.minimumTeamSize, TargetAmount) + Suffix;
+            return string.Format(I2.Loc.ScriptLocalization.Get(manyMembersManyGames), this.minimumTeamSize, TargetAmount) + Suffix;
     }
 }

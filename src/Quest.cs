@@ -83,17 +83,17 @@ public abstract class Quest
   /// </summary>
   public Quest Create(string instanceId)
   {
-    Quest obj = Instantiate(this);
-    obj.name = this.name;
-    obj.instanceId = instanceId;
+    Quest clone = Instantiate(this);
+    clone.name = this.name;
+    clone.instanceId = instanceId;
     // Non-incremental quests in Spanish get the localized suffix; every other case uses the fixed
     // English suffix, or no suffix for incremental quests.
-    if (!obj.isIncremental && Application.systemLanguage == SystemLanguage.Spanish)
-      obj.Suffix = " " + I2.Loc.ScriptLocalization.Get("TimelineSuffix");
+    if (!clone.isIncremental && Application.systemLanguage == SystemLanguage.Spanish)
+      clone.Suffix = " " + I2.Loc.ScriptLocalization.Get("TimelineSuffix");
     else
-        obj.Suffix = TimelineSuffix;
+        clone.Suffix = TimelineSuffix;
     
-    return obj;
+    return clone;
   }
 
   public virtual void Load(Persistence.ISave save)

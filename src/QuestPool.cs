@@ -67,7 +67,7 @@ public class QuestPool
 
     var selectedSeason = this.dailyQuestSeasons[seasonIndex];
 
-    var list = new List<Quest>();
+    var candidates = new List<Quest>();
     foreach (var q in selectedSeason.Pool)
     {
       // Leaves out the current quest so the same one is not repeated, unless the pool holds only
@@ -75,13 +75,13 @@ public class QuestPool
       if (current != null && q.name == current.name)
         continue;
 
-      list.Add(q);
+      candidates.Add(q);
     }
-    if (list.Count == 0)
-      list.AddRange(selectedSeason.Pool);
+    if (candidates.Count == 0)
+      candidates.AddRange(selectedSeason.Pool);
 
     // An empty pool gives an empty list here, and Random.Range then returns 0, which throws.
-    return list[UnityEngine.Random.Range(0, list.Count)];
+    return candidates[UnityEngine.Random.Range(0, candidates.Count)];
   }
 
   public Quest LoadDailyQuest(string instanceId, Persistence.ISave save)

@@ -23,19 +23,19 @@ public class Recipe : ScriptableObject
     {
         // Ingredients followed by the result, if one is set; 3 ingredients and a result give 4
         // entries.
-        var result = new Character[ingredients.Length + (this.result ? 1 : 0)];
+        var characters = new Character[ingredients.Length + (this.result ? 1 : 0)];
 
         for (var i = 0; i < ingredients.Length; i++)
         {
-            result[i] = ingredients[i];
+            characters[i] = ingredients[i];
         }
 
         if (this.result)
         {
-            result[ingredients.Length] = this.result;
+            characters[ingredients.Length] = this.result;
         }
 
-        return result;
+        return characters;
     }
 
     public static Recipe Create(RecipePrototype prototype, Dictionary<string, Character> charactersByName)

@@ -123,13 +123,13 @@ public class Shopdex : ScriptableObject {
 			teamRarities.Add(include[index].Rarity);
 			returnedCharacters.Add(include[index]);
 		}
-		int indexInCount = remainingCharacters.Count;
+		int remainingCount = remainingCharacters.Count;
 		int currentCount = include.Length;
 
 		// Weighted picking only runs when the pool still holds more characters than are needed.
 		// Otherwise a plain random fill follows, which ignores colour and retries until it finds a
 		// character not already chosen.
-		if (indexInCount > desiredCount - returnedCharacters.Count) {
+		if (remainingCount > desiredCount - returnedCharacters.Count) {
 
 			while (desiredCount > currentCount) {
 				int selectedIndex = Random.Range(0, characters.Length);
@@ -140,13 +140,13 @@ public class Shopdex : ScriptableObject {
 
 				Character selectedCharacter = RandomUtils.PickRandomWeighted(
 				                                                             remainingCharacters.ToArray(),
-				                                                             (record) => {
+				                                                             (candidate) => {
 					// Weight starts at 1 and is multiplied by each rule that applies.
 					float weight = 1f;
 
-					CharacterRecord characterRecord = Player.Shared.GetRecord(record);
+					CharacterRecord characterRecord = Player.Shared.GetRecord(candidate);
 					if (characterRecord != null) {
-						System.DateTime recordDate = Player.Shared.GetRecord(record).UnlockedDate;
+						System.DateTime recordDate = Player.Shared.GetRecord(candidate).UnlockedDate;
 						System.DateTime current = System.DateTime.Now;
 						double dif = current.Subtract(recordDate).TotalDays;
 
@@ -160,9 +160,9 @@ public class Shopdex : ScriptableObject {
 					}
 
 					// novelty by rarity
-					if (teamRarities.Contains(record.Rarity))
+					if (teamRarities.Contains(candidate.Rarity))
 						weight *= rarityDropMultiplier;
-					else if (nonStandardShapeCharacters.Contains(record))
+					else if (nonStandardShapeCharacters.Contains(candidate))
 						weight *= nonStandardDropMultiplier;
 
 					return weight;
@@ -260,11 +260,11 @@ public class Shopdex : ScriptableObject {
 	/// shorter.
 	/// </summary>
 	public Character[] GetDefaultTeamMembers(int desiredCount) {
-		List<Character> remainingCharacters = new List<Character>();
+		List<Character> teamMembers = new List<Character>();
 		for (int index = 0; index < desiredCount && index < characters.Length; index++) {
-			remainingCharacters.Add(characters[index]);
+			teamMembers.Add(characters[index]);
 		}
-		return remainingCharacters.ToArray();
+		return teamMembers.ToArray();
 	}
 
 

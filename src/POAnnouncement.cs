@@ -75,10 +75,10 @@ public class POAnnouncement : ParseObject
 			platformString = "Android";
 		} 
 
-        IDictionary<string, object> d = new Dictionary<string, object>();
-        d.Add("version", MobileOS.VersionString);
-        d.Add("lastDateChecked", lastCheckDate);
-        d.Add("platform", platformString);
-        return ParseCloud.CallFunctionAsync<POAnnouncement>("checkAnnouncement", d);
+        IDictionary<string, object> parameters = new Dictionary<string, object>();
+        parameters.Add("version", MobileOS.VersionString);
+        parameters.Add("lastDateChecked", lastCheckDate);
+        parameters.Add("platform", platformString);
+        return ParseCloud.CallFunctionAsync<POAnnouncement>("checkAnnouncement", parameters);
     }
 }

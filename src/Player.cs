@@ -830,8 +830,8 @@ public class Player : Singleton<Player>
 			// The full-lives time assumes every missing life is still outstanding from the current
 			// start. With 0 lives, a capacity of 5 and 30-minute periods, this is the start plus
 			// 2.5 hours.
-			DateTime times = lifeNaturalGrowthStart + TimeSpan.FromSeconds(lifeNaturalGrowPeriod * missingLives);
-			Notifications.EnqueueLivesFullNotification(times.ToLocalTime());
+			DateTime livesFullTime = lifeNaturalGrowthStart + TimeSpan.FromSeconds(lifeNaturalGrowPeriod * missingLives);
+			Notifications.EnqueueLivesFullNotification(livesFullTime.ToLocalTime());
 		}
 	}
 	#endregion

@@ -234,9 +234,9 @@ public abstract class Quest
   /// True when the first letter is a vowel; the description uses this to choose the "an" text. An
   /// empty string throws.
   /// </summary>
-  protected bool TestForNextCharacter(string next)
+  protected bool StartsWithVowel(string word)
   {
-    char first = next.ToUpper().ToCharArray()[0];
+    char first = word.ToUpper().ToCharArray()[0];
     if (first == 'A' || first == 'E' || first == 'I' || first == 'O' || first == 'U')
       return true;
     else

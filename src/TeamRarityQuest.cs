@@ -31,13 +31,13 @@ public class TeamRarityQuest
         // starts with a vowel. The plural texts take the name first and then the target.
         if (TargetAmount == 1)
         {
-            if(TestForNextCharacter(rarity.DisplayName))
+            if(StartsWithVowel(rarity.DisplayName))
                 return string.Format(I2.Loc.ScriptLocalization.Get(MainlineTeamRarityAnSingle), rarity.DisplayName) + Suffix;
             else
                 return string.Format(I2.Loc.ScriptLocalization.Get(MainlineTeamRaritySingle), rarity.DisplayName) + Suffix;
         }
         else
-            if(TestForNextCharacter(rarity.DisplayName))
+            if(StartsWithVowel(rarity.DisplayName))
                 return string.Format(I2.Loc.ScriptLocalization.Get(MainlineTeamRarityAnMulti), rarity.DisplayName, TargetAmount) + Suffix;
             else
                 return string.Format(I2.Loc.ScriptLocalization.Get(MainlineTeamRarityMulti), rarity.DisplayName, TargetAmount) + Suffix;

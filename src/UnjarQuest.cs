@@ -59,7 +59,7 @@ public class UnjarQuest
             if (TargetAmount == 1)
             {
                 string article = "a";
-                if (TestForNextCharacter(rarity.DisplayName))
+                if (StartsWithVowel(rarity.DisplayName))
                     article = "an";
                 if (article == "a")
                     return string.Format(I2.Loc.ScriptLocalization.Get(MainlineUnlockARarityShopkin), rarity.DisplayName);

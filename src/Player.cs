@@ -409,7 +409,7 @@ public class Player : Singleton<Player>
 	{
 		// The level index has no upper bound. The cost table is clamped, so levels past the end of
 		// the table reuse its last entry.
-		ExperienceGainResult result = ExperienceUtils.GainExperience(amount, ref accountExperience, ref accountLevelIndex, int.MaxValue, x => GetExperienceToLevelUpAccount((int?)x));
+		ExperienceGainResult result = ExperienceUtils.GainExperience(amount, ref accountExperience, ref accountLevelIndex, int.MaxValue, x => GetExperienceToLevelUpAccount(x));
 
 		if (result.DidChange)
 		{
@@ -810,8 +810,7 @@ public class Player : Singleton<Player>
 		}
 		
 		// Can be negative when a period has passed but the periodic update has not yet run.
-		int growthSecondsRemaining = (int) ((lifeNaturalGrowthStart + TimeSpan.FromSeconds(lifeNaturalGrowPeriod) - DateTime.UtcNow).TotalSeconds);
-		return growthSecondsRemaining;
+		return (int) ((lifeNaturalGrowthStart + TimeSpan.FromSeconds(lifeNaturalGrowPeriod) - DateTime.UtcNow).TotalSeconds);
 	}
 	
 	void UpdateLifeGrowthNotifications()
@@ -1057,8 +1056,7 @@ public class Player : Singleton<Player>
 	public int GetTimeLeftInDay(System.DateTime localNow)
 	{
 		DateTime tomorrow = localNow.Date.AddDays(1);
-		int timeLeftToday = (int) (tomorrow - localNow).TotalSeconds;
-		return timeLeftToday;
+		return (int) (tomorrow - localNow).TotalSeconds;
 	}
 
 	public void UpdateDailyQuestRollover(System.DateTime localNow, bool doRollover, Persistence.ISave save)
@@ -1190,11 +1188,11 @@ public class Player : Singleton<Player>
 		float averageScore = 0;
 		for(int i = 0; i < coinsHistory.Count; ++i)
 		{
-			averageScore += (float)coinsHistory[i] / (float)coinsHistory.Count;
+			averageScore += (float)coinsHistory[i] / coinsHistory.Count;
 		}
 		// The reward is rounded to a multiple of DailyQuestRewardIncrement and clamped. An average
 		// of 600 coins gives 600 * 0.75 = 450, then 450 / 50 = 9, for a reward of 450 coins.
-		int count = Mathf.RoundToInt(averageScore * DailyQuestRewardMultiplier / (float)DailyQuestRewardIncrement);
+		int count = Mathf.RoundToInt(averageScore * DailyQuestRewardMultiplier / DailyQuestRewardIncrement);
 		return new EconomyAmount { Count = Mathf.Clamp(count * DailyQuestRewardIncrement, DailyQuestRewardMin, DailyQuestRewardMax), Currency = Currencies.Coins };
 	}
     #endregion
@@ -1450,8 +1448,7 @@ public class Player : Singleton<Player>
 
         Debug.LogFormat(this, "Sending Topps cards mail");
 
-        Mail mail = toppsCardMail;
-        Mail mailInstance = mail.Create();
+        Mail mailInstance = toppsCardMail.Create();
 
         RecieveMail(mailInstance);
 
@@ -1758,7 +1755,7 @@ public class Player : Singleton<Player>
 			{
 				// The multiply is done in long so that a large score times the boost percentage
 				// cannot overflow int before the divide by 100.
-				finalScore = (int)((long)finalScore * (long)Boosts.Shared.MoreScorePer100 / 100);
+				finalScore = (int)((long)finalScore * Boosts.Shared.MoreScorePer100 / 100);
 			}
 			
 			playResult.Score = finalScore;
@@ -1827,8 +1824,7 @@ public class Player : Singleton<Player>
 					characterExperience = characterExperience * Boosts.Shared.MoreExperiencePer100 / 100;
 				}
 				
-				ExperienceGainResult gainResult = record.ConsumeExperience(characterExperience, save);
-				teamExperienceGained[i] = gainResult;
+				teamExperienceGained[i] = record.ConsumeExperience(characterExperience, save);
 			}
 			playResult.TeamExperienceGained = teamExperienceGained;
 
@@ -1854,9 +1850,7 @@ public class Player : Singleton<Player>
 
 				// Unscanned members still get a zero-experience call, so every non-null slot in
 				// the scan array holds a result.
-				ExperienceGainResult gainResult = record.ConsumeExperience(scannedCharacterExperience, save);
-
-				teamExperienceGainedByScan[i] = gainResult;
+				teamExperienceGainedByScan[i] = record.ConsumeExperience(scannedCharacterExperience, save);
 			}
 			playResult.TeamExperienceGainedByScan = teamExperienceGainedByScan;
 			

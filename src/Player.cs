@@ -646,7 +646,7 @@ public class Player : Singleton<Player>
 		lives += livesGained;
         save.SetInt(LivesKey, lives);
         
-        if (lives >= 5)
+        if (lives >= lifeNaturalCapacity)
         {
         	hasWatchedAdSinceLastLifeGained = false;
         }
@@ -749,7 +749,7 @@ public class Player : Singleton<Player>
 					save.SetInt(LivesKey, lives);
 					Debug.LogFormat(this, "Gained {0} lives by natural growth", livesGained);
 
-					if (lives >= 5)
+					if (lives >= lifeNaturalCapacity)
 		        	{
 		        		hasWatchedAdSinceLastLifeGained = false;
 		        	}

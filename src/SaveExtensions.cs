@@ -12,7 +12,7 @@ public static class SaveExtensions {
 		
 		// Invariant format with milliseconds and K suffix: Utc writes "Z", Local writes an offset
 		// like "+02:00", Unspecified writes none, so reading back can recover the kind.
-		@this.SetString( key, val.ToString( "yyyy-MM-dd'T'HH:mm:ss.fffK", System.Globalization.DateTimeFormatInfo.InvariantInfo ) );
+		@this.SetString( key, val.ToString( Persistence.AnRFCDateFormat, System.Globalization.DateTimeFormatInfo.InvariantInfo ) );
 	}
 	
 	/// <summary>

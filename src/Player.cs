@@ -1039,7 +1039,7 @@ public class Player : Singleton<Player>
 		mainlineQuest = questPool.LoadMainlineQuest(MainlineQuestInstanceId, campaignProgress, save);
 		// Quest is a Unity object, so this uses its implicit bool conversion, which also treats
 		// destroyed objects as missing.
-		if (mainlineQuest != false)
+		if (mainlineQuest)
 		{
 			Debug.LogFormat(this, "Found mainline quest '{0}'", mainlineQuest);
 			// A loaded quest whose reward was already claimed is advanced now, so the player never

@@ -51,8 +51,7 @@ public static class Persistence {
         try {
             // Enum.Parse throws on an empty string or an unknown name, and that case returns the
             // default.
-            var val = Enum.Parse(typeof(EnumTy), str);
-            return (EnumTy)val;
+            return (EnumTy)Enum.Parse(typeof(EnumTy), str);
         }
         catch {
             return def;

@@ -83,17 +83,17 @@ public abstract class Quest
   /// </summary>
   public Quest Create(string instanceId)
   {
-    Quest obj = Instantiate(this);
-    obj.name = this.name;
-    obj.instanceId = instanceId;
+    Quest clone = Instantiate(this);
+    clone.name = this.name;
+    clone.instanceId = instanceId;
     // Non-incremental quests in Spanish get the localized suffix; every other case uses the fixed
     // English suffix, or no suffix for incremental quests.
-    if (!obj.isIncremental && Application.systemLanguage == SystemLanguage.Spanish)
-      obj.Suffix = " " + I2.Loc.ScriptLocalization.Get("TimelineSuffix");
+    if (!clone.isIncremental && Application.systemLanguage == SystemLanguage.Spanish)
+      clone.Suffix = " " + I2.Loc.ScriptLocalization.Get("TimelineSuffix");
     else
-        obj.Suffix = TimelineSuffix;
+        clone.Suffix = TimelineSuffix;
     
-    return obj;
+    return clone;
   }
 
   public virtual void Load(Persistence.ISave save)
@@ -234,9 +234,9 @@ public abstract class Quest
   /// True when the first letter is a vowel; the description uses this to choose the "an" text. An
   /// empty string throws.
   /// </summary>
-  protected bool TestForNextCharacter(string next)
+  protected bool StartsWithVowel(string word)
   {
-    char first = next.ToUpper().ToCharArray()[0];
+    char first = word.ToUpper().ToCharArray()[0];
     if (first == 'A' || first == 'E' || first == 'I' || first == 'O' || first == 'U')
       return true;
     else

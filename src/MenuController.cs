@@ -410,16 +410,16 @@ public class MenuController : Singleton<MenuController>, BasicButton.IClickHandl
     }
     
     private bool HandleMenuEvent< HandlerTy >( System.Func< HandlerTy, bool > emit ) where HandlerTy : class {
-        var stack = new List< HandlerTy >();
+        var handlers = new List< HandlerTy >();
         // Collected top to bottom, so the most recently pushed menu is offered the event first.
         for( var i = this.stack.Count - 1; i >= 0; --i ) {
             var menu = this.stack[ i ];
-            var normed = menu.GetComponent< HandlerTy >();
-            if( normed != null )
-                stack.Add( normed );
+            var handler = menu.GetComponent< HandlerTy >();
+            if( handler != null )
+                handlers.Add( handler );
         }
 
-        return Hierarchy.HandleEvent( stack, emit );
+        return Hierarchy.HandleEvent( handlers, emit );
     }
 
     public IEnumerator AnimateEconomyAmount( EconomyAmount amount, int direction, float? duration = null ) {

@@ -69,15 +69,15 @@ public class TeamSelectionMenu : Singleton<TeamSelectionMenu>, BasicButton.IClic
             Tutorial.Shared.IncrementFTUProgress();
             Analytics.ReportFirstTimeUserFlow(Tutorial.FunnelProgress);
           
-            bool hasPower;
+            bool didSpendCoins;
             using (Persistence.ISave save = Persistence.BeginSave())
             {
                 // The boost cost is spent inside a save scope so the deduction is saved together.
-                hasPower = Player.Shared.TrySpendCoins(Boosts.Shared.TotalCost, save);
+                didSpendCoins = Player.Shared.TrySpendCoins(Boosts.Shared.TotalCost, save);
             }
             // On failure no boost is switched off. Each enabled boost is warned so the player can
             // drop some.
-            if (!hasPower)
+            if (!didSpendCoins)
             {
                 WarnBoostCost();
             }

@@ -29,7 +29,7 @@ public class LoadSpinner : MonoBehaviour
         // Steps in whole segments: with 8 segments the foreground turns in 45 degree jumps.
         // Clamping guards against rounding up to segments.
         int segment = Mathf.Clamp(Mathf.FloorToInt(timer / period * segments), 0, segments - 1);
-        foreground.localEulerAngles = new Vector3(0, 0, -(float)segment * 360f / segments);
+        foreground.localEulerAngles = new Vector3(0, 0, -segment * 360f / segments);
     }
 
     #endregion

@@ -195,7 +195,7 @@ public class MenuController : Singleton<MenuController>, BasicButton.IClickHandl
         if( KeyMenu != null )
             Debug.Log( KeyMenu.name + " menu onBackClicked" );
         Menu menu = KeyMenu;
-        if( (bool)menu )
+        if( menu )
             menu.NotifyBackClicked();
     }
 

@@ -59,8 +59,7 @@ public class Touch3DButton : BasicButton
 
     bool Touch3DTriggered()
     {
-        float pressure = Pressure(pointerId);
-        return pressure > touch3DPressureThreshold;
+        return Pressure(pointerId) > touch3DPressureThreshold;
     }
 
     

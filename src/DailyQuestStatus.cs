@@ -82,7 +82,7 @@ public class DailyQuestStatus : MonoBehaviour
 
     private void OnTimerTicked(int timeLeftInDay)
     {
-        timerText.text = Formatting.FormatLongTimer(timeLeftInDay, 3);
+        timerText.text = Formatting.FormatLongTimer(timeLeftInDay, Formatting.LongElementCount);
     }
 
     /// <summary>

@@ -115,7 +115,7 @@ public class LifeCounter : MonoBehaviour
         if ((Singleton<Player>.Shared.Lives < icons.Length) && secondsRemaining.HasValue)
         {
             // Negative remaining time is shown as zero.
-            growthTimerText.text = Formatting.FormatLongTimer(Mathf.Max(secondsRemaining.Value, 0), 2);
+            growthTimerText.text = Formatting.FormatLongTimer(Mathf.Max(secondsRemaining.Value, 0), Formatting.ShortElementCount);
         }
     }
 

@@ -632,7 +632,7 @@ public class PostGameMenu : Singleton<PostGameMenu>, BasicButton.IClickHandler, 
 		}
 		else
 		{
-			this.dailyQuestTimer.text = Formatting.FormatLongTimer(timeLeftInDay, 3);
+			this.dailyQuestTimer.text = Formatting.FormatLongTimer(timeLeftInDay, Formatting.LongElementCount);
 		}
 	}
 

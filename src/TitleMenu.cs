@@ -318,7 +318,7 @@ public class TitleMenu : Singleton<TitleMenu>, BasicButton.IClickHandler, IMenuL
 
     private void OnDailyTimerTicked(int timeLeftInDay)
     {
-        elements.DailyTimerText.text = Formatting.FormatLongTimer(timeLeftInDay, 3);
+        elements.DailyTimerText.text = Formatting.FormatLongTimer(timeLeftInDay, Formatting.LongElementCount);
     }
 
     public void OnBuyLivesClicked()

@@ -409,7 +409,7 @@ public class PostGameMenu : Singleton<PostGameMenu>, BasicButton.IClickHandler, 
 
 		foreach(EconomyAmount reward in this.result.AccountExperienceGained.LevelUpRewards)
 		{
-			economyStormPrefab.CreateAndPlay(reward, bar.LevelNumberPivot, duration: 0.5f);
+			economyStormPrefab.CreateAndPlay(reward, bar.LevelNumberPivot, duration: ParticleStorm.StandardDuration);
 
 			yield return new WaitForRealSeconds(0.1f);
 
@@ -712,7 +712,7 @@ public class PostGameMenu : Singleton<PostGameMenu>, BasicButton.IClickHandler, 
 					this.gemStormPrefab.CreateAndPlay(
 						MenuController.Shared.GemCounter.CenterPivot,
 						source.transform,
-						0.5f,
+						ParticleStorm.StandardDuration,
 						Market.Shared.SkipMainlineQuestGemCost);
 				}
 				else

@@ -185,7 +185,7 @@ public class TitleMenu : Singleton<TitleMenu>, BasicButton.IClickHandler, IMenuL
                 {
                     MenuController.Shared.AnimateEconomyUpdate();
                     gemStormPrefab.CreateAndPlay(MenuController.Shared.GemCounter.CenterPivot, source.transform,
-                       0.5f, Market.Shared.SkipMainlineQuestGemCost);
+                       ParticleStorm.StandardDuration, Market.Shared.SkipMainlineQuestGemCost);
                 }
                 else
                 {

@@ -68,7 +68,7 @@ public abstract class NumericCounter : MonoBehaviour
 	public void SnapTo(int value)
 	{
 		this.value = value;
-		numberText.text = string.Format("{0:#,###0}", value);
+		numberText.text = string.Format(Formatting.LargeNumberFormat, value);
 	}
 
 	public BeginAndEndPromise AnimateTo(int targetValue, float duration = 0.5f)
@@ -131,12 +131,12 @@ public abstract class NumericCounter : MonoBehaviour
 			var lerp = Mathf.Clamp01(timer / duration);
 			// Rounding is clamped to stay between start and target. For example, 100 to 250 at
 			// half time shows "175".
-			numberText.text = string.Format("{0:#,###0}", Mathf.Clamp(Mathf.RoundToInt(Mathf.Lerp(startValue, targetValue, lerp)), Mathf.Min(startValue, targetValue), Mathf.Max(startValue, targetValue)));
+			numberText.text = string.Format(Formatting.LargeNumberFormat, Mathf.Clamp(Mathf.RoundToInt(Mathf.Lerp(startValue, targetValue, lerp)), Mathf.Min(startValue, targetValue), Mathf.Max(startValue, targetValue)));
 			yield return null;
 			// Unscaled time keeps the roll and flash running while Time.timeScale is 0.
 			timer += Time.unscaledDeltaTime;
 		}
-		numberText.text = string.Format("{0:#,###0}", targetValue);
+		numberText.text = string.Format(Formatting.LargeNumberFormat, targetValue);
 	}
 
 	private IEnumerator Flash(Color color, float duration)

@@ -237,13 +237,13 @@ public class PostGameMenu : Singleton<PostGameMenu>, BasicButton.IClickHandler, 
 			float lerp = Mathf.Clamp01(timer / this.scoreGainDuration);
 			// With Score 1000 and lerp 0.5 this shows "500"; the floor keeps the display from ever
 			// passing the total.
-			this.scoreText.text = string.Format("{0:#,###0}", Mathf.FloorToInt(this.result.Score * lerp));
+			this.scoreText.text = string.Format(Formatting.ScoreFormat, Mathf.FloorToInt(this.result.Score * lerp));
 
 			yield return null;
 			timer += Time.unscaledDeltaTime;
 		}
 
-		this.scoreText.text = string.Format("{0:#,###0}", this.result.Score);
+		this.scoreText.text = string.Format(Formatting.ScoreFormat, this.result.Score);
 
 
 		Analytics.ReportFTUIssueDetail(Analytics.FTU_ISSUE_STEP_03);
@@ -254,13 +254,13 @@ public class PostGameMenu : Singleton<PostGameMenu>, BasicButton.IClickHandler, 
 				break;
 
 			float lerp = Mathf.Clamp01(timer / this.scoreGainDuration);
-			this.coinsGainedText.text = string.Format("{0:#,###0}", Mathf.FloorToInt(this.result.CoinsGainedByScore * lerp));
+			this.coinsGainedText.text = string.Format(Formatting.LargeNumberFormat, Mathf.FloorToInt(this.result.CoinsGainedByScore * lerp));
 
 			yield return null;
 			timer += Time.unscaledDeltaTime;
 		}
 
-		this.coinsGainedText.text = string.Format("{0:#,###0}", this.result.CoinsGainedByScore);
+		this.coinsGainedText.text = string.Format(Formatting.LargeNumberFormat, this.result.CoinsGainedByScore);
 
 		// Experience and coin animations both start now and run side by side; the awaits below
 		// only finish once both are done.

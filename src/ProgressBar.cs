@@ -131,7 +131,7 @@ public class ProgressBar : MonoBehaviour {
             if( value >= max )
                 progressText.text = I2.Loc.ScriptLocalization.Get(fullText);
             else
-                progressText.text = string.Format( "{0:#,###0}", value ) + "/" + string.Format( "{0:#,###0}", max );
+                progressText.text = string.Format( Formatting.LargeNumberFormat, value ) + "/" + string.Format( Formatting.LargeNumberFormat, max );
         }
     }
     

@@ -45,7 +45,7 @@ public class MenuController : Singleton<MenuController>, BasicButton.IClickHandl
 
     [SerializeField]
     private Animator saleBannerAnimator;
-    private static readonly int IsTitleMenu = Animator.StringToHash( "IsTitleMenu" );
+    private static readonly int IsTitleMenuId = Animator.StringToHash( "IsTitleMenu" );
 
     [SerializeField]
     private float economyAnimationDuration;
@@ -405,7 +405,7 @@ public class MenuController : Singleton<MenuController>, BasicButton.IClickHandl
         }
 
         // With the stack empty keyMenu is null, and the flag is off.
-        saleBannerAnimator.SetBool( IsTitleMenu, keyMenu != null &&
+        saleBannerAnimator.SetBool( IsTitleMenuId, keyMenu != null &&
             ( keyMenu.gameObject == TitleMenu.Shared.gameObject || keyMenu.gameObject == TeamSelectionMenu.Shared.gameObject ) );
     }
     

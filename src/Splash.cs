@@ -20,7 +20,7 @@ public class Splash : MonoBehaviour {
 	[SerializeField] float       fadeInDuration;
 	Image               image;
 
-	const string iAPDisclaimerReceived = "IAPDisclaimerReceived";
+	const string IAPDisclaimerReceivedKey = "IAPDisclaimerReceived";
 
 	protected IEnumerator Start() {
 
@@ -43,7 +43,7 @@ public class Splash : MonoBehaviour {
 		yield return null;
 
 		// Disclaimer for IAP unavailability
-		bool iapDisclaimerReceived = Persistence.GetBool(iAPDisclaimerReceived, false);
+		bool iapDisclaimerReceived = Persistence.GetBool(IAPDisclaimerReceivedKey, false);
 		Debug.Log("IAP Disclaimer received: " + iapDisclaimerReceived);
 		// On first run the flow stops here until OkClicked continues it.
 		if (!iapDisclaimerReceived) {
@@ -118,7 +118,7 @@ public class Splash : MonoBehaviour {
 
 		// The flag is saved before transitioning so the disclaimer shows only once.
 		using (var save = Persistence.BeginSave()) {
-			save.SetBool(iAPDisclaimerReceived, true);
+			save.SetBool(IAPDisclaimerReceivedKey, true);
 		}
 		messageDialog.SetActive(false);
 		StartCoroutine(TransitionToMain());

@@ -45,7 +45,7 @@ public class MenuController : Singleton<MenuController>, BasicButton.IClickHandl
 
     [SerializeField]
     private Animator saleBannerAnimator;
-    private static readonly int IsTitleMenu = Animator.StringToHash( "IsTitleMenu" );
+    private static readonly int IsTitleMenuId = Animator.StringToHash( "IsTitleMenu" );
 
     [SerializeField]
     private float economyAnimationDuration;
@@ -195,7 +195,7 @@ public class MenuController : Singleton<MenuController>, BasicButton.IClickHandl
         if( KeyMenu != null )
             Debug.Log( KeyMenu.name + " menu onBackClicked" );
         Menu menu = KeyMenu;
-        if( (bool)menu )
+        if( menu )
             menu.NotifyBackClicked();
     }
 
@@ -405,21 +405,21 @@ public class MenuController : Singleton<MenuController>, BasicButton.IClickHandl
         }
 
         // With the stack empty keyMenu is null, and the flag is off.
-        saleBannerAnimator.SetBool( IsTitleMenu, keyMenu != null &&
+        saleBannerAnimator.SetBool( IsTitleMenuId, keyMenu != null &&
             ( keyMenu.gameObject == TitleMenu.Shared.gameObject || keyMenu.gameObject == TeamSelectionMenu.Shared.gameObject ) );
     }
     
     private bool HandleMenuEvent< HandlerTy >( System.Func< HandlerTy, bool > emit ) where HandlerTy : class {
-        var stack = new List< HandlerTy >();
+        var handlers = new List< HandlerTy >();
         // Collected top to bottom, so the most recently pushed menu is offered the event first.
         for( var i = this.stack.Count - 1; i >= 0; --i ) {
             var menu = this.stack[ i ];
-            var normed = menu.GetComponent< HandlerTy >();
-            if( normed != null )
-                stack.Add( normed );
+            var handler = menu.GetComponent< HandlerTy >();
+            if( handler != null )
+                handlers.Add( handler );
         }
 
-        return Hierarchy.HandleEvent( stack, emit );
+        return Hierarchy.HandleEvent( handlers, emit );
     }
 
     public IEnumerator AnimateEconomyAmount( EconomyAmount amount, int direction, float? duration = null ) {

@@ -57,8 +57,8 @@ public class CameraAspect : MonoBehaviour {
     yield return null;
 
     // Calculate the distance between the resting points of the menu and the field.
-    float worldAffix = camera.WorldToViewportPoint(worldAffixPivot.TransformPoint((Vector2)Vector2.zero)).y;
-    float interfaceAffix = camera.WorldToViewportPoint(interfaceAffixPivot.TransformPoint((Vector2)Vector2.zero)).y;
+    float worldAffix = camera.WorldToViewportPoint(worldAffixPivot.TransformPoint(Vector2.zero)).y;
+    float interfaceAffix = camera.WorldToViewportPoint(interfaceAffixPivot.TransformPoint(Vector2.zero)).y;
     Vector3 position = transform.position;
     // Viewport y spans 0 to 1 across 2*orthoSize world units, so a 0.1 viewport gap moves the
     // camera 0.1*2*11.25 = 2.25 units.

@@ -55,9 +55,8 @@ public class ConfigurationOption : MonoBehaviour, BasicButton.IClickHandler {
 	}
 
 	void UpdateVisuals() {
-		var showOn = true;
 		button.BumpTarget = state ? onBump : offBump;
-		onContainer.gameObject.SetActive(state == showOn);
+		onContainer.gameObject.SetActive(state);
 		offContainer.gameObject.SetActive(!state);
 	}
 }

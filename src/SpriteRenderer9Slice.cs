@@ -211,7 +211,6 @@ public class SpriteRenderer9Slice : UIBehaviour
 		var bordersMax = spriteSize - border1;
 		var pivotT = Mathf.InverseLerp(bordersMin, bordersMax, pivot);
 
-		var pos = (size - border0 - border1) * pivotT + Mathf.Max(0, pivot - bordersMax) + Mathf.Clamp(pivot, 0, bordersMin);
-		return pos;
+		return (size - border0 - border1) * pivotT + Mathf.Max(0, pivot - bordersMax) + Mathf.Clamp(pivot, 0, bordersMin);
 	}
 }

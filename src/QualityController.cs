@@ -15,6 +15,6 @@ public class QualityController : Singleton<QualityController> {
     }
     public void SetFramerate(Framerates fr) {
         // -1 makes Unity use the platform's default frame rate.
-        Application.targetFrameRate = fr == Framerates.Menu || fr == 0 ? -1 : (int)fr;
+        Application.targetFrameRate = fr == Framerates.Menu || fr == Framerates.Unconfigured ? -1 : (int)fr;
     }
 }

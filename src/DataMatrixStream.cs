@@ -95,8 +95,8 @@ public class DataMatrixStream : MonoBehaviour
         LuminanceSource source;
         source = new Color32LuminanceSource(frame.Data, frame.Width, frame.Height);
 
-        Binarizer bitmap = new ZXing.Common.HybridBinarizer(source);
-        BinaryBitmap bin = new BinaryBitmap(bitmap); 
+        Binarizer binarizer = new ZXing.Common.HybridBinarizer(source);
+        BinaryBitmap bin = new BinaryBitmap(binarizer); 
 
         var result = reader.decode(bin);
         // The reader is reset after every frame so no state carries into the next one.

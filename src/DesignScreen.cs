@@ -22,10 +22,10 @@ public class DesignScreen : MonoBehaviour {
         Matrix4x4 matrix = Gizmos.matrix;
         Color color = Gizmos.color;
         try {
-            RectTransform require = this.GetComponent<RectTransform>();
-            if(require != null) {
-                Rect rect = require.rect;
-                Gizmos.matrix = require.localToWorldMatrix;
+            RectTransform rectTransform = this.GetComponent<RectTransform>();
+            if(rectTransform != null) {
+                Rect rect = rectTransform.rect;
+                Gizmos.matrix = rectTransform.localToWorldMatrix;
                 Gizmos.color = Color.Lerp(Color.white, Color.black, 0.25f);
                 Gizmos.DrawWireCube(rect.center, rect.size);
             }

@@ -49,11 +49,11 @@ public static class DistanceField
 
 		public void Pass0()
 		{
-			for (int y = 0; y < Width; y++)
+			for (int x = 0; x < Width; x++)
 			{
-				for (int x = 0; x < Height; x++)
+				for (int y = 0; y < Height; y++)
 				{
-					int index = ToIndex(y, x);
+					int index = ToIndex(x, y);
 					Color color = Pixels[index];
 					Distances[index] = color.a < 0.5f ? MaxDistance : 0f;
 				}

@@ -377,11 +377,11 @@ public class Doll : MonoBehaviour
             SpriteRenderer dummySr = null;
             if ( needNestedObject )
             {
-                var obj = new GameObject() { name = sr.name };
-                Hierarchy.ChangeParent( obj.transform, sr, false );
-                dummySr = obj.AddComponent<SpriteRenderer>();
+                var nestedObject = new GameObject() { name = sr.name };
+                Hierarchy.ChangeParent( nestedObject.transform, sr, false );
+                dummySr = nestedObject.AddComponent<SpriteRenderer>();
                 dummySr.sprite = sr.sprite;
-                image = obj.AddComponent<Image>();
+                image = nestedObject.AddComponent<Image>();
             }
             else
             {

@@ -9,10 +9,10 @@ public class SpinningElement : MonoBehaviour {
     
     protected void Update() {
         if( foreground != null ) {
-            var forePosition = foreground.localEulerAngles;
+            var foreAngles = foreground.localEulerAngles;
             // Wraps into 0–360; unscaled time keeps it spinning while the game is paused.
-            forePosition.z = ( forePosition.z + Time.unscaledDeltaTime * rate ) % 360.0f;
-            foreground.localEulerAngles = forePosition;
+            foreAngles.z = ( foreAngles.z + Time.unscaledDeltaTime * rate ) % 360.0f;
+            foreground.localEulerAngles = foreAngles;
         }
     }
 }

@@ -81,18 +81,18 @@ public class UICurveEffect: BaseMeshEffect
 		
 		// Moves the curve centre into this graphic's local space so that it can be compared with
 		// Surface.
-		Vector2 localSurface = rt.InverseTransformPoint(rtCurve.TransformPoint(curve.Center));
+		Vector2 localCenter = rt.InverseTransformPoint(rtCurve.TransformPoint(curve.Center));
 		// When the centre lies on the surface the radius would be zero, so the mesh is left flat.
-		if (localSurface == surface)
+		if (localCenter == surface)
 			return;
 
-		Vector2 difference = surface - localSurface;
-		float diameter = difference.magnitude;
-		if (Mathf.Approximately(diameter, 0.0f))
+		Vector2 difference = surface - localCenter;
+		float radius = difference.magnitude;
+		if (Mathf.Approximately(radius, 0.0f))
 			return;
 
 		// After this, difference is a unit vector pointing from the centre to the surface.
-		difference /= diameter;
+		difference /= radius;
 		Vector2 differencePerp = new Vector2(-difference.y, difference.x);
 
 		for (int i = 0; i < vh.currentVertCount; ++i)
@@ -100,16 +100,16 @@ public class UICurveEffect: BaseMeshEffect
 			UIVertex vertex = new UIVertex();
 			vh.PopulateUIVertex(ref vertex, i);
 		
-			Vector2 offset = vertex.position - (Vector3)localSurface;
+			Vector2 offset = vertex.position - (Vector3)localCenter;
 		
-			float angularDistance = Vector2.Dot(offset, difference);
+			float radialDistance = Vector2.Dot(offset, difference);
 			float horizontalDistance = Vector2.Dot(offset, differencePerp);
 
 			// The sideways distance divided by the full distance gives an arc angle in radians.
-			// With diameter 100, a vertex 50 units to the side turns 0.5 rad about the centre.
-			Vector2 curveOffset = Rotate(difference * angularDistance, (horizontalDistance / diameter));
+			// With radius 100, a vertex 50 units to the side turns 0.5 rad about the centre.
+			Vector2 curveOffset = Rotate(difference * radialDistance, (horizontalDistance / radius));
 
-			vertex.position = localSurface + curveOffset;
+			vertex.position = localCenter + curveOffset;
 			
 			vh.SetUIVertex(vertex, i);
 		}

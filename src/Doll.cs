@@ -38,7 +38,7 @@ public class Doll : MonoBehaviour
     public static int IsDropId { get; private set; }
     public static int IsFallingId { get; private set; }
     public static int ChainStateId { get; private set; }
-    public static int IsHeadOfChain { get; private set; }
+    public static int IsHeadOfChainId { get; private set; }
     public static int ReadyToAssistId { get; private set; }
     public static int IsReadyToAssistId { get; private set; }
     public static int IsAssistingId { get; private set; }
@@ -58,7 +58,7 @@ public class Doll : MonoBehaviour
         IsAssistingId = Animator.StringToHash( "IsAssisting" );
         AssistActivatedScreenExitId = Animator.StringToHash( "AssistActivatedScreenExit" );
         AssistActivatedScreenEnterId = Animator.StringToHash( "AssistActivatedScreenEnter" );
-        IsHeadOfChain = Animator.StringToHash( "IsHeadOfChain" );
+        IsHeadOfChainId = Animator.StringToHash( "IsHeadOfChain" );
     }
 
     public class SortModifier
@@ -284,7 +284,7 @@ public class Doll : MonoBehaviour
     {
         if ( animator != null )
         {
-            animator.SetBool( IsHeadOfChain, value );
+            animator.SetBool( IsHeadOfChainId, value );
         }
     }
 

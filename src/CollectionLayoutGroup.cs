@@ -56,16 +56,15 @@ public class CollectionLayoutGroup : LayoutGroup {
 		int rows = (rectChildren.Count + columns - 1) / columns;
 		for (int i = 0; i < rectChildren.Count; ++ i) {
 			RectTransform target = rectChildren[i];
-			// Despite their names, column holds the row index and row holds the column index.
-			int column = i / columns;
-			int row = i % columns;
+			int row = i / columns;
+			int column = i % columns;
 			// A short last row is centred by its own width: with 7 in 3 columns the last row holds
 			// 1.
-			int rowColumns = Mathf.Min(columns, rectChildren.Count - column * columns);
+			int rowColumns = Mathf.Min(columns, rectChildren.Count - row * columns);
 			Vector2 totalSize = new Vector2(rowColumns * (cellSize.x + spacing.x) - spacing.x, rows * (cellSize.y + spacing.y) - spacing.y);
 			Vector2 startOffset = new Vector2(GetStartOffset(0, totalSize[0]), GetStartOffset(1, totalSize[1]));
-			SetChildAlongAxis(target, 0, startOffset.x + (cellSize[0] + spacing[0]) * row, cellSize[0]);
-			SetChildAlongAxis(target, 1, startOffset.y + (cellSize[1] + spacing[1]) * column, cellSize[1]);
+			SetChildAlongAxis(target, 0, startOffset.x + (cellSize[0] + spacing[0]) * column, cellSize[0]);
+			SetChildAlongAxis(target, 1, startOffset.y + (cellSize[1] + spacing[1]) * row, cellSize[1]);
 		}
 	}
 }

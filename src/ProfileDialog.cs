@@ -423,10 +423,10 @@ public class ProfileDialog : Singleton<ProfileDialog>, BasicButton.IClickHandler
 
         // The particles use the UI layer, including every child object, so the UI camera renders
         // them.
-        ParticleSystem particleManager = Object.Instantiate(raiseCapParticles);
+        ParticleSystem particles = Object.Instantiate(raiseCapParticles);
 
-        particleManager.gameObject.layer = LayerMask.NameToLayer("UI");
-        foreach (Transform child in particleManager.gameObject.GetComponentsInChildren<Transform>())
+        particles.gameObject.layer = LayerMask.NameToLayer("UI");
+        foreach (Transform child in particles.gameObject.GetComponentsInChildren<Transform>())
         {
             child.gameObject.layer = LayerMask.NameToLayer("UI");
         }
@@ -435,11 +435,11 @@ public class ProfileDialog : Singleton<ProfileDialog>, BasicButton.IClickHandler
         // A fixed z is used in place of the doll's depth, and the world position is written to
         // localPosition; that only matches while the instance has no parent.
         pos.z = -40.50f;
-        particleManager.transform.localPosition = pos;
+        particles.transform.localPosition = pos;
 
-        particleManager.Play();
+        particles.Play();
         // The instance is destroyed after one cycle of the particle system's duration; particles
         // still alive at that time are cut off.
-        Destroy(particleManager.gameObject, particleManager.duration);
+        Destroy(particles.gameObject, particles.duration);
     }
 }

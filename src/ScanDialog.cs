@@ -265,13 +265,13 @@ public partial class ScanDialog : Singleton<ScanDialog>, BasicButton.IClickHandl
 	/// <summary>
 	/// Shows the scan effect for 1.5 seconds before opening the profile in the given mode.
 	/// </summary>
-	public IEnumerator PlayParticleEffectThenOpenProfileDialog(Character character, ProfileDialog.ShowModes showMod) {
+	public IEnumerator PlayParticleEffectThenOpenProfileDialog(Character character, ProfileDialog.ShowModes showMode) {
 
 		captureParticleScan.gameObject.SetActive(true);
 		yield return new WaitForSeconds(1.5f);
 		captureParticleScan.gameObject.SetActive(false);
 
-		Singleton<ProfileDialog>.Shared.Show(character, showMod);
+		Singleton<ProfileDialog>.Shared.Show(character, showMode);
 	}
 }
 

@@ -108,7 +108,7 @@ public class ImageAnnouncementDialog : Singleton<ImageAnnouncementDialog>, Basic
         // The aspect ratio divides width by height to keep the image in proportion, for example
         // 1024 by 512 gives 2.
         announcementImage.texture = www.texture;
-        announcementImage.GetComponent<AspectRatioFitter>().aspectRatio = (float)www.texture.width / (float)www.texture.height;
+        announcementImage.GetComponent<AspectRatioFitter>().aspectRatio = (float)www.texture.width / www.texture.height;
         announcementImage.color = Color.white;
     }
 

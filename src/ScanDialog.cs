@@ -92,8 +92,8 @@ public partial class ScanDialog : Singleton<ScanDialog>, BasicButton.IClickHandl
 			timeSinceWebCamTextureChanged > securityMessageDuration
 			;
 		// Toggled only on change so SetActive is not called every frame.
-		if (((Component)checkSecurityMessage).gameObject.activeSelf != showSecurityMessage) {
-			((Component)checkSecurityMessage).gameObject.SetActive(showSecurityMessage);
+		if (checkSecurityMessage.gameObject.activeSelf != showSecurityMessage) {
+			checkSecurityMessage.gameObject.SetActive(showSecurityMessage);
 		}
 
 		// Runs once per dialog instance; the first texture at least 16 wide counts as a live feed

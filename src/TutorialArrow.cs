@@ -18,7 +18,7 @@ public class TutorialArrow : MonoBehaviour
 		// Wrapping the timer keeps it small so the sine stays precise over long sessions.
 		timer = (timer + Time.unscaledDeltaTime) % bobPeriod;
 		// Swings horizontally by bobAmount from end to end, half on each side.
-		float offset = Mathf.Sin(timer / bobPeriod * 3.14159274f * 2f) * bobAmount * 0.5f;
+		float offset = Mathf.Sin(timer / bobPeriod * Mathf.PI * 2f) * bobAmount * 0.5f;
 		arrowTransform.anchoredPosition = new Vector2(offset, 0f);
 	}
 }

@@ -262,7 +262,7 @@ public class UnjarDialog : Singleton<UnjarDialog>, BasicButton.IClickHandler, IM
     // Unscaled time keeps the 0.5 second fade running when the game is paused with a time scale of
     // zero.
     while (timer < 0.5f) {
-      float lerp = Mathf.Clamp01((float)timer / 0.5f);
+      float lerp = Mathf.Clamp01(timer / 0.5f);
       backgroundRenderer.material.color = new Color(1f, 1f, 1f, lerp);
 
       yield return null;
@@ -292,7 +292,7 @@ public class UnjarDialog : Singleton<UnjarDialog>, BasicButton.IClickHandler, IM
     {
       float timer = 0f;
       while (timer < 0.25f) {
-        float lerp = Mathf.Clamp01((float)timer / 0.25f);
+        float lerp = Mathf.Clamp01(timer / 0.25f);
         backgroundRenderer.material.color = new Color(1f, 1f, 1f, 1f - lerp);
 
         yield return null;

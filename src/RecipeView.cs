@@ -166,9 +166,8 @@ public class RecipeView : MonoBehaviour {
 				if(charNumMinor != 0) {
 					return charNumMinor;
 				}
-			int nameCompare = a.Character.name.CompareTo(
+				return a.Character.name.CompareTo(
 					b.Character.name);
-				return nameCompare;
 			}
 			int nameCompare2 = a.Character.name.CompareTo(
 					b.Character.name);
@@ -180,9 +179,8 @@ public class RecipeView : MonoBehaviour {
 			if(charNumMajor2 != 0) {
 				return charNumMajor2;
 			}
-			int charNumMinor2 = a.Character.CharacterNumberMinor.CompareTo(
+			return a.Character.CharacterNumberMinor.CompareTo(
 					b.Character.CharacterNumberMinor);
-			return charNumMinor2;
 		}
 	}
 }

@@ -639,8 +639,7 @@ public class Tutorial: Singleton<Tutorial>
 		{
 			// The offset is added to the mapped enum value, so firstChainDialog (DrawLine = 3)
 			// with stateProgress 1 records DrawLine7 = 4. A null stateProgress counts as 0.
-			TutorialFunnel progress = tutorialStates[state] + (stateProgress.HasValue ? stateProgress.Value : 0);
-			this.funnelProgress = progress;
+			this.funnelProgress = tutorialStates[state] + (stateProgress.HasValue ? stateProgress.Value : 0);
 		}
 		else
 		{

@@ -152,7 +152,7 @@ public class GestureTutorial : MonoBehaviour
 			float travelDuration = Width / handTravelSpeed;
 			float travelProgress = Mathf.Clamp01(stateTimer / travelDuration);
 			// The path is centred on the local origin, from -Width/2 to +Width/2.
-			float handX = Mathf.Lerp((0f - Width) * 0.5f, Width * 0.5f, travelProgress);
+			float handX = Mathf.Lerp(-Width * 0.5f, Width * 0.5f, travelProgress);
 			hand.transform.localPosition = new Vector2(handX, GetYForX(handX));
 			if (travelProgress >= 1f)
 			{
@@ -176,7 +176,7 @@ public class GestureTutorial : MonoBehaviour
 				stateTimer = 0f;
 				hand.enabled = true;
 				hand.sprite = handSprite;
-				float startX = (0f - Width) * 0.5f;
+				float startX = -Width * 0.5f;
 				hand.transform.localPosition = new Vector2(startX, GetYForX(startX));
 			}
 			break;
@@ -192,13 +192,13 @@ public class GestureTutorial : MonoBehaviour
 
 	protected void OnDrawGizmos()
 	{
-		if (!(base.transform == null))
+		if (transform != null)
 		{
 			Matrix4x4 matrix = Gizmos.matrix;
 			Color color = Gizmos.color;
 			try
 			{
-				Gizmos.matrix = base.transform.localToWorldMatrix;
+				Gizmos.matrix = transform.localToWorldMatrix;
 				Gizmos.color = Color.green;
 				float step = 0.25f;
 				// Draws the arc from -4 to 4 in local space; the epsilon keeps the last segment

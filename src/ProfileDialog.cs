@@ -292,7 +292,7 @@ public class ProfileDialog : Singleton<ProfileDialog>, BasicButton.IClickHandler
 
         raiseLevelCapButton.gameObject.SetActive(atLevelCap);
         levelLabel.SetActive(!atLevelCap);
-        levelMaxLabel.SetActive(atLevelCap ? true : false);
+        levelMaxLabel.SetActive(atLevelCap);
 
         scannedLabel.text = I2.Loc.ScriptLocalization.Get(record.Character.Availability == CharacterAvailabilities.RecipeOnly ? "Revealed" : "Scanned");
         // In animated modes the checkbox starts as "no" and the badge is hidden so AnimateScan can

@@ -20,7 +20,7 @@ public class TutorialInteractivityChanger : MonoBehaviour
 		if (hide)
 		{
 			// Hiding only changes alpha, so the group keeps its layout while invisible.
-			canvasGroup.alpha = ((!isEnabled) ? 0f : 1f);
+			canvasGroup.alpha = isEnabled ? 1f : 0f;
 		}
 	}
 }

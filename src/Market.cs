@@ -1121,7 +1121,7 @@ public class Market : Singleton<Market>, IStoreListener
                 continue;
             }
             
-            float ratio = (float)gbo.GemsGained / (float)gbo.CurrencyCost;
+            float ratio = (float)gbo.GemsGained / gbo.CurrencyCost;
 
             if (!lowestRatio.HasValue)
             {
@@ -1146,7 +1146,7 @@ public class Market : Singleton<Market>, IStoreListener
         {
             CoinBuyOption cbo = coinBuyOptions[iCBO];
 
-            float ratio = (float)cbo.CoinsGained / (float)cbo.GemCost;
+            float ratio = (float)cbo.CoinsGained / cbo.GemCost;
 
             if (iCBO == 0)
             {
@@ -1170,7 +1170,7 @@ public class Market : Singleton<Market>, IStoreListener
         {
             LifeBuyOption lbo = lifeBuyOptions[iLBO];
 
-            float ratio = (float)lbo.LivesGained / (float)lbo.GemCost;
+            float ratio = (float)lbo.LivesGained / lbo.GemCost;
 
             if (iLBO == 0)
             {
